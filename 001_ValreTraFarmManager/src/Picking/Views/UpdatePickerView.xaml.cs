@@ -1,0 +1,17 @@
+using System.Windows.Controls;
+
+namespace ValreTra.FarmManager.Picking.Views
+    {
+    /// <summary>
+    /// Interaction logic for UpdatePickerView.xaml
+    /// </summary>
+    public partial class UpdatePickerView : UserControl
+        {
+        public UpdatePickerView()
+            {
+            // Loads the XAML, creating the Cancel, Delete and Save buttons that Caliburn.Micro
+            // binds by name.
+            InitializeComponent();
+            }
+        }
+    }

@@ -1,0 +1,28 @@
+using System.Windows;
+using System.Windows.Controls;
+using ValreTra.FarmManager.Contents;
+using ValreTra.FarmManager.Controls;
+using ValreTra.FarmManager.DeliveryWizard;
+using ValreTra.FarmManager.Picking.Data;
+using ValreTra.FarmManager.Shell;
+using ValreTra.FarmManager.Stock.Data;
+using ValreTra.FarmManager.Stock.Display;
+using ValreTra.FarmManager.Stock.Service;
+using ValreTra.FarmManager.Stock.Tasks;
+using ValreTra.FarmManager.Support;
+using ValreTra.FarmManager.UI;
+
+namespace ValreTra.FarmManager.Stock.Views
+{
+    public partial class StockTakeView : UserControl
+    {
+        /// <summary>
+        /// Code-behind only loads the XAML; bindings and named buttons go to the view model by
+        /// Caliburn.Micro naming conventions.
+        /// </summary>
+        public StockTakeView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,17 @@
+using System.Windows;
+using System.Windows.Controls;
+using ValreTra.FarmManager.Support;
+
+namespace ValreTra.FarmManager.Stock.Views
+{
+    /// <summary>
+    /// Interaction logic for UpdateContactView.xaml
+    /// </summary>
+    public partial class UpdateContactView : UserControl
+    {
+        public UpdateContactView()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace ValreTra.FarmManager;
+
+/// <summary>
+/// Keys for ApplicationFolders; each needs a path set before it is read.
+/// </summary>
+public enum AppFolder
+{
+    Data,
+    Cache,
+    AppPath
+}

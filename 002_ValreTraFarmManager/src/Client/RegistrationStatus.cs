@@ -1,0 +1,12 @@
+namespace ValreTra.FarmManager.Client
+{
+    /// <summary>
+    /// Progress of device registration.
+    /// </summary>
+    public enum RegistrationStatus
+    {
+        Missing,
+        Success,
+        Pending
+    }
+}

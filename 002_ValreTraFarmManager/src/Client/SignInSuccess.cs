@@ -1,0 +1,9 @@
+namespace ValreTra.FarmManager.Client
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    internal class SignInSuccess
+    {
+    }
+}

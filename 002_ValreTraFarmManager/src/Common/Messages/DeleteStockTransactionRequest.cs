@@ -1,0 +1,12 @@
+using System;
+
+namespace ValreTra.FarmManager.Common.Messages
+{
+	/// <summary>
+	/// Message that carries only the identifier of a stock transaction.
+	/// </summary>
+	public class DeleteStockTransactionRequest
+	{
+		public Guid Guid { get; set; }
+	}
+}

@@ -1,0 +1,6 @@
+namespace ValreTra.FarmManager.Houses.Controllers
+{
+    public class CycleUpdated
+    {
+    }
+}

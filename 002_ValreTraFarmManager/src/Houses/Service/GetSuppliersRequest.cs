@@ -1,0 +1,8 @@
+using ValreTra.FarmManager.Infrastructure.ServiceLayer;
+
+namespace ValreTra.FarmManager.Houses.Service
+{
+    public class GetSuppliersRequest : Request
+    {
+    }
+}

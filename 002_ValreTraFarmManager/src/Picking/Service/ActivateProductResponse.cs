@@ -1,0 +1,14 @@
+using ValreTra.FarmManager.Auth.Service;
+using ValreTra.FarmManager.Picking.Data;
+using ValreTra.FarmManager.Infrastructure.ServiceLayer;
+
+namespace ValreTra.FarmManager.Picking.Service
+{
+		/// <summary>
+		/// Empty result; success is shown only by the absence of an exception.
+		/// </summary>
+		public class ActivateProductResponse : Response
+		{
+
+		}
+}

@@ -1,0 +1,13 @@
+using ValreTra.FarmManager.Auth.Service;
+using ValreTra.FarmManager.Infrastructure.ServiceLayer;
+
+namespace ValreTra.FarmManager.Picking.Service
+{
+		/// <summary>
+		/// Empty result for an add.
+		/// </summary>
+		public class AddPickerResponse : Response
+		{
+
+		}
+}

@@ -1,0 +1,30 @@
+using System.Xml.Serialization;
+using ValreTra.FarmManager.Infrastructure.ServiceLayer;
+using ValreTra.FarmManager.Sync;
+using ValreTra.FarmManager.Picking.Data;
+
+namespace ValreTra.FarmManager.Picking.Service
+{
+		/// <summary>
+		/// Asks for a new product to be added.
+		/// </summary>
+		public class AddProductRequest : Request
+		{
+				/// <summary>
+				/// Not serialized; the product must be set in memory.
+				/// </summary>
+				[XmlIgnore]
+				public ProductData Product { get; set; }
+
+				/// <summary>
+				/// Always sync upward.
+				/// </summary>
+				public override SyncDirection? SyncDirection
+				{
+						get
+						{
+								return Sync.SyncDirection.Up;
+						}
+				}
+		}
+}

@@ -1,0 +1,31 @@
+using System.Xml.Serialization;
+using ValreTra.FarmManager.Infrastructure.ServiceLayer;
+using ValreTra.FarmManager.Sync;
+using ValreTra.FarmManager.Picking.Data;
+
+namespace ValreTra.FarmManager.Picking.Service
+{
+		/// <summary>
+		/// Asks for a picker to be set inactive.
+		/// </summary>
+		public class DeactivatePickerRequest : Request
+		{
+				/// <summary>
+				/// Not serialized; it must be set in memory.
+				/// </summary>
+				[XmlIgnore]
+				public PickerData Picker { get; set; }
+
+				/// <summary>
+				/// Always sync upward.
+				/// </summary>
+				public override SyncDirection? SyncDirection
+				{
+						get 
+						{ 
+								return Sync.SyncDirection.Up;
+						}
+				}
+		}
+
+}

@@ -1,0 +1,13 @@
+using ValreTra.FarmManager.Infrastructure.ServiceLayer;
+using ValreTra.FarmManager.Picking.Entities;
+using ValreTra.FarmManager.Picking.Interface;
+
+namespace ValreTra.FarmManager.Picking.Service
+{
+    /// <summary>
+    /// Carries no data; success is shown by returning normally.
+    /// </summary>
+    public class UpdatePayRecordResponse : Response
+    {
+    }
+}

@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Generic;
+using ValreTra.FarmManager.Infrastructure.Data;
+
+namespace ValreTra.FarmManager.Planning.Data
+{
+    /// <summary>
+    /// A farm's crop plan; Details are not stored with the plan row and are saved one by one.
+    /// </summary>
+    public class CropPlan
+    {
+        public Guid Guid { get; set; }
+
+        public Guid FarmGuid { get; set; }
+
+        public string Name { get; set; }
+
+        public bool IsDefault { get; set; }
+
+        public bool IsActive { get; set; }
+
+        public bool IsWhites { get; set; }
+
+        public bool IsChestnuts { get; set; }
+
+        public PlanUnit Unit { get; set; }
+
+        /// <summary>
+        /// May be null, in which case no details are saved.
+        /// </summary>
+        [Ignore]
+        public List<CropPlanDetail> Details { get; set; }
+    }
+}

@@ -1,0 +1,2 @@
+namespace ValreTra.FarmManager.Planning.Service {
+}

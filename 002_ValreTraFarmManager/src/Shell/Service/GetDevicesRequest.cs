@@ -1,0 +1,9 @@
+using ValreTra.FarmManager.Infrastructure.ServiceLayer;
+
+namespace ValreTra.FarmManager.Shell.Service
+{
+	public class GetDevicesRequest : Request
+	{
+		public GetDevicesRequest() { }
+	}
+}

@@ -1,0 +1,11 @@
+using ValreTra.FarmManager.Infrastructure.ServiceLayer;
+
+namespace ValreTra.FarmManager.Stock.Service
+{
+    /// <summary>
+    /// Empty result; carries no data.
+    /// </summary>
+    public class DeleteContactResponse : Response
+    {
+    }
+}

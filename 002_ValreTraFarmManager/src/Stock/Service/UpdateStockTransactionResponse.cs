@@ -1,0 +1,9 @@
+using ValreTra.FarmManager.Infrastructure.ServiceLayer;
+
+namespace ValreTra.FarmManager.Stock.Service
+{
+    public class UpdateStockTransactionResponse
+        : Response
+    {
+    }
+}
