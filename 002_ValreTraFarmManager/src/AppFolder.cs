@@ -7,5 +7,11 @@ public enum AppFolder
 {
     Data,
     Cache,
-    AppPath
+    AppPath,
+    Bundle,
+    Logs,
+    Root,
+    AppData,
+    UserLocal,
+    Documents
 }

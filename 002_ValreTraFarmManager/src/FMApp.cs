@@ -2,7 +2,7 @@ using System.Linq;
 using System.Collections.Generic;
 using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.UI;
-using ValreTra.FarmManager.UI.Routing;
+using static ValreTra.FarmManager.UI.Routing;
 using ValreTra.FarmManager.Common;
 using ValreTra.FarmManager.Common.Service;
 using ValreTra.FarmManager.Common.Modularity;

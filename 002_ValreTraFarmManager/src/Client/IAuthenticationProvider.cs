@@ -19,4 +19,18 @@ namespace ValreTra.FarmManager.Client
     {
         AuthenticationResponse Reauthenticate();
     }
+
+    /// <summary>
+    /// The provider that asks the server.
+    /// </summary>
+    public interface IOnlineAuthenticationService : IAuthenticationProvider
+    {
+    }
+
+    /// <summary>
+    /// The provider that falls back on the credentials cached on this device.
+    /// </summary>
+    public interface IOfflineAuthenticationService : IAuthenticationProvider
+    {
+    }
 }

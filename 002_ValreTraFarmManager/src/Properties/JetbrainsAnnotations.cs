@@ -235,4 +235,16 @@ namespace ValreTra.FarmManager.Properties
 	/// </summary>
 	[AttributeUsage(AttributeTargets.Method | AttributeTargets.Parameter, Inherited = true)]
 	public sealed class RazorSectionAttribute : Attribute { }
+
+	/// <summary>
+	/// Marks an element that holds a path to a file or folder.
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Parameter | AttributeTargets.Method)]
+	public class PathReferenceAttribute : Attribute { }
+
+	/// <summary>
+	/// Marks the method that raises PropertyChanged for the property it is given.
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Method)]
+	public sealed class NotifyPropertyChangedInvocatorAttribute : Attribute { }
 }

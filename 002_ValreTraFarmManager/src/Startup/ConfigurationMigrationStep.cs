@@ -1,4 +1,3 @@
-using ValreTra.FarmManager.Debug;
 using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Infrastructure.Data;
 using ValreTra.FarmManager.Common;

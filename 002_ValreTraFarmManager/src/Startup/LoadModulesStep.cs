@@ -1,4 +1,3 @@
-using ValreTra.FarmManager.Debug;
 using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Common.Modularity;
 using ValreTra.FarmManager.Common;

@@ -1,7 +1,6 @@
 using ValreTra.FarmManager.Common;
 using ValreTra.FarmManager.Common.Service;
 using ValreTra.FarmManager.Configuration.Data;
-using ValreTra.FarmManager.Debug;
 using ValreTra.FarmManager.Device;
 using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Infrastructure.Data;

@@ -1,4 +1,3 @@
-using ValreTra.FarmManager.Debug;
 using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Common;
 using ValreTra.FarmManager.Infrastructure.Events;

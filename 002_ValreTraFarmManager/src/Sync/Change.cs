@@ -3,14 +3,6 @@ using System.Collections.Generic;
 
 namespace ValreTra.FarmManager.Sync
 {
-    public enum ChangePriority
-    {
-        High = 1,
-        Medium = 2,
-        Normal = 3,
-        Low = 4
-    }
-
     /// <summary>
     /// Changes maps column name to value, and Priority defaults to Normal. ChangeTracker turns each
     /// entry into strings.

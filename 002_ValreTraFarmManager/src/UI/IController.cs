@@ -1,0 +1,9 @@
+namespace ValreTra.FarmManager.UI
+{
+	/// <summary>
+	/// Marks the classes that routes create and run.
+	/// </summary>
+	public interface IController
+	{
+	}
+}
