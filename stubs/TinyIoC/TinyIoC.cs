@@ -170,16 +170,16 @@ namespace TinyIoC
 			return ResolveAll(resolveType, true);
 		}
 
+		/// <summary>
+		/// Every named registration of the type, in registration order, plus the unnamed one when asked.
+		/// </summary>
 		public IEnumerable<object> ResolveAll(Type resolveType, bool includeUnnamed)
 		{
 			List<Registration> matches;
 			lock (this.sync)
 			{
-				matches = this.registrations
-					.Where(r => r.Key.Item1 == resolveType && (includeUnnamed || r.Key.Item2.Length > 0))
-					.Select(r => r.Value)
-					.OrderBy(r => r.Order)
-					.ToList();
+				matches = this.registrations.Where(r => r.Key.Item1 == resolveType && (includeUnnamed || r.Key.Item2.Length > 0))
+					.Select(r => r.Value).OrderBy(r => r.Order).ToList();
 			}
 
 			return matches.Select(r => GetInstance(r, 0)).ToList();
@@ -233,24 +233,14 @@ namespace TinyIoC
 
 		RegisterOptions Add(Type registerType, Type implementation, string name, object instance)
 		{
-			if (registerType == null)
+			if (registerType == null || implementation == null)
 			{
-				throw new ArgumentNullException("registerType");
+				throw new ArgumentNullException(registerType == null ? "registerType" : "registerImplementation");
 			}
 
-			if (implementation == null)
+			if (!registerType.IsAssignableFrom(implementation) || (instance == null && !IsConstructible(implementation)))
 			{
-				throw new ArgumentNullException("registerImplementation");
-			}
-
-			if (!registerType.IsAssignableFrom(implementation))
-			{
-				throw new ArgumentException(string.Format("{0} does not implement {1}", implementation, registerType));
-			}
-
-			if (instance == null && !IsConstructible(implementation))
-			{
-				throw new ArgumentException(string.Format("{0} is not a concrete class the container can build", implementation));
+				throw new ArgumentException(string.Format("{0} is not a concrete class implementing {1}", implementation, registerType));
 			}
 
 			var registration = new Registration { ImplementationType = implementation, IsInstance = instance != null, Singleton = instance != null, Value = instance };
@@ -286,17 +276,13 @@ namespace TinyIoC
 				registration = Find(type, null);
 			}
 
-			if (registration != null)
-			{
-				return GetInstance(registration, depth);
-			}
-
-			if (!IsConstructible(type))
+			if (registration == null && !IsConstructible(type))
 			{
 				throw new TinyIoCResolutionException(type, "it is not registered and is not a concrete class");
 			}
 
-			return Construct(type, depth);
+			// Unregistered concrete classes (controllers, view models, handlers) are built on the fly.
+			return registration != null ? GetInstance(registration, depth) : Construct(type, depth);
 		}
 
 		object GetInstance(Registration registration, int depth)
@@ -327,18 +313,15 @@ namespace TinyIoC
 
 		object Construct(Type type, int depth)
 		{
-			var constructor = type.GetConstructors()
-				.OrderByDescending(c => c.GetParameters().Length)
-				.FirstOrDefault(c => c.GetParameters().All(p => CanResolve(p.ParameterType, new HashSet<Type> { type })));
+			// The greediest public constructor whose parameters can all be resolved wins.
+			var constructor = type.GetConstructors().OrderByDescending(c => c.GetParameters().Length).FirstOrDefault(c => c.GetParameters().All(p => CanResolve(p.ParameterType, new HashSet<Type> { type })));
 
 			if (constructor == null)
 			{
 				throw new TinyIoCResolutionException(type, "no public constructor has parameters that can all be resolved");
 			}
 
-			var arguments = constructor.GetParameters()
-				.Select(p => Resolve(p.ParameterType, null, ResolveOptions.Default, depth + 1))
-				.ToArray();
+			var arguments = constructor.GetParameters().Select(p => Resolve(p.ParameterType, null, ResolveOptions.Default, depth + 1)).ToArray();
 
 			try
 			{
