@@ -8,7 +8,7 @@ namespace ValreTra.FarmManager.Infrastructure
 	public class SQLiteDatabase : IDatabase
 	{
 		public const string DefaultFilename = "fm.db";
-		static readonly Semaphore transactionLock = new Semaphore(1, 1, "FarmManager Database Transaction");
+		static readonly Semaphore transactionLock = new Semaphore(1, 1, System.Runtime.InteropServices.RuntimeInformation.IsOSPlatform(System.Runtime.InteropServices.OSPlatform.Windows) ? "FarmManager Database Transaction" : null);
 		
 		public static string GetFullFilename(string name)
 		{

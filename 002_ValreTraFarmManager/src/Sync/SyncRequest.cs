@@ -9,7 +9,7 @@ namespace ValreTra.FarmManager.Sync
     {
         public SyncDirection Direction { get; private set; }
 
-        public SyncRequest(SyncDirection direction = SyncDirection.Both)
+        public SyncRequest(SyncDirection direction = Sync.SyncDirection.Both)
         {
             Direction = direction;
             ProcessingOptions = RequestProcessingOptions.SkipIfMorePending;
