@@ -1,0 +1,183 @@
+// Stand-in for Telerik UI for WPF (not served by any package registry here): the schedule view, its appointments,
+// categories and resources, and the event arguments of its dialogs. Only the members the app uses; nothing is
+// drawn.
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using System.Windows.Controls;
+
+namespace Telerik.Windows.Controls
+{
+    /// <summary>
+    /// The schedule view. Its visible range is the day of CurrentDate; setting CurrentDate raises
+    /// VisibleRangeChanged.
+    /// </summary>
+    public class RadScheduleView : Control
+    {
+        private DateTime currentDate = DateTime.Today;
+
+        public event EventHandler VisibleRangeChanged;
+
+        public ObservableCollection<ViewDefinitionBase> ViewDefinitions { get; } = new ObservableCollection<ViewDefinitionBase>();
+
+        public DateTime CurrentDate
+        {
+            get { return currentDate; }
+            set
+            {
+                currentDate = value;
+                VisibleRangeChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public DateSpan VisibleRange => new DateSpan(CurrentDate.Date, CurrentDate.Date.AddDays(1));
+    }
+
+    /// <summary>
+    /// A span of time from Start to End.
+    /// </summary>
+    public class DateSpan
+    {
+        public DateSpan(DateTime start, DateTime end)
+        {
+            Start = start;
+            End = end;
+        }
+
+        public DateTime Start { get; }
+        public DateTime End { get; }
+    }
+
+    /// <summary>
+    /// A way of showing the schedule; DayStartTime and DayEndTime bound the hours shown each day.
+    /// </summary>
+    public abstract class ViewDefinitionBase
+    {
+        public TimeSpan DayStartTime { get; set; }
+        public TimeSpan DayEndTime { get; set; } = TimeSpan.FromDays(1);
+    }
+
+    public class TimelineViewDefinition : ViewDefinitionBase
+    {
+    }
+
+    public interface IAppointment
+    {
+        DateTime Start { get; set; }
+        DateTime End { get; set; }
+        IList<IResource> Resources { get; }
+    }
+
+    public class Appointment : IAppointment
+    {
+        public DateTime Start { get; set; }
+        public DateTime End { get; set; }
+        public string Subject { get; set; }
+        public bool IsAllDayEvent { get; set; }
+        public Category Category { get; set; }
+        public IList<IResource> Resources { get; } = new ObservableCollection<IResource>();
+    }
+
+    public class Category
+    {
+        public string CategoryName { get; set; }
+        public string DisplayName { get; set; }
+    }
+
+    public interface IResource
+    {
+        string ResourceName { get; set; }
+        string DisplayName { get; set; }
+    }
+
+    public class Resource : IResource
+    {
+        public string ResourceName { get; set; }
+        public string DisplayName { get; set; }
+    }
+
+    public interface IResourceType
+    {
+        string Name { get; }
+        IList<IResource> Resources { get; }
+    }
+
+    public class ResourceType : IResourceType
+    {
+        public ResourceType(string name)
+        {
+            Name = name;
+        }
+
+        public string Name { get; }
+        public IList<IResource> Resources { get; } = new ObservableCollection<IResource>();
+    }
+
+    public class ShowDialogEventArgs : CancelEventArgs
+    {
+        public ShowDialogEventArgs(object dialogViewModel)
+        {
+            DialogViewModel = dialogViewModel;
+        }
+
+        public object DialogViewModel { get; }
+    }
+
+    public class AppointmentEditingEventArgs : EventArgs
+    {
+        public AppointmentEditingEventArgs(IAppointment appointment)
+        {
+            Appointment = appointment;
+        }
+
+        public IAppointment Appointment { get; }
+    }
+
+    public class AppointmentEditedEventArgs : EventArgs
+    {
+        public AppointmentEditedEventArgs(IAppointment appointment)
+        {
+            Appointment = appointment;
+        }
+
+        public IAppointment Appointment { get; }
+    }
+
+    public class AppointmentCreatingEventArgs : CancelEventArgs
+    {
+        public AppointmentCreatingEventArgs(IAppointment appointment)
+        {
+            Appointment = appointment;
+        }
+
+        public IAppointment Appointment { get; }
+    }
+
+    public class AppointmentDeletingEventArgs : CancelEventArgs
+    {
+    }
+}
+
+namespace Telerik.Windows.Controls.ScheduleView
+{
+    /// <summary>
+    /// The dialog that edits an appointment.
+    /// </summary>
+    public class AppointmentDialogViewModel
+    {
+    }
+
+    /// <summary>
+    /// The dialog that confirms deleting appointments.
+    /// </summary>
+    public class ConfirmDialogViewModel
+    {
+        public ConfirmDialogViewModel(IEnumerable<IAppointment> appointments)
+        {
+            Appointments = new List<IAppointment>(appointments);
+        }
+
+        public IList<IAppointment> Appointments { get; }
+    }
+}
