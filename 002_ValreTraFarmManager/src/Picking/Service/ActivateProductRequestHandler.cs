@@ -3,7 +3,6 @@ using ValreTra.FarmManager.Picking.Data;
 using ValreTra.FarmManager.Infrastructure.ServiceLayer;
 using ValreTra.FarmManager.Infrastructure.Data;
 using ValreTra.FarmManager.Infrastructure;
-using ValreTra.FarmManager.Accounting.Service;
 using ValreTra.FarmManager.Caching;
 using ValreTra.FarmManager.Common.Service;
 using ValreTra.FarmManager.Sync;

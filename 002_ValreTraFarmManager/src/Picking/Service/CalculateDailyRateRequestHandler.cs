@@ -1,11 +1,9 @@
-using ValreTra.FarmManager.Auth.Service;
 using ValreTra.FarmManager.Caching;
 using ValreTra.FarmManager.Common.Service;
 using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Infrastructure.Data;
 using ValreTra.FarmManager.Infrastructure.ServiceLayer;
 using ValreTra.FarmManager.Picking.Data;
-using ValreTra.FarmManager.Validation;
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;

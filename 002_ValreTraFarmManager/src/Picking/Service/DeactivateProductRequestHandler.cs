@@ -6,7 +6,6 @@ using ValreTra.FarmManager.Infrastructure.Data;
 using ValreTra.FarmManager.Caching;
 using ValreTra.FarmManager.Common.Service;
 using ValreTra.FarmManager.Sync;
-using ValreTra.FarmManager.Validation;
 
 namespace ValreTra.FarmManager.Picking.Service
 {

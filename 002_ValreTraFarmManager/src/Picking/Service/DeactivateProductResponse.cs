@@ -1,4 +1,3 @@
-using ValreTra.FarmManager.Auth.Service;
 using ValreTra.FarmManager.Picking.Data;
 using ValreTra.FarmManager.Infrastructure.ServiceLayer;
 

@@ -1,6 +1,7 @@
 using System;
 using ValreTra.FarmManager.Picking.Data;
 using ValreTra.FarmManager.Infrastructure.ServiceLayer;
+using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Infrastructure.Data;
 using ValreTra.FarmManager.Infrastructure.Events;
 using System.Threading.Tasks;

@@ -74,7 +74,7 @@ namespace ValreTra.FarmManager.Picking.Service
 
                     // This indexer throws if a picker's work type guid is not among the loaded
                     // work types.
-                    if (picker.WorkTypeGuid != null && workTypesDict[picker.WorkTypeGuid.Value].Type != WorkType.WorkTypeEnum.Worker)
+                    if (picker.WorkTypeGuid != null && workTypesDict[picker.WorkTypeGuid.Value].Type != WorkTypeType.Picking)
                     {
                         continue;               // not for non workers
                     }

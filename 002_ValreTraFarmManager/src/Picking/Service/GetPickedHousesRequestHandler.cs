@@ -2,7 +2,6 @@ using ValreTra.FarmManager.Houses.Data;
 using ValreTra.FarmManager.Houses.Service;
 using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Infrastructure.Data;
-using ValreTra.FarmManager.Infrastructure.DataTransfer;
 using ValreTra.FarmManager.Picking.Data;
 using ValreTra.FarmManager.Picking.Entities;
 using System;

@@ -8,9 +8,7 @@ using ValreTra.FarmManager.Houses.Data;
 using ValreTra.FarmManager.Picking.Entities;
 using ValreTra.FarmManager.Picking.Data;
 using Newtonsoft.Json.Linq;
-using ValreTra.FarmManager.Camera.Data;
 using ValreTra.FarmManager.Houses.Service;
-using ValreTra.FarmManager.Picking.Factories;
 using ValreTra.FarmManager.Shell;
 
 namespace ValreTra.FarmManager.Picking.Service
@@ -78,7 +76,7 @@ namespace ValreTra.FarmManager.Picking.Service
             // skips houses with nothing to print.
             var houseData = Execute(new GetHousesRequest()).Houses;
             // Inactive products are included so records for retired products still appear.
-            var productData = Execute(new GetProductsRequest() { ActiveOnly = false }).Products;
+            var productData = Execute<GetProductsRequest, GetProductsResponse>(new GetProductsRequest() { ActiveOnly = false }).Products;
             var productTotals = new Dictionary<Guid, int>();
             var productCollectorTotals = new Dictionary<Guid, int>();
             foreach (var house in houseData)
@@ -201,7 +199,7 @@ namespace ValreTra.FarmManager.Picking.Service
             var pickersInHouse = records.Contains(housePicking.Guid) ? records[housePicking.Guid].ToList() : new List<PrintingPickedQuantity>();
             // Collector totals are only fetched when they are requested, which saves a request per
             // house otherwise.
-            var collectorPickings = showCollectorTotal ? Execute(new GetPickingHouseTotalRequest() { Date = date, HouseGuid = house.Guid}).Totals : new List<PickingHouseTotalData>();
+            var collectorPickings = showCollectorTotal ? Execute<GetPickingHouseTotalRequest, GetPickingHouseTotalResponse>(new GetPickingHouseTotalRequest() { Date = date, HouseGuid = house.Guid}).Totals : new List<PickingHouseTotalData>();
             // A house with neither picker nor collector figures is left out of the printout
             // entirely.
             if (pickersInHouse.Count == 0 && collectorPickings.Count == 0)

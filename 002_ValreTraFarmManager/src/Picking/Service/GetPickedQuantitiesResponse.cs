@@ -1,5 +1,4 @@
 using ValreTra.FarmManager.Infrastructure;
-using ValreTra.FarmManager.Picking.Factories;
 using ValreTra.FarmManager.Picking.Data;
 
 namespace ValreTra.FarmManager.Picking.Service

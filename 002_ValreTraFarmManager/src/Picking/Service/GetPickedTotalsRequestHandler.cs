@@ -28,19 +28,19 @@ namespace ValreTra.FarmManager.Picking.Service
 
         public override GetPickedTotalsResponse Handle(GetPickedTotalsRequest request)
         {
-            var productData = Execute(new GetProductsRequest() { ActiveOnly = false }).Products;
-            var pickerData = Execute(new GetPickersRequest() { ActiveOnly = false }).Pickers;
+            var productData = Execute<GetProductsRequest, GetProductsResponse>(new GetProductsRequest() { ActiveOnly = false }).Products;
+            var pickerData = Execute<GetPickersRequest, GetPickersResponse>(new GetPickersRequest() { ActiveOnly = false }).Pickers;
             // ToDictionary throws if two pickers share a GUID.
             var pickerDictionary = pickerData.ToDictionary(p => p.Guid);
 
             var pickerQuantities = Database.Query<PrintingPickedQuantity>(query, request.FromDate.Date, request.ToDate.Date);
 
-            var output = new List<PickedQuantity>();
+            var output = new List<Entities.PickedQuantity>();
             var products = new List<ProductData>();
             var prodDict = new Dictionary<Guid, ProductData>();
             var categories = new List<ProductData>();
             var categoryDict = new Dictionary<string, ProductData>();
-            PickedQuantity currRecord = null;
+            Entities.PickedQuantity currRecord = null;
 
             foreach (var item in pickerQuantities)
             {
@@ -57,7 +57,7 @@ namespace ValreTra.FarmManager.Picking.Service
                         // it.
                         continue;
 					}
-					currRecord = new PickedQuantity(pickerData2);
+					currRecord = new Entities.PickedQuantity(pickerData2);
 					output.Add(currRecord);
                 }
 

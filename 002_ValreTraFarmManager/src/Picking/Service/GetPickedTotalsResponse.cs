@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Picking.Entities;
-using ValreTra.FarmManager.Camera.Data;
-using ValreTra.FarmManager.Picking.Factories;
 using ValreTra.FarmManager.Picking.Data;
 
 
@@ -14,7 +12,7 @@ namespace ValreTra.FarmManager.Picking.Service
         /// <summary>
         /// One entry per picker, holding that picker's product and category totals.
         /// </summary>
-        public List<PickedQuantity> Properties { get; set; }
+        public List<Entities.PickedQuantity> Properties { get; set; }
 
         public List<ProductData> Products { get; set; }
         

@@ -44,7 +44,7 @@ namespace ValreTra.FarmManager.Picking.Service
 
             // Ordering by house is needed: the loop below starts a new house only when HouseGuid
             // changes. Rows with zero or negative quantity are left out.
-            List<PickedQuantity> results = Database.Query<PickedQuantity>("SELECT PRE_HSE_GUID, PRE_PKR_GUID, PRE_PRD_GUID, SUM(PRE_QUANTITY) PRE_QUANTITY, MAX(PRE_UPDATED_TIME) PRE_UPDATED_TIME  FROM PickingRecord where PRE_DATE=? AND PRE_QUANTITY >0  GROUP BY  PRE_HSE_GUID, PRE_PKR_GUID, PRE_PRD_GUID order by PRE_HSE_GUID, PRE_PKR_GUID", request.Date.Date);
+            List<Data.PickedQuantity> results = Database.Query<Data.PickedQuantity>("SELECT PRE_HSE_GUID, PRE_PKR_GUID, PRE_PRD_GUID, SUM(PRE_QUANTITY) PRE_QUANTITY, MAX(PRE_UPDATED_TIME) PRE_UPDATED_TIME  FROM PickingRecord where PRE_DATE=? AND PRE_QUANTITY >0  GROUP BY  PRE_HSE_GUID, PRE_PKR_GUID, PRE_PRD_GUID order by PRE_HSE_GUID, PRE_PKR_GUID", request.Date.Date);
 
             PickingOverviewKioskHouse house = null;
             var houseList = new List<PickingOverviewKioskHouse>();
@@ -97,7 +97,7 @@ namespace ValreTra.FarmManager.Picking.Service
         /// <summary>
         /// Merges one picker/product total into a house, keeping the newest update time.
         /// </summary>
-        private static void AddToHouse(PickedQuantity pickedQuantity, PickingOverviewKioskHouse house, Dictionary<Guid, PickerData> pickers, Dictionary<Guid, ProductData> products)
+        private static void AddToHouse(Data.PickedQuantity pickedQuantity, PickingOverviewKioskHouse house, Dictionary<Guid, PickerData> pickers, Dictionary<Guid, ProductData> products)
         {
             if (pickedQuantity.UpdatedTime.HasValue)
             {

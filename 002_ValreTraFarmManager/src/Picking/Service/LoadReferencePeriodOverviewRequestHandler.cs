@@ -4,7 +4,6 @@ using System.Linq;
 using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Picking.Entities;
 using ValreTra.FarmManager.Infrastructure.Data;
-using ValreTra.FarmManager.Infrastructure.Sessions;
 using ValreTra.FarmManager.Picking.Data;
 
 namespace ValreTra.FarmManager.Picking.Service

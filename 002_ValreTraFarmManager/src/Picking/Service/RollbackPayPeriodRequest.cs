@@ -1,7 +1,6 @@
 using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Infrastructure.ServiceLayer;
 using ValreTra.FarmManager.Picking.Entities;
-using ValreTra.FarmManager.Picking.Interface;
 using System;
 using ValreTra.FarmManager.Picking.Data;
 

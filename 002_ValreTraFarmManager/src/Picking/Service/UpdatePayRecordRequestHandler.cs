@@ -2,7 +2,6 @@ using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Infrastructure.Data;
 using ValreTra.FarmManager.Infrastructure.Events;
 using ValreTra.FarmManager.Infrastructure.ServiceLayer;
-using ValreTra.FarmManager.Infrastructure.Sessions;
 using ValreTra.FarmManager.Picking.Data;
 using ValreTra.FarmManager.Sync;
 using System;

@@ -1,6 +1,5 @@
 using ValreTra.FarmManager.Infrastructure.ServiceLayer;
 using ValreTra.FarmManager.Picking.Entities;
-using ValreTra.FarmManager.Picking.Interface;
 
 namespace ValreTra.FarmManager.Picking.Service
 {
