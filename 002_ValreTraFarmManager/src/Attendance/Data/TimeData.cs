@@ -1,5 +1,4 @@
 using ValreTra.FarmManager.Configuration.Data;
-using ValreTra.FarmManager.House.Data;
 using ValreTra.FarmManager.Infrastructure.Data;
 using ValreTra.FarmManager.Picking.Data;
 using System;

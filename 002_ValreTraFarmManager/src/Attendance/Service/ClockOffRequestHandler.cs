@@ -1,6 +1,5 @@
 using System.Linq;
 using ValreTra.FarmManager.Attendance.Data;
-using ValreTra.FarmManager.Common.Extensions;
 using ValreTra.FarmManager.Configuration.Data;
 using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Infrastructure.Data;

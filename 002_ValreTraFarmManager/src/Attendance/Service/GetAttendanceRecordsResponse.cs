@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using ValreTra.FarmManager.Attendance.Data;
 using ValreTra.FarmManager.Configuration.Data;
 using ValreTra.FarmManager.Infrastructure.ServiceLayer;
 using ValreTra.FarmManager.Picking.Data;

@@ -1,5 +1,4 @@
 using ValreTra.FarmManager.Attendance.Data;
-using ValreTra.FarmManager.Common.Extensions;
 using ValreTra.FarmManager.Configuration.Data;
 using ValreTra.FarmManager.Configuration.Service;
 using ValreTra.FarmManager.Infrastructure;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ValreTra.FarmManager.Attendance.Data;
 using ValreTra.FarmManager.Attendance.Entities;
-using ValreTra.FarmManager.Common.Extensions;
 using ValreTra.FarmManager.Configuration.Data;
 using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Infrastructure.Data;

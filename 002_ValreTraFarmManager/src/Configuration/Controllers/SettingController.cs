@@ -1,10 +1,8 @@
 using FarmManager.Standard.Configuration.Entities;
 using ValreTra.FarmManager.Configuration.Service;
 using ValreTra.FarmManager.Configuration.Views;
-using ValreTra.FarmManager.Infrastructure.Extensions;
 using ValreTra.FarmManager.Infrastructure.ServiceLayer;
 using ValreTra.FarmManager.UI;
-using ValreTra.FarmManager.UI.Utilities;
 
 namespace ValreTra.FarmManager.Configuration.Controllers
 {

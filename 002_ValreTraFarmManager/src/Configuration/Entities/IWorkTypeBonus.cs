@@ -11,7 +11,8 @@ namespace ValreTra.FarmManager.Configuration.Entities
         FixedValue,
         Percentage,
         WeightUnit,
-        HourlyValue
+        HourlyValue,
+        Multiplier
     }
 
     public interface IWorkTypeBonus

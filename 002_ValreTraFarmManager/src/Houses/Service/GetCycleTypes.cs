@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using ValreTra.FarmManager.Caching;
 using ValreTra.FarmManager.Houses.Data;
+using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Infrastructure.Data;
 using ValreTra.FarmManager.Infrastructure.ServiceLayer;
 

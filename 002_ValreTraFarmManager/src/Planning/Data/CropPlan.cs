@@ -31,4 +31,24 @@ namespace ValreTra.FarmManager.Planning.Data
         [Ignore]
         public List<CropPlanDetail> Details { get; set; }
     }
+
+    /// <summary>
+    /// Maps CropPlan to its CRP_ columns; Details has no column.
+    /// </summary>
+    public class CropPlanMap : ClassMap<CropPlan>
+    {
+        public CropPlanMap()
+        {
+            Table("CropPlan");
+
+            PrimaryKey(crp => crp.Guid, "CRP_GUID");
+            Map(crp => crp.FarmGuid, "CRP_FRM_GUID");
+            Map(crp => crp.Name, "CRP_NAME");
+            Map(crp => crp.IsActive, "CRP_IS_ACTIVE");
+            Map(crp => crp.IsDefault, "CRP_IS_DEFAULT");
+            Map(crp => crp.IsWhites, "CRP_IS_WHITE");
+            Map(crp => crp.IsChestnuts, "CRP_IS_CHESTNUT");
+            Map(crp => crp.Unit, "CRP_UNIT");
+        }
+    }
 }
