@@ -116,7 +116,7 @@ namespace ValreTra.FarmManager.Houses.Service
 			if (cycle.CompostHasSupplement.HasValue)
 				change.Changes.Add("HCY_COMPOST_SUPPLEMENT", cycle.CompostHasSupplement.Value);
 			if(!string.IsNullOrWhiteSpace(cycle.Spawn))
-				change.Changes.Add("HCY_SPAWN", cycle.Spawn);
+				change.Changes.Add("HCY_COMPOST_SPAWN", cycle.Spawn);
 			if(!string.IsNullOrWhiteSpace(cycle.Notes))
 				change.Changes.Add("HCY_NOTES", cycle.Notes);
 			if (cycle.CasingSupplier.HasValue)

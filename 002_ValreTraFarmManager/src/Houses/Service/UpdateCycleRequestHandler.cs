@@ -75,7 +75,7 @@ namespace ValreTra.FarmManager.Houses.Service
 
             if (cycle.Spawn != oldCycle.Spawn)
             {
-                change.Changes.Add("HCY_SPAWN", cycle.Spawn);
+                change.Changes.Add("HCY_COMPOST_SPAWN", cycle.Spawn);
             }
 
             if (cycle.Notes != oldCycle.Notes)
