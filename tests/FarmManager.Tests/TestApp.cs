@@ -1,0 +1,80 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using ValreTra.FarmManager.Common;
+using ValreTra.FarmManager.Common.Modularity;
+using ValreTra.FarmManager.Common.Service;
+using ValreTra.FarmManager.Device;
+using ValreTra.FarmManager.Infrastructure;
+using ValreTra.FarmManager.Infrastructure.Data;
+using ValreTra.FarmManager.Infrastructure.Events;
+using ValreTra.FarmManager.Startup;
+using ValreTra.FarmManager.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ValreTra.FarmManager.Tests
+{
+	/// <summary>
+	/// The program's start as the tests need it: the app's container and routes, StartupStep's
+	/// registrations, and a database built by InitializeDatabaseStep from the modules' schemas.
+	/// </summary>
+	public class TestApp : FMApp
+	{
+		public override string ApplicationVersion => "1.0";
+
+		protected override IEnumerable<IProcedureStep> GetStartupSteps() => new IProcedureStep[0];
+
+		public static string Folder { get; private set; }
+
+		public static void Start()
+		{
+			(Container.Current as TinyContainer)?.Dispose();
+			Routing.Routes.Clear();
+			new TestApp();
+			new StartupStep().Initialize();
+			Container.Current.RegisterInstance<IDispatcherFacade>(new InlineDispatcher());
+			Folder = Path.Combine(Path.GetTempPath(), "fm-tests", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(Folder);
+		}
+
+		/// <summary>
+		/// Initialises the modules as LoadModulesStep does, then builds the database.
+		/// </summary>
+		public static IDatabase StartWithDatabase(params IModule[] modules)
+		{
+			Start();
+			ApplicationFolders.Set(AppFolder.Data, Folder);
+			Container.Current.RegisterInstance<IDeviceInfo>(new TestDevice());
+			Container.Current.RegisterInstance<IUserService>(new TestUserService());
+			foreach (var module in modules)
+				module.Initialize();
+			new InitializeDatabaseStep().Initialize();
+			return Container.Current.Resolve<IDatabase>();
+		}
+	}
+
+	public class InlineDispatcher : IDispatcherFacade
+	{
+		public void BeginInvoke(Delegate method, object arg) => method.DynamicInvoke(arg);
+
+		public void BeginInvoke(Delegate method) => method.DynamicInvoke();
+	}
+
+	public class TestDevice : IDeviceInfo
+	{
+		public string Name => "Test device";
+		public string ID => "TEST-DEVICE";
+		public string Os => "Linux";
+		public string Processor => "x64";
+		public Guid UniqueIdentity { get; set; } = Guid.NewGuid();
+	}
+
+	public class TestUserService : IUserService
+	{
+		public IUser User { get; } = new User(new System.Net.NetworkCredential("grower", "secret"), Guid.NewGuid());
+
+		public LoginResponse Login(Guid deviceGuid, Guid farmGuid, string username, string password) => throw new NotSupportedException();
+	}
+}
