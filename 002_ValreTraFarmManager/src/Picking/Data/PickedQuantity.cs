@@ -34,8 +34,8 @@ namespace ValreTra.FarmManager.Picking.Data
             PrimaryKey(r => r.Guid, "PRE_GUID");
             Map(r => r.FarmGuid, "PRE_FRM_GUID");
             Map(r => r.DeviceGuid, "PRE_DEV_GUID");
-            // Indexed on date and picker, the columns records are looked up by.
             Map(r => r.HouseGuid, "PRE_HSE_GUID");
+            // Indexed on picker and date, the columns records are looked up by.
             Map(r => r.PickerGuid, "PRE_PKR_GUID").Indexed();
             Map(r => r.Date, "PRE_DATE").Indexed();
             Map(r => r.ProductGuid, "PRE_PRD_GUID");
