@@ -7,6 +7,7 @@ namespace ValreTra.FarmManager.Configuration.Data
     {
         Picking,
         Salary,
-        Hour
+        Hour,
+        None
     }
 }
