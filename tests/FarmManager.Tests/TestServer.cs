@@ -1,0 +1,46 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+
+namespace ValreTra.FarmManager.Tests
+{
+	/// <summary>
+	/// Runs the farm's server stand-in (stubs/MobileServer) on a free loopback port with one user.
+	/// </summary>
+	public sealed class TestServer : IDisposable
+	{
+		readonly Process process;
+
+		public TestServer(string user, string password, Guid farmGuid)
+		{
+			var bin = new DirectoryInfo(AppContext.BaseDirectory);
+			var root = bin;
+			while (!File.Exists(Path.Combine(root.FullName, "FarmManager.sln")))
+				root = root.Parent;
+			var configuration = bin.Parent.Parent.Name;
+			var dll = Path.Combine(root.FullName, "stubs", "MobileServer", "bin", configuration, "net10.0", "MobileServer.dll");
+			DataFolder = Path.Combine(Path.GetTempPath(), "fm-server", Guid.NewGuid().ToString("N"));
+			process = Process.Start(new ProcessStartInfo("dotnet")
+			{
+				ArgumentList = { dll, "--port", "0", "--data", DataFolder, "--user", $"{user}:{password}:{farmGuid}" },
+				RedirectStandardOutput = true,
+				UseShellExecute = false
+			});
+			var line = process.StandardOutput.ReadLine() ?? throw new InvalidOperationException("The server did not start");
+			Name = new Uri(line.Substring(line.IndexOf("http", StringComparison.Ordinal))).Authority;
+		}
+
+		/// <summary>
+		/// The server name the app is configured with: host and port.
+		/// </summary>
+		public string Name { get; }
+
+		public string DataFolder { get; }
+
+		public void Dispose()
+		{
+			process.Kill();
+			process.WaitForExit();
+		}
+	}
+}
