@@ -1,20 +1,14 @@
 using System;
 using System.Collections.Generic;
-using ValreTra.FarmManager.Common.Data;
 using ValreTra.FarmManager.Common.Modularity;
 using ValreTra.FarmManager.Common.Service;
 using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Infrastructure.Data;
 using ValreTra.FarmManager.Infrastructure.ServiceLayer;
-using ValreTra.FarmManager.Resources;
 using ValreTra.FarmManager.Shell;
-using ValreTra.FarmManager.Stock.Commands;
 using ValreTra.FarmManager.Stock.Data;
 using ValreTra.FarmManager.Stock.Service;
-using ValreTra.FarmManager.Stock.UI;
 using ValreTra.FarmManager.UI;
-using ValreTra.FarmManager.UI.Commands;
-using ValreTra.FarmManager.UI.Screens;
 
 namespace ValreTra.FarmManager.Stock
 {

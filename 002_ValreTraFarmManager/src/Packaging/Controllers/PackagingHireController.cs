@@ -26,7 +26,7 @@ namespace ValreTra.FarmManager.Packaging.Controllers
       View.Show();
 
       // Only contacts flagged for the hire list are fetched, and inactive ones are left out.
-      dispatcher.Execute(new GetContactsRequest(showInactive: false, showDisabled: true, onlyShowInHireList: true), (req, res, ex) =>
+      dispatcher.Execute(new GetContactsRequest(activeOnly: true), (req, res, ex) =>
               {
                 // The reply can arrive after the view is destroyed, so it must not touch View
                 // then.

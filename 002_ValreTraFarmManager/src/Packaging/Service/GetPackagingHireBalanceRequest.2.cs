@@ -11,32 +11,6 @@ using ValreTra.FarmManager.Common.Service;
 namespace ValreTra.FarmManager.Packaging.Service
 {
 	/// <summary>
-	/// Balances of packaging for a contact at a specific date
-	/// </summary>
-	public class GetPackagingHireBalanceRequest : Request
-	{
-		/// <summary>
-		/// Gets or sets the contact.
-		/// </summary>
-		/// <value>The contact.</value>
-		public ContactData Contact
-		{
-			get;
-			set;
-		}
-
-        /// <summary>
-        /// Gets or sets the date.
-        /// </summary>
-        /// <value>The date.</value>
-        public DateTime ToDate
-        {
-            get;
-            set;
-        }
-	}
-
-	/// <summary>
 	/// Carries one entry per hired packaging type, whether or not the contact has any hire record
 	/// up to the date.
 	/// </summary>

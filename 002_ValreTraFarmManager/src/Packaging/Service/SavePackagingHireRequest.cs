@@ -6,7 +6,6 @@ using ValreTra.FarmManager.Infrastructure.Data.Sql;
 using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Common.Service;
 using ValreTra.FarmManager.Sync;
-using ValreTra.FarmManager.Sync.Data;
 
 namespace ValreTra.FarmManager.Packaging.Service
 {

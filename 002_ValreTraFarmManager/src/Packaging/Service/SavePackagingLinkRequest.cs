@@ -5,7 +5,6 @@ using ValreTra.FarmManager.Packaging.Data;
 using ValreTra.FarmManager.Infrastructure.Data.Sql;
 using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Sync;
-using ValreTra.FarmManager.Sync.Data;
 
 namespace ValreTra.FarmManager.Packaging.Service
 {

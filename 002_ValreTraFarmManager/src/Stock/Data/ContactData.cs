@@ -88,4 +88,25 @@ namespace ValreTra.FarmManager.Stock.Data
         [Ignore]
         public List<ContactForecast> ContactForecasts { get; private set; }
     }
+
+    public class ContactDataMap : ClassMap<ContactData>
+    {
+        public ContactDataMap()
+        {
+            Table("Contact");
+
+            PrimaryKey(c => c.Guid, "CON_GUID");
+            Map(c => c.FarmGuid, "CON_FRM_GUID");
+            Map(c => c.Reference, "CON_REF");
+            Map(c => c.Currency, "CON_CURRENCY");
+            Map(c => c.Active, "CON_ACTIVE");
+            Map(c => c.Name, "CON_NAME");
+            Map(c => c.Email, "CON_EMAIL");
+            Map(c => c.IsSupplier, "CON_IS_SUPPLIER");
+            Map(c => c.IsCustomer, "CON_IS_CUSTOMER");
+            Map(c => c.SystemCode, "CON_SYSTEM_CODE");
+            Map(c => c.ShowGradesString, "CON_SHOW_GRADES");
+            Map(c => c.RestrictProductString, "CON_RESTRICT_PRODUCTS");
+        }
+    }
 }

@@ -1,4 +1,4 @@
-using ValreTra.FarmManager.Common.Data;
+using ValreTra.FarmManager.Infrastructure.Data;
 using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Infrastructure.ServiceLayer;
 using ValreTra.FarmManager.Stock.Data;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Infrastructure.Data;
-using ValreTra.FarmManager.Infrastructure.Extensions;
 using ValreTra.FarmManager.Stock.Data;
 
 namespace ValreTra.FarmManager.Stock.Service

@@ -14,7 +14,7 @@ namespace ValreTra.FarmManager.Stock.Service
         /// <summary>
         /// Inactive contacts are left out unless activeOnly is false.
         /// </summary>
-        public GetContactsRequest(bool? suppliers, bool? customers, bool activeOnly = true)
+        public GetContactsRequest(bool? suppliers = null, bool? customers = null, bool activeOnly = true)
         {
             Suppliers = suppliers;
             Customers = customers;

@@ -4,7 +4,6 @@ using System.Linq;
 using ValreTra.FarmManager.Caching;
 using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Infrastructure.Data;
-using ValreTra.FarmManager.Infrastructure.Extensions;
 using ValreTra.FarmManager.Picking.Data;
 using ValreTra.FarmManager.Picking.Service;
 using ValreTra.FarmManager.Stock.Data;

@@ -19,7 +19,7 @@ namespace ValreTra.FarmManager.Stock.Service
         public UpdateStockTransactionRequest(StockTransactionData transaction,
                                              List<StockTransactionDetailData> detailsToDelete,
                                              List<StockTransactionTotalData> totalsToDelete,
-                                             SyncDirection? sync = SyncDirection.Up)
+                                             SyncDirection? sync = Sync.SyncDirection.Up)
         {
             Transaction     = transaction;
             DetailsToDelete = detailsToDelete;
