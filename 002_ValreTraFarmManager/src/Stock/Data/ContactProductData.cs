@@ -29,6 +29,8 @@ namespace ValreTra.FarmManager.Stock.Data
 
         public bool Active { get; set; }
 
+        public int? CrateSize { get; set; }
+
         [Ignore]
         public string ProductName { get; set; }
 
@@ -37,9 +39,6 @@ namespace ValreTra.FarmManager.Stock.Data
 
         [Ignore]
         public int ProductOrder { get; set; }
-
-        [Ignore]
-        public int? CrateSize { get; set; }
 
         [Ignore]
         public ProductData Product { get; set; }
@@ -59,6 +58,7 @@ namespace ValreTra.FarmManager.Stock.Data
             Map(p => p.Grade2Value, "CPR_GRADE2_PRICE");
             Map(p => p.Grade3Value, "CPR_GRADE3_PRICE");
             Map(p => p.Active, "CPR_ACTIVE");
+            Map(p => p.CrateSize, "CPR_CRATE_SIZE");
         }
     }
 }

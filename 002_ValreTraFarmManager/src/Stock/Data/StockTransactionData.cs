@@ -48,7 +48,6 @@ namespace ValreTra.FarmManager.Stock.Data
 
         public string Notes { get; set; }
 
-        [Ignore]
         public string Invoice { get; set; }
 
         [Ignore]
@@ -83,6 +82,7 @@ namespace ValreTra.FarmManager.Stock.Data
             Map(t => t.Currency, "STN_CURRENCY");
             Map(t => t.ExchangeRate, "STN_EXCHANGE_RATE");
             Map(t => t.Notes, "STN_NOTES");
+            Map(t => t.Invoice, "STN_INVOICE");
         }
     }
 }

@@ -32,7 +32,6 @@ namespace ValreTra.FarmManager.Stock.Data
 
         public decimal? UnitWeight { get; set; }
 
-        [Ignore]
         public Guid? ContactProductGuid { get; set; }
 
         [Ignore]
@@ -80,6 +79,7 @@ namespace ValreTra.FarmManager.Stock.Data
             Map(d => d.Quantity, "STD_QUANTITY");
             Map(d => d.UnitValue, "STD_UNIT_VALUE");
             Map(d => d.UnitWeight, "STD_UNIT_WEIGHT");
+            Map(d => d.ContactProductGuid, "STD_CPR_GUID");
         }
     }
 }

@@ -83,7 +83,9 @@ namespace ValreTra.FarmManager.Stock.Data
 
         public decimal GradeTotalValue { get; set; }
 
-        [Ignore]
+        /// <summary>
+        /// Not stored; left without [Ignore] so a query selecting a ProductName column fills it.
+        /// </summary>
         public string ProductName { get; set; }
 
         [Ignore]

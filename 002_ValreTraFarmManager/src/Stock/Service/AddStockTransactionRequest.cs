@@ -85,9 +85,9 @@ namespace ValreTra.FarmManager.Stock.Service
                 unit.Guid = Guid.NewGuid();
                 unit.StockTransactionGuid = stockData.Guid;
                 ContactProductData productData;
-                // A total with no contact product Guid looks up Guid.Empty and so is left
-                // unpriced.
-                if (products.TryGetValue(unit.ContactProductGuid.GetValueOrDefault(), out productData))
+                // The lookup is keyed by product, so a total whose product the contact has no
+                // active entry for is left unpriced.
+                if (products.TryGetValue(unit.ProductGuid, out productData))
                 {
                     // A missing contact price becomes 0 rather than staying unset.
                     unit.Grade1Price = productData.Value ?? 0;

@@ -85,7 +85,8 @@ namespace ValreTra.FarmManager.Stock.Service
             // When totals exist they decide the value, even if only a detail price changed.
             foreach (var total in transaction.Totals)
             {
-                var productGuid = total.ProductGuid;
+                // The lookup is keyed by contact product, as for the details above.
+                var productGuid = total.ContactProductGuid.GetValueOrDefault();
                 ContactProductData contactProduct;
                 if (productsLookup.TryGetValue(productGuid, out contactProduct) && IsProductPriceDifferent(contactProduct, total))
                 {

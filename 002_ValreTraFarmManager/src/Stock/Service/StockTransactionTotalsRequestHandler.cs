@@ -76,7 +76,7 @@ namespace ValreTra.FarmManager.Stock.Service
                         ptc.Quantity += (decimal)detail.Quantity;
                         ptc.CrateQuantity += detail.CrateQuantity ?? 0;
 
-                        td[detail.ProductGuid.ToString()] = detail.Quantity;
+                        ((IDictionary<string, object>)td)[detail.ProductGuid.ToString()] = detail.Quantity;
 
                         if (!hasCrates && detail.CrateQuantity > 0)
                         {
