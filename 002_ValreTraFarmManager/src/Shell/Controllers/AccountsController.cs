@@ -134,7 +134,7 @@ namespace ValreTra.FarmManager.Shell.Controllers
         {
             this.View.Busy = true;
 
-            var request = new RegisterRequest();
+            var request = new Service.RegisterRequest();
             request.FarmGuid = registrationResponse.FarmGuid;
             request.DeviceGuid = Guid.NewGuid();
             request.DevicePin = devicePin;
@@ -147,7 +147,7 @@ namespace ValreTra.FarmManager.Shell.Controllers
             registrationResponse.DeviceGuid = request.DeviceGuid;
             registrationResponse.Status = RegistrationStatus.Pending;
 
-            this.requestDispatcher.Execute<RegisterRequest, RegisterResponse>(request, (req, resp, ex) =>
+            this.requestDispatcher.Execute<Service.RegisterRequest, RegisterResponse>(request, (req, resp, ex) =>
             {
                 this.View.Busy = false;
 

@@ -51,7 +51,7 @@ namespace ValreTra.FarmManager.Shell.Controllers
         /// <param name="devicePin"></param>
         private void Register(string devicePin)
         {
-            var request = new RegisterRequest
+            var request = new Service.RegisterRequest
             {
                 FarmGuid = registrationResponse.FarmGuid,
                 DeviceGuid = Guid.NewGuid(),
@@ -66,7 +66,7 @@ namespace ValreTra.FarmManager.Shell.Controllers
             registrationResponse.DeviceGuid = request.DeviceGuid;
             registrationResponse.Status = RegistrationStatus.Pending;
 
-            dispatcher.Execute<RegisterRequest, RegisterResponse>(request, (req, resp, ex) =>
+            dispatcher.Execute<Service.RegisterRequest, RegisterResponse>(request, (req, resp, ex) =>
             {
                 if (resp.Success)
                 {
