@@ -35,6 +35,9 @@ namespace ValreTra.FarmManager.Tests
 			new TestApp();
 			new StartupStep().Initialize();
 			Container.Current.RegisterInstance<IDispatcherFacade>(new InlineDispatcher());
+			Security.Cryptography.SHA256.SetType(typeof(Infrastructure.Security.Cryptography.SHA256));
+			Security.Cryptography.Rijndael.SetType(typeof(Infrastructure.Security.Cryptography.Rijndael));
+			Security.Cryptography.MD5.SetType(typeof(Infrastructure.Security.Cryptography.MD5));
 			Folder = Path.Combine(Path.GetTempPath(), "fm-tests", Guid.NewGuid().ToString("N"));
 			Directory.CreateDirectory(Folder);
 		}
