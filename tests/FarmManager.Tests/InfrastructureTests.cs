@@ -53,7 +53,7 @@ namespace ValreTra.FarmManager.Tests
 	{
 		public InfrastructureTests()
 		{
-			TestApp.Start();
+			TestApp.Init();
 		}
 
 		static (TResponse, Exception) Dispatch<TRequest, TResponse>(TRequest request) where TRequest : Request where TResponse : Response

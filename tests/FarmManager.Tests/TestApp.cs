@@ -28,7 +28,7 @@ namespace ValreTra.FarmManager.Tests
 
 		public static string Folder { get; private set; }
 
-		public static void Start()
+		public static void Init()
 		{
 			(Container.Current as TinyContainer)?.Dispose();
 			Routing.Routes.Clear();
@@ -47,7 +47,7 @@ namespace ValreTra.FarmManager.Tests
 		/// </summary>
 		public static IDatabase StartWithDatabase(params IModule[] modules)
 		{
-			Start();
+			Init();
 			ApplicationFolders.Set(AppFolder.Data, Folder);
 			Container.Current.RegisterInstance<IDeviceInfo>(new TestDevice());
 			Container.Current.RegisterInstance<IUserService>(new TestUserService());

@@ -13,20 +13,24 @@ namespace ValreTra.FarmManager.Tests
 
 		public TestServer(string user, string password, Guid farmGuid)
 		{
-			var bin = new DirectoryInfo(AppContext.BaseDirectory);
+			var bin = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
 			var root = bin;
 			while (!File.Exists(Path.Combine(root.FullName, "FarmManager.sln")))
 				root = root.Parent;
-			var configuration = bin.Parent.Parent.Name;
+			var configuration = bin.Parent.Name;
 			var dll = Path.Combine(root.FullName, "stubs", "MobileServer", "bin", configuration, "net10.0", "MobileServer.dll");
 			DataFolder = Path.Combine(Path.GetTempPath(), "fm-server", Guid.NewGuid().ToString("N"));
 			process = Process.Start(new ProcessStartInfo("dotnet")
 			{
 				ArgumentList = { dll, "--port", "0", "--data", DataFolder, "--user", $"{user}:{password}:{farmGuid}" },
 				RedirectStandardOutput = true,
+				RedirectStandardError = true,
 				UseShellExecute = false
 			});
-			var line = process.StandardOutput.ReadLine() ?? throw new InvalidOperationException("The server did not start");
+			string line;
+			while (!(line = process.StandardOutput.ReadLine() ?? throw new InvalidOperationException("The server did not start: " + dll + process.StandardError.ReadToEnd())).StartsWith("Listening on "))
+			{
+			}
 			Name = new Uri(line.Substring(line.IndexOf("http", StringComparison.Ordinal))).Authority;
 		}
 

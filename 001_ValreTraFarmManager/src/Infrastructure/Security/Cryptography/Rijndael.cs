@@ -66,12 +66,10 @@ namespace ValreTra.FarmManager.Infrastructure.Security.Cryptography
                 using (var memoryStream = new MemoryStream(cipherTextBytes))
                 {
                     using (var cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read))
+                    using (var reader = new StreamReader(cryptoStream, Encoding.UTF8))
                     {
-                        var plainTextBytes = new byte[cipherTextBytes.Length];
-
-                        int decryptedByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
-
-                        return Encoding.UTF8.GetString(plainTextBytes, 0, decryptedByteCount);
+                        // One Read may return only part of the text, so it is read to the end.
+                        return reader.ReadToEnd();
                     }
                 }
             }

@@ -1,0 +1,127 @@
+using System;
+using System.Linq;
+using ValreTra.FarmManager.Client;
+using ValreTra.FarmManager.Infrastructure;
+using ValreTra.FarmManager.Infrastructure.Data;
+using ValreTra.FarmManager.Infrastructure.Events;
+using ValreTra.FarmManager.Shell.Data;
+using ValreTra.FarmManager.Sync;
+using ValreTra.FarmManager.UI;
+using Xunit;
+
+namespace ValreTra.FarmManager.Tests
+{
+	public class ShellTests : IDisposable
+	{
+		readonly Guid farm = Guid.NewGuid();
+		readonly TestServer server;
+		readonly ProgramStart app;
+
+		public ShellTests()
+		{
+			server = new TestServer("grower", "secret", farm);
+			app = ProgramStart.Create(server.Name);
+		}
+
+		public void Dispose()
+		{
+			server.Dispose();
+			(Container.Current.TryResolve<IDatabase>())?.Dispose();
+		}
+
+		/// <summary>
+		/// Starts the program, adds the server's account for this device and signs in with its PIN.
+		/// </summary>
+		void StartAndSignIn()
+		{
+			app.Start();
+			app.Accounts.WaitShown();
+			app.Accounts.Authorise("grower", "secret");
+			app.Accounts.WaitShown();
+			app.Accounts.Register("Hill Farm", "1234");
+			app.SignIn.WaitShown();
+			app.SignIn.SignIn("1234");
+			app.Home.WaitShown();
+		}
+
+		[Fact]
+		public void The_program_starts_adds_an_account_signs_in_and_shows_the_home_screen()
+		{
+			StartAndSignIn();
+
+			Assert.Equal(farm, app.Accounts.Authorised.FarmGuid);
+			Assert.Equal(farm, app.SignIn.FarmGuid);
+			Assert.Equal("Hill Farm", ServiceLocator.Current.GetInstance<IAccountService>().GetSelectedAccount().Name);
+			Assert.Equal(new[] { "PICKING", "HOUSES", "STOCK", "PACKAGING", "ATTENDANCE", "PLANNING", "CONFIGURATION" },
+				app.Home.Actions.Select(a => a.Name).ToArray());
+			Assert.Contains(app.Home.Actions.Single(a => a.Name == "CONFIGURATION").Actions, a => a.Name == "CONFIGURATION_WORKTYPES");
+		}
+
+		[Fact]
+		public void A_known_account_is_chosen_and_signed_in_offline_when_the_server_is_gone()
+		{
+			StartAndSignIn();
+			var second = ProgramStart.Create(server.Name);
+			second.Device.UniqueIdentity = app.Device.UniqueIdentity;
+			CopyFolder(app.Root, second.Root);
+			server.Dispose();
+
+			second.Start();
+			second.Accounts.WaitShown();
+			second.Accounts.Select(second.Accounts.Accounts.Single());
+			second.SignIn.WaitShown();
+			second.SignIn.SignIn("1234");
+
+			second.Home.WaitShown();
+		}
+
+		[Fact]
+		public void A_wrong_PIN_is_refused_and_clearing_the_registration_goes_back_to_the_accounts()
+		{
+			app.Start();
+			app.Accounts.WaitShown();
+			app.Accounts.Authorise("grower", "secret");
+			app.Accounts.WaitShown();
+			app.Accounts.Register("Hill Farm", "1234");
+			app.SignIn.WaitShown();
+
+			app.SignIn.SignIn("9999");
+			app.SignIn.WaitShown();
+			Assert.False(app.SignIn.Succeeded);
+
+			ServiceLocator.Current.GetInstance<IEventAggregator>().Publish(new RegistrationCleared());
+			app.Accounts.WaitShown();
+		}
+
+		[Fact]
+		public void A_password_protected_route_opens_only_with_its_password()
+		{
+			StartAndSignIn();
+			var db = ServiceLocator.Current.GetInstance<IDatabase>();
+			db.Insert(new DevicePermissionData { Guid = Guid.NewGuid(), DeviceGuid = app.Device.UniqueIdentity, DevicePermission = "Shell/Home/Start", Allowed = PermissionAllowed.Password, Password = "hash" });
+			var notifier = ServiceLocator.Current.GetInstance<IChangeNotifier>();
+			notifier.Notify("DevicePermission");
+			notifier.Publish();
+
+			var shows = app.Home.Shows;
+			app.Authenticate.Answer = "wrong";
+			Navigator.Go("Shell/Home/Start");
+			Assert.Equal(shows, app.Home.Shows);
+			app.Authenticate.Answer = "hash";
+			Navigator.Go("Shell/Home/Start");
+
+			Assert.Equal(shows + 1, app.Home.Shows);
+			Assert.Equal("hash", app.Authenticate.Password);
+		}
+
+		static void CopyFolder(string from, string to)
+		{
+			foreach (var file in System.IO.Directory.GetFiles(from, "*", System.IO.SearchOption.AllDirectories))
+			{
+				var target = System.IO.Path.Combine(to, System.IO.Path.GetRelativePath(from, file));
+				System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(target));
+				System.IO.File.Copy(file, target);
+			}
+		}
+	}
+}
