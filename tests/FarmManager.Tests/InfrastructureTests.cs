@@ -1,5 +1,12 @@
 using System;
+using System.Collections.Generic;
 using System.Threading;
+using ValreTra.FarmManager.Configuration;
+using ValreTra.FarmManager.Configuration.Data;
+using ValreTra.FarmManager.Configuration.Entities;
+using ValreTra.FarmManager.Configuration.Views;
+using ValreTra.FarmManager.Infrastructure.Data;
+using ValreTra.FarmManager.UI;
 using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Infrastructure.Events;
 using ValreTra.FarmManager.Infrastructure.ServiceLayer;
@@ -150,6 +157,40 @@ namespace ValreTra.FarmManager.Tests
 			Assert.Same(container.Resolve<Receiver>(), ServiceLocator.Current.GetInstance<Receiver>());
 			Assert.NotSame(container.Resolve<EchoRequestHandler>(), container.Resolve<EchoRequestHandler>());
 			Assert.Same(ServiceLocator.Current.GetInstance<IEventAggregator>(), container.Resolve<IEventAggregator>());
+		}
+
+		[Fact]
+		public void A_route_runs_its_controller_action_with_the_argument()
+		{
+			var db = TestApp.StartWithDatabase(new ConfigurationModule());
+			var view = new TestWorkTypeDetailView();
+			Container.Current.RegisterInstance<IWorkTypeDetailView>(view);
+			var workType = new WorkTypeData { Guid = Guid.NewGuid(), FarmGuid = ServiceLocator.Current.GetInstance<Common.Service.IUserService>().User.FarmGuid, Name = "Packing", Type = WorkTypeType.Hour };
+			db.Insert(workType);
+
+			Navigator.Go("Configuration/WorkTypeDetail/Start?id=" + workType.Guid);
+
+			view.WaitShown();
+			view.WaitShown();
+			Assert.Equal("Packing", view.WorkType.Name);
+			db.Dispose();
+		}
+
+		public class TestWorkTypeDetailView : TestView, IWorkTypeDetailView
+		{
+			public WorkTypeData WorkType;
+
+			public void Show(WorkTypeData workType, List<IWorkTypeBonus> bonus, List<WorkTypeBreakData> breaks, List<WorkTypeData> workTypes)
+			{
+				WorkType = workType;
+				Show();
+			}
+
+			public event Action<IWorkTypeBonus> SaveBonus;
+			public event Action<WorkTypeBreakData> SaveBreak;
+			public event Action<WorkTypeData> SaveWorkType;
+			public event Action<IWorkTypeBonus> DeleteBonus;
+			public event Action<WorkTypeBreakData> DeleteBreak;
 		}
 
 		public class Receiver

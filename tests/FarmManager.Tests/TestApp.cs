@@ -51,6 +51,7 @@ namespace ValreTra.FarmManager.Tests
 			ApplicationFolders.Set(AppFolder.Data, Folder);
 			Container.Current.RegisterInstance<IDeviceInfo>(new TestDevice());
 			Container.Current.RegisterInstance<IUserService>(new TestUserService());
+			Container.Current.RegisterInstance<IPermissionsService>(new TestPermissions());
 			foreach (var module in modules)
 				module.Initialize();
 			new InitializeDatabaseStep().Initialize();
@@ -72,6 +73,23 @@ namespace ValreTra.FarmManager.Tests
 		public string Os => "Linux";
 		public string Processor => "x64";
 		public Guid UniqueIdentity { get; set; } = Guid.NewGuid();
+	}
+
+	public class TestPermissions : IPermissionsService
+	{
+		public bool IsAllowed(string route, bool defaultPermission = true) => true;
+
+		public bool ShouldAuthenticate(string route, out string password)
+		{
+			password = null;
+			return false;
+		}
+
+		public Shell.Data.PermissionAllowed GetPermission(string route, out string password)
+		{
+			password = null;
+			return Shell.Data.PermissionAllowed.Yes;
+		}
 	}
 
 	public class TestUserService : IUserService
