@@ -16,7 +16,7 @@ namespace ValreTra.FarmManager.Tests
 	/// <summary>
 	/// The program's start with FarmManagerApp's core steps, against the server stand-in; the
 	/// app's platform steps are stood for by one step registering the app's own keychain and
-	/// settings, test doubles for the device and the screens, and the server setting.
+	/// settings, test doubles for the device and the screens, and the stored server setting.
 	/// </summary>
 	public class ProgramStart : FMApp
 	{
@@ -24,6 +24,7 @@ namespace ValreTra.FarmManager.Tests
 		public readonly TestSignInView SignIn = new TestSignInView();
 		public readonly TestHomeView Home = new TestHomeView();
 		public readonly TestAuthenticateView Authenticate = new TestAuthenticateView();
+		public readonly TestSettingsView Settings = new TestSettingsView();
 		public readonly TestDevice Device = new TestDevice();
 		public readonly string Root = Path.Combine(Path.GetTempPath(), "fm-tests", Guid.NewGuid().ToString("N"));
 		public readonly string ServerName;
@@ -47,6 +48,7 @@ namespace ValreTra.FarmManager.Tests
 		{
 			yield return new StartupStep();
 			yield return new PlatformStep(this);
+			yield return new ConfigurationStep();
 			yield return new AccountSelectorStep();
 			yield return new SignInStep();
 			yield return new LoadModulesStep();
@@ -84,7 +86,8 @@ namespace ValreTra.FarmManager.Tests
 				container.RegisterInstance<ISignInView>(app.SignIn);
 				container.RegisterInstance<IHomeView>(app.Home);
 				container.RegisterInstance<IAuthenticateView>(app.Authenticate);
-				container.Resolve<IConfigurationService>().UpdateConfiguration(new DeviceConfiguration(app.ServerName, false));
+				container.RegisterInstance<ISettingsView>(app.Settings);
+				container.Resolve<ILocalSettings>().SaveString(ConfigurationService.NameKey, app.ServerName);
 			}
 
 			public override void Perform(IProcedure procedure, StepDirection stepDirection)

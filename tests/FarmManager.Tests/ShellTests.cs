@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using ValreTra.FarmManager.Client;
 using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Infrastructure.Data;
@@ -94,10 +95,11 @@ namespace ValreTra.FarmManager.Tests
 		}
 
 		[Fact]
-		public void A_password_protected_route_opens_only_with_its_password()
+		public void Device_permissions_hide_a_denied_action_and_ask_for_a_password_first()
 		{
 			StartAndSignIn();
 			var db = ServiceLocator.Current.GetInstance<IDatabase>();
+			db.Insert(new DevicePermissionData { Guid = Guid.NewGuid(), DeviceGuid = app.Device.UniqueIdentity, DevicePermission = "Houses/Overview/Start", Allowed = PermissionAllowed.No });
 			db.Insert(new DevicePermissionData { Guid = Guid.NewGuid(), DeviceGuid = app.Device.UniqueIdentity, DevicePermission = "Shell/Home/Start", Allowed = PermissionAllowed.Password, Password = "hash" });
 			var notifier = ServiceLocator.Current.GetInstance<IChangeNotifier>();
 			notifier.Notify("DevicePermission");
@@ -107,11 +109,37 @@ namespace ValreTra.FarmManager.Tests
 			app.Authenticate.Answer = "wrong";
 			Navigator.Go("Shell/Home/Start");
 			Assert.Equal(shows, app.Home.Shows);
+			Assert.Equal("hash", app.Authenticate.Password);
 			app.Authenticate.Answer = "hash";
 			Navigator.Go("Shell/Home/Start");
-
 			Assert.Equal(shows + 1, app.Home.Shows);
-			Assert.Equal("hash", app.Authenticate.Password);
+
+			var second = ProgramStart.Create(server.Name);
+			second.Device.UniqueIdentity = app.Device.UniqueIdentity;
+			second.Authenticate.Answer = "hash";
+			CopyFolder(app.Root, second.Root);
+			second.Start();
+			second.Accounts.WaitShown();
+			second.Accounts.Select(second.Accounts.Accounts.Single());
+			second.SignIn.WaitShown();
+			second.SignIn.SignIn("1234");
+			second.Home.WaitShown();
+			var houses = second.Home.Actions.Single(a => a.Name == "HOUSES").Actions.Select(a => a.Name);
+			Assert.Equal(new[] { "HOUSE_CYCLES" }, houses);
+		}
+
+		[Fact]
+		public void The_settings_screen_stores_the_server_and_points_the_client_at_it()
+		{
+			StartAndSignIn();
+
+			Navigator.Go("Shell/Settings/Show");
+			app.Settings.WaitShown();
+			app.Settings.Save(new Shell.Entites.Settings { ServerName = "farm.example:8443", IsSecured = true });
+
+			var saved = SpinWait.SpinUntil(() => ServiceLocator.Current.GetInstance<IMobileServer>().ServerName.Url == "https://farm.example:8443/services/", TimeSpan.FromSeconds(10));
+			Assert.True(saved);
+			Assert.Equal("farm.example:8443", ServiceLocator.Current.GetInstance<ILocalSettings>().AsString("Server_Name"));
 		}
 
 		static void CopyFolder(string from, string to)

@@ -112,6 +112,13 @@ namespace ValreTra.FarmManager.Tests
 		public List<IHomeAction> Actions { get; set; }
 	}
 
+	public class TestSettingsView : TestView, ISettingsView
+	{
+		public event Action<Shell.Entites.Settings> SaveSettings;
+
+		public void Save(Shell.Entites.Settings settings) => SaveSettings(settings);
+	}
+
 	public class TestAuthenticateView : IAuthenticateView
 	{
 		public string Password;

@@ -92,7 +92,7 @@ namespace ValreTra.FarmManager.Device
         {
             // When the store cannot be opened for writing, the value is not saved and no error is
             // reported.
-            if (localStore.OpenWrite(storeKey))
+            if (localStore.OpenWrite(storeKey, true))
             {
                 localStore.SetValue(key, entry);
                 localStore.Close();
@@ -101,7 +101,7 @@ namespace ValreTra.FarmManager.Device
 
         public void SaveInt(string key, int entry)
         {
-            if (localStore.OpenWrite(storeKey))
+            if (localStore.OpenWrite(storeKey, true))
             {
                 localStore.SetValue(key, entry.ToString());
                 localStore.Close();
@@ -110,7 +110,7 @@ namespace ValreTra.FarmManager.Device
 
         public void SaveBool(string key, bool entry)
         {
-            if (localStore.OpenWrite(storeKey))
+            if (localStore.OpenWrite(storeKey, true))
             {
                 // bool.ToString writes True or False, which bool.TryParse in AsBoolean reads back.
                 localStore.SetValue(key, entry.ToString());

@@ -10,8 +10,8 @@ namespace ValreTra.FarmManager.Client
 	{
 		private readonly IMobileServer mobileServer;
 		private DeviceConfiguration configuration;
-		private const string NameKey = "Server_Name";
-		private const string SecuredKey = "Server_IsSecured";
+		public const string NameKey = "Server_Name";
+		public const string SecuredKey = "Server_IsSecured";
 		public const string DefaultNameValue = "server";
 		public const string DefaultInstanceValue = "live";
 

@@ -1,9 +1,12 @@
 namespace ValreTra.FarmManager.Shell.Entites
 {
     /// <summary>
-    /// The settings the settings view hands on to be saved.
+    /// The device's settings as the settings view hands them over: the farm's server.
     /// </summary>
     public class Settings
     {
+        public string ServerName { get; set; }
+
+        public bool IsSecured { get; set; }
     }
 }
