@@ -56,6 +56,8 @@ namespace ValreTra.FarmManager.Tests
 			yield return new UpgradeStep();
 			yield return new RegisterSyncStep();
 			yield return new LoadPermissionsStep();
+			yield return new ReUploadDataStep();
+			yield return new PushStep();
 			yield return new HomeScreenStep();
 		}
 

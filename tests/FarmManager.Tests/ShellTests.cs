@@ -33,7 +33,7 @@ namespace ValreTra.FarmManager.Tests
 		/// <summary>
 		/// Starts the program, adds the server's account for this device and signs in with its PIN.
 		/// </summary>
-		void StartAndSignIn()
+		public static void StartAndSignIn(ProgramStart app)
 		{
 			app.Start();
 			app.Accounts.WaitShown();
@@ -44,6 +44,8 @@ namespace ValreTra.FarmManager.Tests
 			app.SignIn.SignIn("1234");
 			app.Home.WaitShown();
 		}
+
+		void StartAndSignIn() => StartAndSignIn(app);
 
 		[Fact]
 		public void The_program_starts_adds_an_account_signs_in_and_shows_the_home_screen()

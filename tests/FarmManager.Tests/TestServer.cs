@@ -20,9 +20,11 @@ namespace ValreTra.FarmManager.Tests
 			var configuration = bin.Parent.Name;
 			var dll = Path.Combine(root.FullName, "stubs", "MobileServer", "bin", configuration, "net10.0", "MobileServer.dll");
 			DataFolder = Path.Combine(Path.GetTempPath(), "fm-server", Guid.NewGuid().ToString("N"));
+			Directory.CreateDirectory(DataFolder);
+			SetUser(user, password, farmGuid);
 			process = Process.Start(new ProcessStartInfo("dotnet")
 			{
-				ArgumentList = { dll, "--port", "0", "--data", DataFolder, "--user", $"{user}:{password}:{farmGuid}" },
+				ArgumentList = { dll, "--port", "0", "--data", DataFolder },
 				RedirectStandardOutput = true,
 				RedirectStandardError = true,
 				UseShellExecute = false
@@ -40,6 +42,14 @@ namespace ValreTra.FarmManager.Tests
 		public string Name { get; }
 
 		public string DataFolder { get; }
+
+		/// <summary>
+		/// The server's one user, changed while it runs.
+		/// </summary>
+		public void SetUser(string user, string password, Guid farmGuid)
+		{
+			File.WriteAllText(Path.Combine(DataFolder, "users.json"), $"[{{\"Name\":\"{user}\",\"Password\":\"{password}\",\"FarmGuid\":\"{farmGuid}\"}}]");
+		}
 
 		public void Dispose()
 		{

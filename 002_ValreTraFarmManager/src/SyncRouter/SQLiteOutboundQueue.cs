@@ -6,11 +6,12 @@ namespace ValreTra.FarmManager.SyncRouter
 {
 	public class SQLiteOutboundQueue : SQLiteQueue, Sync.Storage.IOutboundQueue
 	{
+		private readonly Common.Service.IUserService userService;
 
-
-		public SQLiteOutboundQueue(Infrastructure.Data.IDatabase database, ISyncSerializer serializer)
+		public SQLiteOutboundQueue(Infrastructure.Data.IDatabase database, ISyncSerializer serializer, Common.Service.IUserService userService)
 			: base(database, serializer)
 		{
+			this.userService = userService;
 		}
 
 		/// <summary>
@@ -81,6 +82,8 @@ namespace ValreTra.FarmManager.SyncRouter
 
 			TransactionValidator.Validate(transaction);
 			OutboundQueueData cd = new OutboundQueueData();
+			// The purge deletes by farm, so each change is queued under the signed-in farm.
+			cd.FarmGuid = userService.User.FarmGuid;
 			cd.Priority = transaction.priority;
 			// A missing transaction guid is filled in before serialising, so the stored content
 			// always carries one.
