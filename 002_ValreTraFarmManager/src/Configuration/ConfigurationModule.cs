@@ -46,6 +46,7 @@ namespace ValreTra.FarmManager.Configuration
 				Add(perms, "Picking/Pickers/Start", "PICKING_PICKERS");
 				Add(perms, "Picking/Products/Start", "PICKING_PRODUCTS");
 				Add(perms, "Houses/Houses/Start", "HOUSES");
+				Add(perms, "Planning/CropPlanSetup/Start", "CROP_PLAN_SETUP");
 			}
 
 			return actions;

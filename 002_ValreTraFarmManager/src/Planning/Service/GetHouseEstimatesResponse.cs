@@ -6,7 +6,7 @@ using ValreTra.FarmManager.Stock.Data;
 namespace ValreTra.FarmManager.Planning.Service
 {
     /// <summary>
-    /// Estimates carry their Cycle; Actuals is never filled by the shown handler.
+    /// Estimates and Actuals carry their Cycle; Actuals are the picked weights by system product.
     /// </summary>
     public class GetHouseEstimatesResponse: Response
     {

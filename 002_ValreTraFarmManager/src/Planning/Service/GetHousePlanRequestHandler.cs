@@ -10,7 +10,7 @@ using ValreTra.FarmManager.Planning.Data;
 namespace ValreTra.FarmManager.Planning.Service
 {
     /// <summary>
-    /// Loads a house's totals with their cycles and crop plans, then throws.
+    /// Loads a house's daily totals with their cycles, crop plans and estimates by grade.
     /// </summary>
     public class GetHousePlanRequestHandler : DatabaseRequestHandler<GetHousePlanRequest, GetHousePlanResponse>
     {
@@ -57,7 +57,21 @@ namespace ValreTra.FarmManager.Planning.Service
                 }
             }
 
-            throw new Exception("Not implemented  - house planning");
+            // Each day's estimates by grade, matched to the day's total by cycle and date.
+            var estimates = Database.Query<HouseEstimate>("SELECT * FROM HouseEstimate WHERE HST_HSE_GUID=? AND HST_DATE >=? AND HST_DATE<=? order by HST_DATE", request.HouseGuid, request.FromDate,
+                                                          request.ToDate);
+
+            foreach (var htl in totals)
+            {
+                htl.Estimates = estimates.Where(e => e.HouseCycleGuid == htl.HouseCycleGuid && e.Date == htl.Date).ToList();
+
+                foreach (var estimate in htl.Estimates)
+                {
+                    estimate.Cycle = htl.Cycle;
+                }
+            }
+
+            return new GetHousePlanResponse { HouseTotals = totals };
         }
     }
 }
