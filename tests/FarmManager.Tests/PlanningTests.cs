@@ -195,10 +195,12 @@ namespace ValreTra.FarmManager.Tests
 			Assert.Equal(new[] { "WhiteCups 25", "WhiteFlats 5" }, forecasts.Select(f => f.Type + " " + f.Weight.ToString("0.#")).OrderBy(f => f));
 		}
 
-		[Fact]
-		public void The_house_plan_shows_each_houses_estimates_beside_what_was_picked()
+		[Theory]
+		[InlineData(20, 25, 0)]
+		[InlineData(null, 0, 2)]
+		public void The_house_plan_shows_each_houses_estimates_beside_what_was_picked_per_tonne_or_else_per_metre(int? compostWeight, int perTonne, int perMeter)
 		{
-			var cycle = AddCycle("House 1", 20, 250);
+			var cycle = AddCycle("House 1", compostWeight, 250);
 			AddEstimate(cycle, 17, "WhiteCups", 5);
 			var product = new ProductData { Guid = Guid.NewGuid(), FarmGuid = farm, Name = "Cups 2.5", Weight = 2.5m, SystemCode = "WhiteCups", Active = true };
 			var audit = new ProductAuditData { Guid = Guid.NewGuid(), ProductGuid = product.Guid, StartDate = Fill, Weight = 2.5m };
@@ -216,7 +218,7 @@ namespace ValreTra.FarmManager.Tests
 
 			Assert.Equal("House 1", view.Houses.Single().Name);
 			Assert.Equal(5, view.Estimates.Single().WeightPerTonne);
-			Assert.Equal(("WhiteCups", 25m, 2m), view.Actuals.Select(a => (a.Type, a.WeightPerTonne, a.WeightPerMeter)).Single());
+			Assert.Equal(("WhiteCups", (decimal)perTonne, (decimal)perMeter), view.Actuals.Select(a => (a.Type, a.WeightPerTonne, a.WeightPerMeter)).Single());
 		}
 
 		[Theory]

@@ -41,8 +41,10 @@ namespace ValreTra.FarmManager.Planning.Service
 
             }
             // Actuals are what was picked in each house on each day, by the products' system code,
-            // given per tonne of compost and per metre like the estimates. Example: 500 picked
-            // from 20 tonnes on 250 metres gives 25 per tonne and 2 per metre.
+            // given per tonne of compost, or per metre when the cycle has no compost weight, so
+            // that per tonne times compost plus per metre times area gives the weight back, as for
+            // the estimates. Example: 500 picked from 20 tonnes gives 25 per tonne; with no compost
+            // weight, 500 on 250 metres gives 2 per metre.
             var picked = Database.Query<PickedWeight>(
                 "SELECT HTL_HSE_GUID HouseGuid, HTL_HCY_GUID HouseCycleGuid, HTL_DATE [Date], PRD_SYSTEM_CODE [Type], SUM(HTD_QUANTITY * PRA_WEIGHT) [Weight] FROM HouseTotalDetail " +
                 " INNER JOIN HouseTotal ON HTL_GUID = HTD_HTL_GUID " +
@@ -73,7 +75,7 @@ namespace ValreTra.FarmManager.Planning.Service
                     Date = p.Date,
                     Type = p.Type,
                     WeightPerTonne = compostWeight > 0 ? p.Weight / compostWeight : 0,
-                    WeightPerMeter = cycle.Area > 0 ? p.Weight / cycle.Area : 0,
+                    WeightPerMeter = compostWeight <= 0 && cycle.Area > 0 ? p.Weight / cycle.Area : 0,
                     Cycle = cycle
                 });
             }
