@@ -276,7 +276,7 @@ namespace ValreTra.FarmManager.Planning.Views
 
             plan.Name = Name;
             plan.IsActive = true;
-            plan.Unit = PlanUnit.Trolley;
+            plan.Unit = PlanUnit.Tonne;
             plan.IsWhites = IsWhite;
             plan.IsChestnuts = IsChestnut;
 
@@ -400,9 +400,9 @@ namespace ValreTra.FarmManager.Planning.Views
             // the switch and are dropped.
             foreach (var detail in plan.Details.OrderBy(d=>d.DayOfCrop))
             {
-                // Yield is not copied here, so rows loaded from a stored plan start with no yield.
                 var det = new PlanDetailViewModel
                 {
+                    Yield = detail.Yield,
                     WhiteButtons = detail.WhiteButtons,
                     WhiteCups = detail.WhiteCups,
                     WhiteFlats = detail.WhiteFlats,

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq.Expressions;
 using Caliburn.Micro;
-using FarmManager.Portable;
 using ValreTra.FarmManager.Planning.Views;
 using ValreTra.FarmManager.UI;
 

@@ -1,7 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Caliburn.Micro;
-using FarmManager.Portable;
 using ValreTra.FarmManager.Houses.Data;
 using ValreTra.FarmManager.UI;
 
@@ -293,13 +293,27 @@ namespace ValreTra.FarmManager.Planning.Views
         {
             var estimates =
                 data.Estimates.ToDictionary(d => d.Type);
-            // Only the summed per-tonne figure and the flush are written back. The individual
-            // grade values are not copied into data here.
+            // The summed per-tonne figure, the flush and each grade that has an estimate are
+            // written back.
+            SetGrade(estimates, "WhiteCups", WhiteCups);
+            SetGrade(estimates, "WhiteButtons", WhiteButtons);
+            SetGrade(estimates, "WhiteFlats", WhiteFlats);
+            SetGrade(estimates, "WhiteGrade2", WhiteGrade2);
+            SetGrade(estimates, "ChestnutCups", ChestnutCups);
+            SetGrade(estimates, "ChestnutButtons", ChestnutButtons);
+            SetGrade(estimates, "ChestnutFlats", ChestnutFlats);
+            SetGrade(estimates, "ChestnutGrade2", ChestnutGrade2);
             data.EstimatedWeightPerTonne = TotalPerTonne;
             data.Flush = Flush;
             // The caller decides how the updated totals are stored. The dialog stays open after
             // saving.
             saveAction?.Invoke(data);
+        }
+
+        private static void SetGrade(Dictionary<string, HouseEstimate> estimates, string type, decimal value)
+        {
+            if (estimates.TryGetValue(type, out var estimate))
+                estimate.WeightPerTonne = value;
         }
 
         public override void Close()
