@@ -77,7 +77,7 @@ namespace ValreTra.FarmManager.Tests
 		{
 			var product = new ProductData { Name = name, Weight = weight, PickingValue = pickingValue, Price = pickingValue * 2, Order = order, Category = category };
 			Run<AddProductRequest, AddProductResponse>(new AddProductRequest { Product = product });
-			return product;
+			return Run<GetProductsRequest, GetProductsResponse>(new GetProductsRequest()).Products.Single(p => p.Guid == product.Guid);
 		}
 
 		HouseData AddHouse(string name)
@@ -225,6 +225,238 @@ namespace ValreTra.FarmManager.Tests
 			Assert.Equal("House 1", view.Houses[0].House.Name);
 		}
 
+		PickingRecord Record(HouseData house, PickerData picker, ProductData product, DateTime day, int quantity)
+		{
+			var record = new PickingRecord { HouseGuid = house.Guid, PickerGuid = picker.Guid, ProductGuid = product.Guid, ProductAuditGuid = product.ProductAuditGuid, Date = day, Quantity = quantity };
+			Run<UpdatePickingRecordsRequest, UpdatePickingRecordsResponse>(new UpdatePickingRecordsRequest(new List<PickingRecord> { record }));
+			return record;
+		}
+
+		void Total(PickerData picker, DateTime day, int minutes, params (ProductData product, int quantity)[] details)
+		{
+			var total = new PickingTotalData { Guid = Guid.NewGuid(), FarmGuid = farm, PickerGuid = picker.Guid, Date = day, TimeInMinutes = minutes, Weight = details.Sum(d => d.product.Weight * d.quantity), Value = details.Sum(d => d.product.PickingValue * d.quantity) };
+			db.Insert(total);
+			foreach (var d in details)
+				db.Insert(new PickingTotalDetailData { Guid = Guid.NewGuid(), PickingTotalGuid = total.Guid, ProductGuid = d.product.Guid, Quantity = d.quantity });
+		}
+
+		[Fact]
+		public void The_kiosk_clocks_a_picker_on_records_picking_and_clocks_off()
+		{
+			var house = AddHouse("House 1");
+			AddPicker("001", "Ann");
+			var product = AddProduct("Closed cup", 0.25m, 0.10m);
+			var view = new TestKioskView();
+			Container.Current.RegisterInstance<IPickingKioskView>(view);
+
+			Navigator.Go("Picking/PickingKiosk/Start");
+			Until(() => view.Employees != null && view.Houses != null && view.Products != null);
+			var ann = view.Employees.Single();
+			view.UpdateTime(ann);
+			Until(() => db.ExecuteScalar<int>("SELECT COUNT(*) FROM Time") == 1);
+			view.SaveRecords(new List<PickingRecord> { new PickingRecord { HouseGuid = view.Houses.Single().Guid, PickerGuid = ann.Guid, ProductGuid = view.Products.Single().Guid, Date = DateTime.Today, Quantity = 40 } });
+			view.EmployeeSelected(ann);
+			Until(() => view.Records != null);
+			view.FinishTime(ann, true);
+			Until(() => db.ExecuteScalar<string>("SELECT TMS_FINALISED FROM Time") == "Y");
+
+			Assert.Equal(40, view.Records.Single().Quantity);
+			Assert.Equal(1, db.ExecuteScalar<int>("SELECT COUNT(*) FROM Time WHERE TMS_PKR_GUID = ? AND TMS_DATE = ?", ann.Guid, DateTime.Today));
+		}
+
+		[Fact]
+		public void A_kiosk_finish_without_clocking_on_records_ten_minutes()
+		{
+			var ann = AddPicker("001", "Ann");
+			var view = new TestKioskView();
+			Container.Current.RegisterInstance<IPickingKioskView>(view);
+
+			Navigator.Go("Picking/PickingKiosk/Start");
+			view.FinishTime(ann, true);
+
+			Until(() => db.ExecuteScalar<int>("SELECT COUNT(*) FROM Time") == 1);
+			Assert.Equal(10, db.ExecuteScalar<int>("SELECT TMS_TOTAL FROM Time"));
+			Assert.Equal("Y", db.ExecuteScalar<string>("SELECT TMS_FINALISED FROM Time"));
+		}
+
+		[Fact]
+		public void Picked_quantities_show_totals_per_picker_and_product_over_the_range()
+		{
+			var ann = AddPicker("001", "Ann");
+			var bob = AddPicker("002", "Bob");
+			var cups = AddProduct("Closed cup", 0.25m, 0.10m, 1, "Whites");
+			var flats = AddProduct("Flats", 0.5m, 0.20m, 2);
+			var day = new DateTime(2026, 4, 6);
+			Total(ann, day, 240, (cups, 40), (flats, 10));
+			Total(ann, day.AddDays(1), 240, (cups, 20));
+			Total(bob, day.AddDays(1), 240, (flats, 8));
+			Total(bob, day.AddDays(2), 240, (flats, 100));
+			var view = new TestPickedQuantitiesView();
+			Container.Current.RegisterInstance<IPickedQuantitiesView>(view);
+
+			Navigator.Go("Picking/PickedQuantities/Show");
+			Until(() => view.Start == day.AddDays(2) && view.Data != null);
+			view.Data = null;
+			view.Load(day, day.AddDays(1));
+			Until(() => view.Data != null);
+
+			var annTotals = view.Data.Single(q => q.Picker.Guid == ann.Guid);
+			Assert.Equal(60, annTotals.Products.Single(p => p.ProductGuid == cups.Guid).Quantity);
+			Assert.Equal(10, annTotals.Products.Single(p => p.ProductGuid == flats.Guid).Quantity);
+			Assert.Equal(60 * 0.25m + 10 * 0.5m, annTotals.TotalWeight);
+			Assert.Equal(8 * 0.20m, view.Data.Single(q => q.Picker.Guid == bob.Guid).TotalValue);
+			Assert.Equal(new[] { "No category", "Whites" }, view.Categories.Select(c => c.Name));
+		}
+
+		[Fact]
+		public void The_overview_shows_the_last_picked_day_and_keeps_the_chosen_view_option()
+		{
+			var house = AddHouse("House 1");
+			var ann = AddPicker("001", "Ann");
+			var cups = AddProduct("Closed cup", 0.25m, 0.10m);
+			var day = new DateTime(2026, 4, 6);
+			Record(house, ann, cups, day, 30);
+			Record(house, ann, cups, day, 12);
+			Total(ann, day, 120, (cups, 42));
+			var view = new TestOverviewView();
+			Container.Current.RegisterInstance<IOverviewView>(view);
+
+			Navigator.Go("Picking/Overview/Start");
+			Until(() => view.Data != null);
+
+			Assert.Equal(day, view.Date);
+			var houseJson = Newtonsoft.Json.Linq.JObject.Parse(view.Data)["houses"][0];
+			Assert.Equal("House 1", (string)houseJson["name"]);
+			Assert.Equal(42, (int)houseJson["products"][0]["productquantities"][0]["quantity"]);
+			view.Data = null;
+			view.DateSelected(day, Shell.ProductViewOptions.Crates, false);
+			Until(() => view.Data != null);
+			Assert.Equal("Crates", Run<Shell.Service.GetSettingRequest, Shell.Service.GetSettingResponse>(new Shell.Service.GetSettingRequest("PickingOverviewViewOption")).Value);
+		}
+
+		[Fact]
+		public void The_kiosk_overview_shows_each_house_and_the_whole_day_heaviest_picker_first()
+		{
+			var house1 = AddHouse("House 1");
+			var house2 = AddHouse("House 2");
+			var ann = AddPicker("001", "Ann");
+			var bob = AddPicker("002", "Bob");
+			var cups = AddProduct("Closed cup", 0.25m, 0.10m);
+			var day = new DateTime(2026, 4, 6);
+			Record(house1, ann, cups, day, 10);
+			Record(house1, bob, cups, day, 30);
+			Record(house2, ann, cups, day, 40);
+			Total(ann, day, 120, (cups, 50));
+			var view = new TestOverviewKioskView();
+			Container.Current.RegisterInstance<IPickingOverviewKioskView>(view);
+
+			Navigator.Go("Picking/PickingOverviewKiosk/Start");
+			Until(() => view.Date == day);
+			view.Load(day);
+			Until(() => view.Houses != null);
+
+			Assert.Equal(new[] { "House 1", "House 2", "Overview" }, view.Houses.Select(h => h.House));
+			Assert.Equal(new[] { bob.Guid, ann.Guid }, view.Houses[0].Pickers.Select(p => p.Guid));
+			Assert.Equal(new[] { 12.5m, 7.5m }, view.Houses[2].Pickers.Select(p => p.Weight));
+		}
+
+		[Fact]
+		public void The_dashboard_shows_the_latest_day_with_device_and_attendance_figures()
+		{
+			db.Insert(new DeviceData { Guid = ServiceLocator.Current.GetInstance<IDeviceInfo>().UniqueIdentity, FarmGuid = farm, Name = "Office", CreatedDate = DateTime.Today });
+			var house = AddHouse("House 1");
+			var ann = AddPicker("001", "Ann");
+			var cups = AddProduct("Closed cup", 0.25m, 0.10m);
+			var day = DateTime.Today.AddDays(-1);
+			Record(house, ann, cups, day, 40);
+			Run<Attendance.Service.SaveTimeRequest, Attendance.Service.SaveTimeResponse>(new Attendance.Service.SaveTimeRequest(new Attendance.Data.TimeData { Picker = ann, Date = day, StartTime = day.AddHours(8), EndTime = day.AddHours(12) }, false));
+			var view = new TestDashboardView();
+			Container.Current.RegisterInstance<IDashboardView>(view);
+
+			Navigator.Go("Picking/Dashboard/Start");
+			Until(() => view.Data != null);
+
+			Assert.Equal(day, view.Date);
+			Assert.Equal(10m, view.Data.DeviceStats.Single().Weight);
+			Assert.Equal(240, view.Data.AttendanceStats.Single().TotalMinutes);
+		}
+
+		[Fact]
+		public void Picking_rates_give_weight_and_value_per_hour_per_picker_and_per_house_from_records()
+		{
+			var house1 = AddHouse("House 1");
+			var house2 = AddHouse("House 2");
+			var ann = AddPicker("001", "Ann");
+			var cups = AddProduct("Closed cup", 0.25m, 0.10m);
+			var day = new DateTime(2026, 4, 6);
+			Total(ann, day, 90, (cups, 60));
+			Record(house1, ann, cups, day, 20);
+			Record(house2, ann, cups, day, 40);
+			Run<Attendance.Service.SaveTimeRequest, Attendance.Service.SaveTimeResponse>(new Attendance.Service.SaveTimeRequest(new Attendance.Data.TimeData { Picker = ann, Date = day, StartTime = day.AddHours(8), EndTime = day.AddHours(8.5), HouseGuid = house1.Guid }, false));
+			var view = new TestPickingRateView();
+			Container.Current.RegisterInstance<IPickingRateView>(view);
+
+			Navigator.Go("Picking/PickingRate/Start");
+			Until(() => view.Level != null);
+			view.GetPickingRates(day, day, false, null);
+			Until(() => view.Rates != null);
+			var rate = view.Rates.Single();
+			Assert.Equal(15.0, rate.Weight);
+			Assert.Equal(10.0, rate.WeightPerHour, 6);
+			Assert.Equal(4.0, rate.ValuePerHour, 6);
+
+			view.Rates = null;
+			view.GetPickingRates(day, day, false, new List<HouseData> { house1 });
+			Until(() => view.Rates != null);
+			Assert.Equal(5.0, view.Rates.Single().Weight);
+			Assert.Equal(10.0, view.Rates.Single().WeightPerHour, 6);
+		}
+
+		[Fact]
+		public void The_weekly_rate_starts_on_the_stored_day_and_shows_each_day_from_the_chosen_date()
+		{
+			var ann = AddPicker("001", "Ann");
+			var cups = AddProduct("Closed cup", 0.25m, 0.10m);
+			var monday = new DateTime(2026, 4, 6);
+			Total(ann, monday, 60, (cups, 40));
+			Total(ann, monday.AddDays(2), 120, (cups, 80));
+			Run<Shell.Service.UpdateSettingRequest, Shell.Service.UpdateSettingResponse>(new Shell.Service.UpdateSettingRequest("PickingRateDayOfWeek", "Wednesday"));
+			var view = new TestPickingRateWeekView();
+			Container.Current.RegisterInstance<IPickingRateWeekView>(view);
+
+			Navigator.Go("Picking/PickingRateWeek/Start");
+			Until(() => view.DayOfWeek != null);
+			Assert.Equal(DayOfWeek.Wednesday, view.DayOfWeek);
+			view.Select(monday);
+			Until(() => view.Rates != null);
+
+			var week = view.Rates.Single();
+			Assert.Equal(10m, week.DayOne.WeightPerHour);
+			Assert.Equal(20m, week.DayThree.Weight);
+			Assert.Equal(180, week.WeekTotal.Time);
+		}
+
+		[Fact]
+		public void Flush_dates_of_a_cycle_are_shown_and_a_moved_start_renumbers_its_days()
+		{
+			var house = AddHouse("House 1");
+			var cycle = new HouseCycleData { Guid = Guid.NewGuid(), FarmGuid = farm, HouseGuid = house.Guid, FillDate = new DateTime(2026, 3, 1) };
+			db.Insert(cycle);
+			var day = new DateTime(2026, 3, 20);
+			for (int i = 0; i < 4; i++)
+				db.Insert(new HouseTotalData { Guid = Guid.NewGuid(), FarmGuid = farm, HouseGuid = house.Guid, HouseCycleGuid = cycle.Guid, Date = day.AddDays(i), Flush = 1, Weight = 100 });
+			var view = new TestUpdateFlushDatesView();
+			Container.Current.RegisterInstance<IUpdateFlushDatesView>(view);
+
+			Navigator.Go("Picking/UpdateFlushDates/Start?cycleGuid=" + cycle.Guid);
+			Until(() => view.Days != null);
+			Assert.Equal(4, view.Days.Count);
+			view.Update(view.Cycle, new List<Tuple<int, DateTime>> { Tuple.Create(2, day.AddDays(2)) });
+
+			Until(() => db.ExecuteScalar<int>("SELECT COUNT(*) FROM HouseTotal WHERE HTL_FLUSH = 2") == 2);
+			Assert.True(view.Closed);
+		}
+
 		// ---- test views ----
 
 		public class TestPickersView : TestView, IPickersView
@@ -294,6 +526,116 @@ namespace ValreTra.FarmManager.Tests
 			public void Show(List<PickedPicker> pickers) => Pickers = pickers;
 			public void Show(List<PickedProduct> products) => Products = products;
 			public void SetRecordMode() { }
+		}
+
+		public class TestKioskView : TestView, IPickingKioskView
+		{
+			public List<PickerData> Employees;
+			public List<HouseData> Houses;
+			public List<ProductData> Products;
+			public List<PickingRecord> Records;
+
+			public void ShowEmployees(List<PickerData> employees) => Employees = employees;
+			public void ShowHouses(List<HouseData> houses) => Houses = houses;
+			public void ShowProducts(List<ProductData> products) => Products = products;
+			public Action<PickerData> EmployeeSelected { get; set; }
+			public Action<List<PickingRecord>> SaveRecords { get; set; }
+			public Action<PickerData> UpdateTime { get; set; }
+			public Action<PickerData, bool> FinishTime { get; set; }
+			public void ShowRecords(List<PickingRecord> records) => Records = records;
+		}
+
+		public class TestPickedQuantitiesView : TestView, IPickedQuantitiesView
+		{
+			public List<Picking.Entities.PickedQuantity> Data;
+			public List<ProductData> Categories;
+			public DateTime Start;
+
+			public event Action<DateTime, DateTime> GetPickedQuantities;
+
+			public void Show(List<Picking.Entities.PickedQuantity> data, List<ProductData> products, List<ProductData> categories)
+			{
+				Categories = categories;
+				Data = data;
+			}
+
+			public void SetDates(DateTime start, DateTime end) => Start = start;
+
+			public void Load(DateTime start, DateTime end) => GetPickedQuantities(start, end);
+		}
+
+		public class TestOverviewView : TestView, IOverviewView
+		{
+			public string Data;
+			public DateTime Date;
+
+			public void Display() { }
+			public void SetDate(DateTime date, Shell.ProductViewOption option, bool showValue) => Date = date;
+			public bool CanShowValue { get; set; }
+			public void Show(string data) => Data = data;
+			public Action<DateTime, Shell.ProductViewOption, bool> DateSelected { get; set; }
+		}
+
+		public class TestOverviewKioskView : TestView, IPickingOverviewKioskView
+		{
+			public List<PickingOverviewKioskHouse> Houses;
+			public DateTime Date;
+
+			public Action<DateTime> Load { get; set; }
+			public void SetDate(DateTime date) => Date = date;
+			public void Show(List<PickingOverviewKioskHouse> houses) => Houses = houses;
+		}
+
+		public class TestDashboardView : TestView, IDashboardView
+		{
+			public DashboardData Data;
+			public DateTime Date;
+
+			public void Display() { }
+			public void Display(DashboardData data) => Data = data;
+			public void SetDate(DateTime date) => Date = date;
+			public Action<DateTime> DateSelected { get; set; }
+			public void SetCyclePerformanceData(List<Houses.Service.FlushPerformace> flushes, Houses.Service.FlushPerformace total) { }
+		}
+
+		public class TestPickingRateView : TestView, IPickingRateView
+		{
+			public List<PickingRate> Rates;
+			public string Level;
+
+			public Action<DateTime, DateTime, bool, List<HouseData>> GetPickingRates { get; set; }
+			public void Show(List<PickingRate> data) => Rates = data;
+			public void Show(List<HouseData> houses) { }
+			public void SetPasswordLevel(string level) => Level = level;
+			public void SetShowTimeByDefault(string val) { }
+		}
+
+		public class TestPickingRateWeekView : TestView, IPickingRateWeekView
+		{
+			public List<PickingRateWeek> Rates;
+			public DayOfWeek? DayOfWeek;
+
+			public void Show(DayOfWeek dow) => DayOfWeek = dow;
+			public event Action<DateTime> DateSelected;
+			public void Display(List<PickingRateWeek> pickingRates) => Rates = pickingRates;
+			public event Action<DayOfWeek> DayOfWeekChanged;
+
+			public void Select(DateTime date) => DateSelected(date);
+		}
+
+		public class TestUpdateFlushDatesView : TestView, IUpdateFlushDatesView
+		{
+			public HouseCycleData Cycle;
+			public List<Tuple<DateTime, int, decimal>> Days;
+			public Action<HouseCycleData, List<Tuple<int, DateTime>>> Update;
+
+			public void Show(HouseCycleData cycle, List<Tuple<DateTime, int, decimal>> pickingdays)
+			{
+				Cycle = cycle;
+				Days = pickingdays;
+			}
+
+			public Action<HouseCycleData, List<Tuple<int, DateTime>>> UpdateFlushStartDates { set => Update = value; }
 		}
 	}
 }
