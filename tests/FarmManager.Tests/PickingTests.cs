@@ -9,6 +9,7 @@ using ValreTra.FarmManager.Device;
 using ValreTra.FarmManager.Houses.Data;
 using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Infrastructure.Data;
+using ValreTra.FarmManager.Infrastructure.Events;
 using ValreTra.FarmManager.Infrastructure.ServiceLayer;
 using ValreTra.FarmManager.Picking.Data;
 using ValreTra.FarmManager.Picking.Entities;
@@ -237,7 +238,7 @@ namespace ValreTra.FarmManager.Tests
 			var total = new PickingTotalData { Guid = Guid.NewGuid(), FarmGuid = farm, PickerGuid = picker.Guid, Date = day, TimeInMinutes = minutes, Weight = details.Sum(d => d.product.Weight * d.quantity), Value = details.Sum(d => d.product.PickingValue * d.quantity) };
 			db.Insert(total);
 			foreach (var d in details)
-				db.Insert(new PickingTotalDetailData { Guid = Guid.NewGuid(), PickingTotalGuid = total.Guid, ProductGuid = d.product.Guid, Quantity = d.quantity });
+				db.Insert(new PickingTotalDetailData { Guid = Guid.NewGuid(), PickingTotalGuid = total.Guid, ProductGuid = d.product.Guid, ProductAuditGuid = d.product.ProductAuditGuid, Quantity = d.quantity });
 		}
 
 		[Fact]
@@ -457,6 +458,301 @@ namespace ValreTra.FarmManager.Tests
 			Assert.True(view.Closed);
 		}
 
+		// ---- pay ----
+
+		WorkTypeData AddWorkType(decimal hourRate, bool paidBreaks = false, int breakMinutes = 0)
+		{
+			var workType = new WorkTypeData { Guid = Guid.NewGuid(), FarmGuid = farm, Name = "Hourly", Type = WorkTypeType.Hour, HourRate = hourRate, IsPaidBreaks = paidBreaks };
+			db.Insert(workType);
+			if (breakMinutes > 0)
+				db.Insert(new WorkTypeBreakData { Guid = Guid.NewGuid(), WorkTypeGuid = workType.Guid, IsFixedDuration = true, FixedDuration = breakMinutes, TimeFromStart = 120 });
+			return workType;
+		}
+
+		void AddTime(PickerData picker, WorkTypeData workType, DateTime day, double fromHour, double toHour)
+		{
+			var time = new Attendance.Data.TimeData { Picker = picker, WorkType = workType, Date = day, StartTime = day.AddHours(fromHour), EndTime = day.AddHours(toHour) };
+			Run<Attendance.Service.SaveTimeRequest, Attendance.Service.SaveTimeResponse>(new Attendance.Service.SaveTimeRequest(time, true));
+		}
+
+		PayPeriodData AddPayPeriod(DateTime start, int referencePeriod = 1)
+		{
+			var period = new PayPeriodData { StartDate = start, EndDate = start.AddDays(6), Year = start.Year, Week = 1, ReferencePeriod = referencePeriod };
+			Run<GeneratePayPeriodRequest, GeneratePayPeriodResponse>(new GeneratePayPeriodRequest(period));
+			return period;
+		}
+
+		static readonly DateTime Monday = new DateTime(2026, 4, 6);
+
+		[Theory]
+		[InlineData(true, 45)]
+		[InlineData(false, 40)]
+		public void Pay_is_picked_quantity_at_the_product_price_plus_hours_with_paid_or_unpaid_breaks(bool paidBreaks, decimal timePay)
+		{
+			var hourly = AddWorkType(10m, paidBreaks, 30);
+			var ann = AddPicker("001", "Ann", hourly.Guid);
+			var cups = AddProduct("Closed cup", 0.25m, 0.10m);
+			Total(ann, Monday, 240, (cups, 40));
+			AddTime(ann, hourly, Monday, 8, 12.5);
+
+			var record = Run<GeneratePayRecordsRequest, GeneratePayRecordsResponse>(new GeneratePayRecordsRequest(Monday, Monday.AddDays(6))).Records.Single();
+
+			Assert.Equal(10m, record.TotalWeight);
+			Assert.Equal(4.00m, record.Details.Single(d => d.ProductGuid == cups.Guid).Value);
+			Assert.Equal(timePay, record.Details.Single(d => d.Description.StartsWith("Hourly")).Value);
+			Assert.Equal(240, record.TotalMinutes);
+			Assert.Equal(4m + timePay, record.ActualPay);
+			Assert.Equal((4m + timePay) / 4, record.ValuePerHour);
+		}
+
+		[Theory]
+		[InlineData(Configuration.Entities.BonusPayType.FixedValue, 7, 7)]
+		[InlineData(Configuration.Entities.BonusPayType.HourlyValue, 1.5, 6)]
+		[InlineData(Configuration.Entities.BonusPayType.Percentage, 10, 0.5)]
+		[InlineData(Configuration.Entities.BonusPayType.ProductBonusPrice, 0, 1)]
+		public void A_weekday_bonus_pays_by_its_type(Configuration.Entities.BonusPayType type, decimal value, decimal bonus)
+		{
+			var hourly = AddWorkType(10m);
+			var ann = AddPicker("001", "Ann", hourly.Guid);
+			var cups = new ProductData { Name = "Closed cup", Weight = 0.25m, PickingValue = 0.50m, PickingBonusValue = 0.60m };
+			Run<AddProductRequest, AddProductResponse>(new AddProductRequest { Product = cups });
+			cups = Run<GetProductsRequest, GetProductsResponse>(new GetProductsRequest()).Products.Single();
+			Total(ann, Monday, 240, (cups, 10));
+			AddTime(ann, hourly, Monday, 8, 12);
+			var weekday = new Configuration.Entities.WeekDayBonus { WorkTypeGuid = hourly.Guid, Description = "Monday", DayOfWeek = DayOfWeek.Monday, Type = type, Value = value };
+			Run<Configuration.Service.SaveWorkTypeBonusRequest, Configuration.Service.SaveWorkTypeBonusResponse>(new Configuration.Service.SaveWorkTypeBonusRequest(weekday));
+
+			var record = Run<GeneratePayRecordsRequest, GeneratePayRecordsResponse>(new GeneratePayRecordsRequest(Monday, Monday)).Records.Single();
+
+			Assert.Equal(bonus, record.BonusValue);
+			Assert.Equal(5m + 40m + bonus, record.ActualPay);
+		}
+
+		[Fact]
+		public void Wages_lists_the_pay_periods_and_a_loaded_period_ends_with_its_totals_row()
+		{
+			var hourly = AddWorkType(10m);
+			var ann = AddPicker("001", "Ann", hourly.Guid);
+			var bob = AddPicker("002", "Bob", hourly.Guid);
+			var cups = AddProduct("Closed cup", 0.25m, 0.10m);
+			Total(ann, Monday, 240, (cups, 40));
+			AddTime(bob, hourly, Monday, 8, 10);
+			AddPayPeriod(Monday.AddDays(-7));
+			AddPayPeriod(Monday);
+			var view = new TestWagesView();
+			Container.Current.RegisterInstance<IWagesView>(view);
+
+			Navigator.Go("Picking/Wages/Start");
+			Until(() => view.Periods != null && view.Options != null);
+			Assert.Equal(new[] { Monday, Monday.AddDays(-7) }, view.Periods.Select(p => p.StartDate));
+			view.Load(view.Periods[0]);
+			Until(() => view.Records != null);
+
+			Assert.Equal(new[] { "Ann", "Bob", "Total" }, view.Records.Select(r => r.Forename));
+			Assert.Equal(4m, view.Records[0].ActualPay);
+			Assert.Equal(20m, view.Records[1].ActualPay);
+			Assert.Equal(24m, view.Records[2].ActualPay);
+		}
+
+		[Fact]
+		public void A_pay_period_starting_on_a_taken_date_is_refused()
+		{
+			AddPicker("001", "Ann");
+			AddPayPeriod(Monday);
+
+			var error = Assert.Throws<Exception>(() => AddPayPeriod(Monday));
+
+			Assert.Equal("Pay Period Already Exists", error.InnerException.Message);
+			Assert.Equal(1, db.ExecuteScalar<int>("SELECT COUNT(*) FROM PayPeriod"));
+		}
+
+		[Fact]
+		public void A_pay_record_is_edited_with_a_detail_removed_then_deleted_and_its_period_no_longer_lists_it()
+		{
+			var hourly = AddWorkType(10m);
+			var ann = AddPicker("001", "Ann", hourly.Guid);
+			var bob = AddPicker("002", "Bob", hourly.Guid);
+			var cups = AddProduct("Closed cup", 0.25m, 0.10m);
+			Total(ann, Monday, 240, (cups, 40));
+			AddTime(ann, hourly, Monday, 8, 10);
+			AddTime(bob, hourly, Monday, 8, 9);
+			var period = AddPayPeriod(Monday);
+			var recordGuid = db.ExecuteScalar<Guid>("SELECT PPR_GUID FROM PayRecord WHERE PPR_PKR_GUID = ?", ann.Guid);
+			var editor = new TestPayRecordView();
+			Container.Current.RegisterInstance<IPayRecordView>(editor);
+
+			Navigator.Go("Picking/PayRecord/Edit/" + recordGuid);
+			Until(() => editor.Record != null);
+			Assert.Equal("Ann", editor.Picker.Forename);
+			var record = editor.Record;
+			var hours = record.Details.Single(d => d.Description.StartsWith("Hourly"));
+			record.Details.Remove(hours);
+			record.TopUp = 2m;
+			editor.Save(record, new List<PayRecordDetailData> { hours });
+			Until(() => editor.Closed);
+			Assert.Equal(1, db.ExecuteScalar<int>("SELECT COUNT(*) FROM PayRecordDetail WHERE PPD_PPR_GUID = ?", recordGuid));
+			Assert.Equal(2m, db.ExecuteScalar<decimal>("SELECT PPR_TOPUP FROM PayRecord WHERE PPR_GUID = ?", recordGuid));
+
+			editor.Record = null;
+			Navigator.Go("Picking/PayRecord/Edit/" + recordGuid);
+			Until(() => editor.Record != null);
+			editor.Delete(editor.Record);
+			Until(() => editor.Closed);
+			var listed = Run<LoadPayPeriodRequest, LoadPayPeriodResponse>(new LoadPayPeriodRequest(period)).Records;
+			Assert.Equal(new[] { "Bob" }, listed.Select(r => r.Forename));
+		}
+
+		[Fact]
+		public void A_deleted_pay_record_leaves_the_open_wages_list_and_its_totals_row()
+		{
+			Container.Current.RegisterInstance<IDispatcherFacade>(new ContextDispatcher());
+			var hourly = AddWorkType(10m);
+			var ann = AddPicker("001", "Ann", hourly.Guid);
+			AddPicker("002", "Bob", hourly.Guid);
+			var cups = AddProduct("Closed cup", 0.25m, 0.10m);
+			Total(ann, Monday, 240, (cups, 40));
+			AddTime(ann, hourly, Monday, 8, 10);
+			var period = AddPayPeriod(Monday);
+			var view = new TestWagesView();
+			Container.Current.RegisterInstance<IWagesView>(view);
+			Navigator.Go("Picking/Wages/Start");
+			Until(() => view.Periods != null);
+			view.Load(view.Periods[0]);
+			Until(() => view.Records != null);
+			var total = view.Records.Last();
+			var annRecord = view.Records[0];
+
+			Run<DeletePayRecordRequest, DeletePayRecordResponse>(new DeletePayRecordRequest { RecordGuid = annRecord.Guid });
+
+			Until(() => !view.Records.Contains(annRecord) && !view.Records.Contains(total));
+			Assert.Equal(new[] { "Bob", "Total" }, view.Records.Select(r => r.Forename));
+			Assert.Equal(0m, view.Records.Last().ActualPay);
+			Assert.Null(Run<LoadReferencePeriodOverviewRequest, LoadReferencePeriodOverviewResponse>(new LoadReferencePeriodOverviewRequest(period.ReferencePeriod, false)).Details.SingleOrDefault(d => d.PickerGuid == ann.Guid));
+		}
+
+		[Fact]
+		public void Bonus_days_are_set_per_picker_and_pay_the_product_bonus_price()
+		{
+			var ann = AddPicker("001", "Ann");
+			var cups = new ProductData { Name = "Closed cup", Weight = 0.25m, PickingValue = 0.50m, PickingBonusValue = 0.60m };
+			Run<AddProductRequest, AddProductResponse>(new AddProductRequest { Product = cups });
+			cups = Run<GetProductsRequest, GetProductsResponse>(new GetProductsRequest()).Products.Single();
+			Total(ann, Monday, 240, (cups, 10));
+			var view = new TestBonusView();
+			Container.Current.RegisterInstance<IBonusView>(view);
+
+			Navigator.Go("Picking/Bonus/Start");
+			view.Dates(Monday, Monday);
+			Until(() => view.Bonuses != null);
+			var bonus = view.Bonuses.Single();
+			Assert.False(bonus.IsBonus);
+			bonus.IsBonus = true;
+			view.Update(bonus, Monday, Monday.AddDays(1));
+			Until(() => db.ExecuteScalar<int>("SELECT COUNT(*) FROM PickingBonus") == 2);
+			view.Bonuses = null;
+			view.Dates(Monday, Monday);
+			Until(() => view.Bonuses != null);
+
+			Assert.True(view.Bonuses.Single().IsBonus);
+			var record = Run<GeneratePayRecordsRequest, GeneratePayRecordsResponse>(new GeneratePayRecordsRequest(Monday, Monday)).Records.Single();
+			Assert.Equal(1.00m, record.BonusValue);
+			Assert.Contains(record.Details, d => d.Description == "Quality Bonus (applied above)");
+		}
+
+		[Fact]
+		public void Bank_holiday_pay_is_the_daily_rate_over_the_reference_weeks_and_is_added_as_statutory_pay()
+		{
+			var hourly = AddWorkType(10m);
+			var ann = AddPicker("001", "Ann", hourly.Guid);
+			AddTime(ann, hourly, Monday.AddDays(-7), 8, 12);
+			AddTime(ann, hourly, Monday.AddDays(-6), 8, 10);
+			AddTime(ann, hourly, Monday, 8, 12);
+			AddPayPeriod(Monday.AddDays(-7));
+			var current = AddPayPeriod(Monday.AddDays(7));
+
+			var rate = Run<CalculateDailyRateRequest, CalculateDailyRateResponse>(new CalculateDailyRateRequest(Monday.AddDays(-7), Monday.AddDays(6))).Rates[ann.Guid];
+			Assert.Equal(2, rate.Days);
+			Assert.Equal(30m, rate.DailyRate);
+
+			var record = Run<LoadPayPeriodRequest, LoadPayPeriodResponse>(new LoadPayPeriodRequest(current)).Records.Single();
+			record.Details.Add(new PayRecordDetailData { Description = "Bank Holiday", StatutoryValue = rate.DailyRate, TotalValue = rate.DailyRate });
+			record.StatutoryValue = (record.StatutoryValue ?? 0m) + rate.DailyRate;
+			record.ActualPay = (record.ActualPay ?? 0m) + rate.DailyRate;
+			Run<UpdatePayRecordRequest, UpdatePayRecordResponse>(new UpdatePayRecordRequest(new List<PayRecordData> { record }, null, notify: true));
+
+			var saved = Run<LoadPayRecordRequest, LoadPayRecordResponse>(new LoadPayRecordRequest(record.Guid)).Record;
+			Assert.Equal(30m, saved.ActualPay);
+			Assert.Equal(30m, saved.Details.Single(d => d.Description == "Bank Holiday").StatutoryValue);
+			Assert.Equal(0m, Run<CalculateDailyRateRequest, CalculateDailyRateResponse>(new CalculateDailyRateRequest(Monday.AddDays(7), Monday.AddDays(13))).Rates[ann.Guid].TotalValue);
+		}
+
+		[Fact]
+		public void Wages_reports_list_pay_and_reference_periods_and_show_the_chosen_one()
+		{
+			var hourly = AddWorkType(10m);
+			var ann = AddPicker("001", "Ann", hourly.Guid);
+			AddTime(ann, hourly, Monday.AddDays(-7), 8, 12);
+			AddTime(ann, hourly, Monday, 8, 10);
+			AddPayPeriod(Monday.AddDays(-7), 3);
+			var period = AddPayPeriod(Monday, 3);
+			Run<Shell.Service.UpdateSettingRequest, Shell.Service.UpdateSettingResponse>(new Shell.Service.UpdateSettingRequest("ReferencePeriodReportText", "Signed"));
+			var view = new TestWagesReportsView();
+			Container.Current.RegisterInstance<IWagesReportsView>(view);
+
+			Navigator.Go("Picking/WagesReports/ShowPayPeriodSummary");
+			Until(() => view.PayPeriods != null);
+			view.PayPeriodSelected(view.PayPeriods.First(p => p.Guid == period.Guid));
+			Until(() => view.Records != null);
+			Assert.Equal(20m, view.Records.Single().ActualPay);
+			Assert.False(view.Details);
+
+			Navigator.Go("Picking/WagesReports/ShowReferencePeriodTimesheets");
+			Until(() => view.ReferencePeriods != null);
+			Assert.Equal(2, view.ReferencePeriods.Single().WeekCount);
+			view.ReferencePeriodSelected(3);
+			Until(() => view.Overview != null);
+			var overview = view.Overview.Single();
+			Assert.Equal(360, overview.Minutes);
+			Assert.Equal(2, overview.Records.Count);
+			Assert.True(view.Details);
+			Assert.Equal("Signed", view.Text);
+		}
+
+		[Fact]
+		public void Reference_period_reports_list_the_reference_periods()
+		{
+			AddPicker("001", "Ann");
+			AddPayPeriod(Monday.AddDays(-7), 4);
+			AddPayPeriod(Monday, 5);
+			var view = new TestReferencePeriodReportsView();
+			Container.Current.RegisterInstance<IReferencePeriodReportsView>(view);
+
+			Navigator.Go("Picking/ReferencePeriodReports/ShowTimesheets");
+
+			Until(() => view.ReferencePeriods != null);
+			Assert.Equal(new[] { 5, 4 }, view.ReferencePeriods.Select(r => r.Id));
+			Assert.True(view.Details);
+		}
+
+		[Fact]
+		public void A_payslip_is_emailed_through_the_farm_server()
+		{
+			using (var server = new TestServer("grower", "secret", farm))
+			{
+				var mobileServer = ServiceLocator.Current.GetInstance<Client.IMobileServer>();
+				mobileServer.SetServerName(new Client.MobileServerName(server.Name));
+				mobileServer.SetCredentials("grower", "secret");
+				var payslip = System.IO.Path.Combine(TestApp.Folder, "Payslip_001.pdf");
+				System.IO.File.WriteAllText(payslip, "%PDF-1.4 payslip");
+
+				var result = ServiceLocator.Current.GetInstance<Client.IEmailService>().SendEmailAsync(new Client.EmailRequest { To = "ann@example.com", Subject = "Payslip", Body = "Your payslip", AttachmentFilePath = payslip }).Result;
+
+				Assert.True(result.Success, result.FailedResponseMessage);
+				var mail = System.IO.Directory.GetFiles(System.IO.Path.Combine(server.DataFolder, "mail"), "*", System.IO.SearchOption.AllDirectories);
+				Assert.Contains(mail, f => System.IO.File.ReadAllText(f).Contains("ann@example.com"));
+			}
+		}
+
 		// ---- test views ----
 
 		public class TestPickersView : TestView, IPickersView
@@ -636,6 +932,114 @@ namespace ValreTra.FarmManager.Tests
 			}
 
 			public Action<HouseCycleData, List<Tuple<int, DateTime>>> UpdateFlushStartDates { set => Update = value; }
+		}
+
+		public class ContextDispatcher : IDispatcherFacade
+		{
+			public void BeginInvoke(Delegate method, object arg)
+			{
+				SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+				method.DynamicInvoke(arg);
+			}
+
+			public void BeginInvoke(Delegate method)
+			{
+				SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+				method.DynamicInvoke();
+			}
+		}
+
+		public class TestWagesView : TestView, IWagesView
+		{
+			public List<PayPeriodData> Periods;
+			public List<PayRecordData> Records;
+			public PayslipPrintOptions Options;
+
+			public void Display() { }
+			public void Show(PayPeriodData period) { }
+			public void Show(List<PayPeriodData> payPeriods) => Periods = payPeriods;
+			public void Show(List<PayRecordData> records) => Records = new List<PayRecordData>(records);
+			public event Action<DateTime, DateTime> LoadDateRange;
+			public event Action<PayPeriodData> LoadPayPeriod;
+			public event Action<PayPeriodData> PayPeriodCreated;
+			public void SetOptions(PayslipPrintOptions payslipPrintOptions) => Options = payslipPrintOptions;
+			public void SetAllowShowTime(string val) { }
+			public void SetPayPeriodDuration(string val) { }
+			public void SetPayPeriodStrictMode(bool strictMode) { }
+			public void SetConfigurationSettings(global::FarmManager.Standard.Configuration.Entities.Setting setting) { }
+
+			public void Load(PayPeriodData period) => LoadPayPeriod(period);
+		}
+
+		public class TestPayRecordView : TestView, IPayRecordView
+		{
+			public PayRecordData Record;
+			public PickerData Picker;
+
+			public Action<PayRecordData, List<PayRecordDetailData>> Save { get; set; }
+			public Action<PayRecordData> Delete { get; set; }
+
+			public void Display(PayRecordData record, PickerData picker, List<ProductData> products, WorkTypeData workType)
+			{
+				Picker = picker;
+				Record = record;
+			}
+		}
+
+		public class TestBonusView : TestView, IBonusView
+		{
+			public List<PickerBonus> Bonuses;
+
+			public void Display() { }
+			public event Action<DateTime, DateTime> ShowDates;
+			public event Action<PickerBonus, DateTime, DateTime> UpdateBonus;
+			public void Show(List<PickerBonus> bonus) => Bonuses = bonus;
+
+			public void Dates(DateTime from, DateTime to) => ShowDates(from, to);
+			public void Update(PickerBonus bonus, DateTime from, DateTime to) => UpdateBonus(bonus, from, to);
+		}
+
+		public class TestWagesReportsView : TestView, IWagesReportsView
+		{
+			public List<ReferencePeriod> ReferencePeriods;
+			public List<PayPeriodData> PayPeriods;
+			public List<ReferencePeriodPickerOverview> Overview;
+			public List<PayRecordData> Records;
+			public bool Details;
+			public string Text;
+
+			public Action<int> ReferencePeriodSelected { get; set; }
+			public Action<PayPeriodData> PayPeriodSelected { get; set; }
+			public void Show(List<ReferencePeriod> referencePeriods) => ReferencePeriods = referencePeriods;
+			public void Show(List<PayPeriodData> payPeriods) => PayPeriods = payPeriods;
+
+			public void Show(List<ReferencePeriodPickerOverview> details, bool printDetails, string additionalText)
+			{
+				(Details, Text) = (printDetails, additionalText);
+				Overview = details;
+			}
+
+			public void Show(List<PayRecordData> referencePeriods, bool printDetails, string additionalText)
+			{
+				(Details, Text) = (printDetails, additionalText);
+				Records = referencePeriods;
+			}
+		}
+
+		public class TestReferencePeriodReportsView : TestView, IReferencePeriodReportsView
+		{
+			public List<ReferencePeriod> ReferencePeriods;
+			public bool Details;
+
+			public Action<int> ReferencePeriodSelected { get; set; }
+
+			public void Show(List<ReferencePeriod> referencePeriods, bool details)
+			{
+				Details = details;
+				ReferencePeriods = referencePeriods;
+			}
+
+			public void Show(List<PayPeriodPicker> details) { }
 		}
 	}
 }

@@ -34,6 +34,8 @@ namespace ValreTra.FarmManager.Startup {
 			Container.Current.Register<ICryptoManager, CryptoManager>(Lifestyle.Singleton);
 			Container.Current.Register<IModuleLoader, ModuleLoader>(Lifestyle.Singleton);
 			Container.Current.Register<IMobileServer, MobileServer>(Lifestyle.Singleton);
+			// Transient: the service fixes its base address from the server name when it is built.
+			Container.Current.Register<IEmailService, EmailService>(Lifestyle.Transient);
 			Container.Current.Register<IConfigurationService, ConfigurationService>(Lifestyle.Singleton);
 			
 			Container.Current.Register<ICache,Cache>(Lifestyle.Singleton);
