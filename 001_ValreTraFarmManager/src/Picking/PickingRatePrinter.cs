@@ -2,7 +2,6 @@ using ValreTra.FarmManager.Controls;
 using ValreTra.FarmManager.Picking.Entities;
 using ValreTra.FarmManager.Picking.Views;
 using ValreTra.FarmManager.Printing;
-using ValreTra.FarmManager.Views;
 using System;
 using System.ComponentModel;
 using System.Windows;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using ValreTra.FarmManager.Infrastructure.ServiceLayer;
-using ValreTra.FarmManager.Infrastructure.ServiceLocator;
+using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Picking.Data;
 using ValreTra.FarmManager.Picking.Service;
 using ValreTra.FarmManager.Shell.Data;
@@ -252,7 +252,7 @@ namespace ValreTra.FarmManager.Picking.Views
         /// </summary>
         private ProductType FindType(ProductType value)
         {
-            var chars = value.Code.ToCharArray().Reverse();
+            var chars = Enumerable.Reverse(value.Code.ToCharArray());
             var typeChars = new List<char>();
             foreach (var c in chars)
             {
@@ -331,8 +331,8 @@ namespace ValreTra.FarmManager.Picking.Views
                 // Price per unit of weight, e.g. weight 0.5 and value 2 gives 4 before conversion
                 // to kg and lb prices.
                 decimal kgP = (1 / dw) * pv;
-                lb = string.Format("{0:0.00##} {1}/{2}", kgP.ToLbPrice(), currency.ToCurrencyString(), WeightUnit.LB);
-                kg = string.Format("{0:0.00##} {1}/{2}", kgP.ToKgPrice(), currency.ToCurrencyString(), WeightUnit.KG);
+                lb = string.Format("{0:0.00##} {1}/{2}", kgP.ToLbPrice(), currency.ToCurrencyString(), WeightUnit.Lb);
+                kg = string.Format("{0:0.00##} {1}/{2}", kgP.ToKgPrice(), currency.ToCurrencyString(), WeightUnit.Kg);
             }
             else
             {

@@ -1,8 +1,6 @@
-using ValreTra.FarmManager.Infrastructure.Configuration;
 using ValreTra.FarmManager.Infrastructure.ServiceLayer;
 using ValreTra.FarmManager.Picking.Service;
 using ValreTra.FarmManager.UI;
-using ValreTra.FarmManager.UI.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -258,7 +256,7 @@ namespace ValreTra.FarmManager.Picking.Views {
                 // If every value is zero, no request is sent.
                 if (list.Count > 0)
                 {
-                    this.dispatcher.Execute<UpdatePayRecordRequest, UpdatePayRecordResponse>(new UpdatePayRecordRequest(list, null, saveDetails: true),
+                    this.dispatcher.Execute<UpdatePayRecordRequest, UpdatePayRecordResponse>(new UpdatePayRecordRequest(list, null, notify: true),
                             (req, res, ex) =>
                             {
                                 if (ex != null || res is null)

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ValreTra.FarmManager.Common.Data.DataBinding;
 using ValreTra.FarmManager.Common.Service;
-using ValreTra.FarmManager.Houses.HouseCycles;
 using ValreTra.FarmManager.Picking.Entities;
 using ValreTra.FarmManager.Shell.Data;
 using ValreTra.FarmManager.UI;

@@ -1,7 +1,5 @@
 using System;
 using System.Globalization;
-using ValreTra.FarmManager.Common.Data.DataBinding;
-using ValreTra.FarmManager.Common.Data.Validation;
 using ValreTra.FarmManager.Infrastructure.ServiceLayer;
 using ValreTra.FarmManager.Picking.Data;
 using ValreTra.FarmManager.Picking.Service;

@@ -14,6 +14,7 @@ using ValreTra.FarmManager.Printing;
 using ValreTra.FarmManager.UI;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Data;
+using PickedQuantity = ValreTra.FarmManager.Picking.Entities.PickedQuantity;
 
 namespace ValreTra.FarmManager.Picking.Views
 {

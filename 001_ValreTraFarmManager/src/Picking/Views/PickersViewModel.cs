@@ -34,7 +34,7 @@ namespace ValreTra.FarmManager.Picking.Views {
 
         public override void Show() {
             base.Show();
-            shell.ResetContentPanel(saveToStack: true);
+            shell.ResetContentPanel(true);
             shell.ShowInContentPanel(this, true);
         }
 

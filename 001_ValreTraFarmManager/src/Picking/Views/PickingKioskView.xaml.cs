@@ -56,7 +56,7 @@ namespace ValreTra.FarmManager.Picking.Views
 
         public void Sync()
         {
-            dispatcher.Execute<SyncRequest, SyncResponse>(new SyncRequest(SyncDirection.ClientServer),
+            dispatcher.Execute<SyncRequest, SyncResponse>(new SyncRequest(SyncDirection.Both),
                 (req, res, ex) => { });
         }
 

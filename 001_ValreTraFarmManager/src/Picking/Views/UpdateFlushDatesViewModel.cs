@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Linq;
 using System.Windows;
 using ValreTra.FarmManager.Houses.Data;
 using ValreTra.FarmManager.UI;
@@ -32,6 +34,12 @@ namespace ValreTra.FarmManager.Picking.Views
         {
             this.cycle = cycle;
             this.pickingdays = pickingdays;
+            // Each flush starts on its first picking day.
+            FlushStarts.Clear();
+            foreach (var flush in pickingdays.GroupBy(d => d.Item2).OrderBy(g => g.Key))
+            {
+                FlushStarts.Add(new FlushStart { Flush = flush.Key, StartDate = flush.Min(d => d.Item1) });
+            }
             // Saving is only enabled when a caller has supplied the update callback, so it must be
             // assigned before this Show is called.
             CanSave = UpdateFlushStartDates != null;
@@ -56,17 +64,21 @@ namespace ValreTra.FarmManager.Picking.Views
             }
         }
 
+        /// <summary>
+        /// The flush numbers with the day each starts on, as the user edits them.
+        /// </summary>
+        public ObservableCollection<FlushStart> FlushStarts { get; } = new ObservableCollection<FlushStart>();
+
         public void AddFlush()
         {
-            
+            var last = FlushStarts.LastOrDefault();
+            FlushStarts.Add(new FlushStart { Flush = (last?.Flush ?? 0) + 1, StartDate = last?.StartDate.AddDays(1) ?? MinDate });
         }
 
         public void Save()
         {
-            foreach (var flush in pickingdays)
-            {
-                
-            }
+            var flushStartDates = FlushStarts.Select(f => Tuple.Create(f.Flush, f.StartDate.Date)).ToList();
+            UpdateFlushStartDates?.Invoke(cycle, flushStartDates);
         }
 
         public void Cancel()
@@ -95,5 +107,14 @@ namespace ValreTra.FarmManager.Picking.Views
                 NotifyOfPropertyChange(() => MaxDate);
             }
         }
+    }
+
+    /// <summary>
+    /// One flush and the day it starts on.
+    /// </summary>
+    public class FlushStart
+    {
+        public int Flush { get; set; }
+        public DateTime StartDate { get; set; }
     }
 }

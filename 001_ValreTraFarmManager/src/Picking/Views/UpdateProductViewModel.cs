@@ -223,7 +223,7 @@ namespace ValreTra.FarmManager.Picking.Views
         /// </summary>
         private ProductType FindType(ProductType value)
         {
-            var time = value.Code.ToCharArray().Reverse();
+            var time = Enumerable.Reverse(value.Code.ToCharArray());
             var output = new List<char>();
             foreach (var t in time)
             {
@@ -328,16 +328,16 @@ namespace ValreTra.FarmManager.Picking.Views
                 var pricePerKg = 1 / dw * pv;
                 // Both branches build the same strings, so the result does not depend on the
                 // configured weight unit.
-                if (FarmConfiguration.WeightUnit == WeightUnit.KG)
+                if (FarmConfiguration.WeightUnit == WeightUnit.Kg)
                 {
                     // The unit text comes from the WeightUnit enum names.
-                    lbPrice = string.Format("{0:N3} {1}/{2}", pricePerKg.ToLbPrice(), currency.ToCurrencyString(), WeightUnit.LB);
-                    kgPrice = string.Format("{0:N3} {1}/{2}", pricePerKg.ToKgPrice(), currency.ToCurrencyString(), WeightUnit.KG);
+                    lbPrice = string.Format("{0:N3} {1}/{2}", pricePerKg.ToLbPrice(), currency.ToCurrencyString(), WeightUnit.Lb);
+                    kgPrice = string.Format("{0:N3} {1}/{2}", pricePerKg.ToKgPrice(), currency.ToCurrencyString(), WeightUnit.Kg);
                 }
                 else
                 {
-                    lbPrice = string.Format("{0:N3} {1}/{2}", pricePerKg.ToLbPrice(), currency.ToCurrencyString(), WeightUnit.LB);
-                    kgPrice = string.Format("{0:N3} {1}/{2}", pricePerKg.ToKgPrice(), currency.ToCurrencyString(), WeightUnit.KG);
+                    lbPrice = string.Format("{0:N3} {1}/{2}", pricePerKg.ToLbPrice(), currency.ToCurrencyString(), WeightUnit.Lb);
+                    kgPrice = string.Format("{0:N3} {1}/{2}", pricePerKg.ToKgPrice(), currency.ToCurrencyString(), WeightUnit.Kg);
                 }
             }
             else

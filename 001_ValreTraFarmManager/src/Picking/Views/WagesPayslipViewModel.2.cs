@@ -348,7 +348,7 @@ namespace ValreTra.FarmManager.Picking.Views
                 client.Credentials = new System.Net.NetworkCredential(EmailFrom, EmailPassword);
             }
 
-            string appFolder = ApplicationFolders.Get(AppFolder.User);
+            string appFolder = ApplicationFolders.Get(AppFolder.Documents);
             var emailFolder = Path.Combine(appFolder, "EmailLogs");
             // There is one log file per day, named yyyyMMdd, and each run appends to it.
             var fileLog = Path.Combine(emailFolder, $"EmailPayslips_{DateTime.Now:yyyyMMdd}.txt");

@@ -49,6 +49,22 @@ namespace ValreTra.FarmManager.Picking.Data
         public string NationalityName { get; set; }
 
         /// <summary>
+        /// Whole years and months from the start date to the end date, or to today while no end
+        /// date is set, as "2 years 3 months".
+        /// </summary>
+        [Ignore]
+        public string ServiceDuration
+        {
+            get
+            {
+                var end = (EndDate ?? DateTime.Today).Date;
+                var months = (end.Year - StartDate.Year) * 12 + end.Month - StartDate.Month - (end.Day < StartDate.Day ? 1 : 0);
+                months = Math.Max(months, 0);
+                return string.Format("{0} years {1} months", months / 12, months % 12);
+            }
+        }
+
+        /// <summary>
         /// Shown as "sticker - forename surname", the form the picking screens use.
         /// </summary>
         public override string ToString()
