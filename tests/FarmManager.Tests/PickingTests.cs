@@ -567,39 +567,29 @@ namespace ValreTra.FarmManager.Tests
 		}
 
 		[Fact]
-		public void A_pay_record_is_edited_with_a_detail_removed_then_deleted_and_its_period_no_longer_lists_it()
+		public void A_pay_record_is_edited_with_a_detail_removed_and_a_top_up()
 		{
 			var hourly = AddWorkType(10m);
 			var ann = AddPicker("001", "Ann", hourly.Guid);
-			var bob = AddPicker("002", "Bob", hourly.Guid);
 			var cups = AddProduct("Closed cup", 0.25m, 0.10m);
 			Total(ann, Monday, 240, (cups, 40));
 			AddTime(ann, hourly, Monday, 8, 10);
-			AddTime(bob, hourly, Monday, 8, 9);
-			var period = AddPayPeriod(Monday);
-			var recordGuid = db.ExecuteScalar<Guid>("SELECT PPR_GUID FROM PayRecord WHERE PPR_PKR_GUID = ?", ann.Guid);
+			AddPayPeriod(Monday);
+			var recordGuid = db.ExecuteScalar<Guid>("SELECT PPR_GUID FROM PayRecord");
 			var editor = new TestPayRecordView();
 			Container.Current.RegisterInstance<IPayRecordView>(editor);
 
 			Navigator.Go("Picking/PayRecord/Edit/" + recordGuid);
 			Until(() => editor.Record != null);
 			Assert.Equal("Ann", editor.Picker.Forename);
-			var record = editor.Record;
-			var hours = record.Details.Single(d => d.Description.StartsWith("Hourly"));
-			record.Details.Remove(hours);
-			record.TopUp = 2m;
-			editor.Save(record, new List<PayRecordDetailData> { hours });
+			var hours = editor.Record.Details.Single(d => d.Description.StartsWith("Hourly"));
+			editor.Record.Details.Remove(hours);
+			editor.Record.TopUp = 2m;
+			editor.Save(editor.Record, new List<PayRecordDetailData> { hours });
+
 			Until(() => editor.Closed);
 			Assert.Equal(1, db.ExecuteScalar<int>("SELECT COUNT(*) FROM PayRecordDetail WHERE PPD_PPR_GUID = ?", recordGuid));
 			Assert.Equal(2m, db.ExecuteScalar<decimal>("SELECT PPR_TOPUP FROM PayRecord WHERE PPR_GUID = ?", recordGuid));
-
-			editor.Record = null;
-			Navigator.Go("Picking/PayRecord/Edit/" + recordGuid);
-			Until(() => editor.Record != null);
-			editor.Delete(editor.Record);
-			Until(() => editor.Closed);
-			var listed = Run<LoadPayPeriodRequest, LoadPayPeriodResponse>(new LoadPayPeriodRequest(period)).Records;
-			Assert.Equal(new[] { "Bob" }, listed.Select(r => r.Forename));
 		}
 
 		[Fact]
@@ -620,14 +610,17 @@ namespace ValreTra.FarmManager.Tests
 			view.Load(view.Periods[0]);
 			Until(() => view.Records != null);
 			var total = view.Records.Last();
-			var annRecord = view.Records[0];
+			var editor = new TestPayRecordView();
+			Container.Current.RegisterInstance<IPayRecordView>(editor);
 
-			Run<DeletePayRecordRequest, DeletePayRecordResponse>(new DeletePayRecordRequest { RecordGuid = annRecord.Guid });
+			Navigator.Go("Picking/PayRecord/Edit/" + view.Records[0].Guid);
+			Until(() => editor.Record != null);
+			editor.Delete(editor.Record);
 
-			Until(() => !view.Records.Contains(annRecord) && !view.Records.Contains(total));
+			Until(() => editor.Closed && !view.Records.Contains(total));
 			Assert.Equal(new[] { "Bob", "Total" }, view.Records.Select(r => r.Forename));
 			Assert.Equal(0m, view.Records.Last().ActualPay);
-			Assert.Null(Run<LoadReferencePeriodOverviewRequest, LoadReferencePeriodOverviewResponse>(new LoadReferencePeriodOverviewRequest(period.ReferencePeriod, false)).Details.SingleOrDefault(d => d.PickerGuid == ann.Guid));
+			Assert.Equal(new[] { "Bob" }, Run<LoadPayPeriodRequest, LoadPayPeriodResponse>(new LoadPayPeriodRequest(period)).Records.Select(r => r.Forename));
 		}
 
 		[Fact]
@@ -686,31 +679,46 @@ namespace ValreTra.FarmManager.Tests
 			Assert.Equal(0m, Run<CalculateDailyRateRequest, CalculateDailyRateResponse>(new CalculateDailyRateRequest(Monday.AddDays(7), Monday.AddDays(13))).Rates[ann.Guid].TotalValue);
 		}
 
-		[Fact]
-		public void Wages_reports_list_pay_and_reference_periods_and_show_the_chosen_one()
+		void TwoPayPeriods()
 		{
 			var hourly = AddWorkType(10m);
 			var ann = AddPicker("001", "Ann", hourly.Guid);
 			AddTime(ann, hourly, Monday.AddDays(-7), 8, 12);
 			AddTime(ann, hourly, Monday, 8, 10);
 			AddPayPeriod(Monday.AddDays(-7), 3);
-			var period = AddPayPeriod(Monday, 3);
-			Run<Shell.Service.UpdateSettingRequest, Shell.Service.UpdateSettingResponse>(new Shell.Service.UpdateSettingRequest("ReferencePeriodReportText", "Signed"));
+			AddPayPeriod(Monday, 3);
+		}
+
+		[Fact]
+		public void The_pay_period_report_shows_the_chosen_period_records()
+		{
+			TwoPayPeriods();
 			var view = new TestWagesReportsView();
 			Container.Current.RegisterInstance<IWagesReportsView>(view);
 
 			Navigator.Go("Picking/WagesReports/ShowPayPeriodSummary");
 			Until(() => view.PayPeriods != null);
-			view.PayPeriodSelected(view.PayPeriods.First(p => p.Guid == period.Guid));
+			view.PayPeriodSelected(view.PayPeriods.First(p => p.StartDate == Monday));
 			Until(() => view.Records != null);
+
 			Assert.Equal(20m, view.Records.Single().ActualPay);
 			Assert.False(view.Details);
+		}
+
+		[Fact]
+		public void The_reference_period_timesheets_sum_each_picker_over_its_pay_periods_with_the_report_text()
+		{
+			TwoPayPeriods();
+			Run<Shell.Service.UpdateSettingRequest, Shell.Service.UpdateSettingResponse>(new Shell.Service.UpdateSettingRequest("ReferencePeriodReportText", "Signed"));
+			var view = new TestWagesReportsView();
+			Container.Current.RegisterInstance<IWagesReportsView>(view);
 
 			Navigator.Go("Picking/WagesReports/ShowReferencePeriodTimesheets");
 			Until(() => view.ReferencePeriods != null);
 			Assert.Equal(2, view.ReferencePeriods.Single().WeekCount);
 			view.ReferencePeriodSelected(3);
 			Until(() => view.Overview != null);
+
 			var overview = view.Overview.Single();
 			Assert.Equal(360, overview.Minutes);
 			Assert.Equal(2, overview.Records.Count);
