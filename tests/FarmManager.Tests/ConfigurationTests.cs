@@ -142,19 +142,19 @@ namespace ValreTra.FarmManager.Tests
 		}
 
 		[Fact]
-		public void A_deleted_bonus_is_gone_and_an_edited_one_keeps_its_kind()
+		public void Bonuses_added_on_the_screen_are_changed_and_deleted_there_and_keep_their_kind()
 		{
 			var workType = new WorkTypeData { Guid = Guid.NewGuid(), Name = "Picking", Type = WorkTypeType.Picking };
 			db.Insert(workType);
 			OpenWorkType(workType.Guid);
-			detail.Save(new PickRateBonus { WorkTypeGuid = workType.Guid, Description = "Fast", IsWeightPerHour = true, WeightPerHour = 40, Type = BonusPayType.HourlyValue, Value = 2 });
-			detail.Save(new DateBonus { WorkTypeGuid = workType.Guid, Description = "Holiday", Date = new DateTime(2024, 12, 25), Type = BonusPayType.FixedValue, Value = 20 });
-			OpenWorkType(workType.Guid);
+			var fast = new PickRateBonus { WorkTypeGuid = workType.Guid, Description = "Fast", IsWeightPerHour = true, WeightPerHour = 40, Type = BonusPayType.HourlyValue, Value = 2 };
+			var holiday = new DateBonus { WorkTypeGuid = workType.Guid, Description = "Holiday", Date = new DateTime(2024, 12, 25), Type = BonusPayType.FixedValue, Value = 20 };
+			detail.Save(fast);
+			detail.Save(holiday);
 
-			var pickRate = (PickRateBonus)detail.Bonuses.Single(b => b.Description == "Fast");
-			pickRate.WeightPerHour = 45;
-			detail.Save(pickRate);
-			detail.Delete(detail.Bonuses.Single(b => b.Description == "Holiday"));
+			fast.WeightPerHour = 45;
+			detail.Save(fast);
+			detail.Delete(holiday);
 			OpenWorkType(workType.Guid);
 
 			var kept = Assert.IsType<PickRateBonus>(Assert.Single(detail.Bonuses));

@@ -26,10 +26,12 @@ namespace ValreTra.FarmManager.Configuration.Service
             var bonus = WorkTypeBonusBuilder.Build(request.WorkTypeBonus);
             
             // An empty Guid means a new bonus, so it gets a fresh Guid before insert and the
-            // tracked change carries that Guid.
+            // tracked change carries that Guid. It is written back onto the caller's bonus, so a
+            // later save or delete of it finds the row.
             if (bonus.Guid == Guid.Empty)
             {
                 bonus.Guid = Guid.NewGuid();
+                request.WorkTypeBonus.Guid = bonus.Guid;
                 Database.Insert(bonus);
                 tracker.Track(BuildInsertChange(bonus));
             }
