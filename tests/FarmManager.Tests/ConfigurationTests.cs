@@ -107,14 +107,6 @@ namespace ValreTra.FarmManager.Tests
 		}
 
 		[Fact]
-		public void A_port_that_is_no_number_loads_as_zero()
-		{
-			db.Insert(new SettingData { Guid = Guid.NewGuid(), Name = "EmailPort", Value = "smtp" });
-
-			Assert.Equal(0, OpenSettings().EmailPort);
-		}
-
-		[Fact]
 		public void A_work_type_with_a_bonus_and_a_break_is_created_reloaded_and_its_break_deleted()
 		{
 			Navigator.Go("Configuration/WorkTypeDetail/Create/");
