@@ -90,11 +90,11 @@ namespace ValreTra.FarmManager
 
          Container.Current.RegisterInstance<IWindowManager>(new WindowManager());
          Container.Current.RegisterInstance<IEventAggregator>(new EventAggregator());
-         Container.Current.Register<IDialogManager, DialogViewModel>(Lifestyle.Instance);
-         Container.Current.Register<IShellWindow, ShellViewModel>(Lifestyle.Instance);
-         Container.Current.Register<IMessageBox, MessageBoxViewModel>(Lifestyle.Instance);
-         Container.Current.Register<IKeychain, ApplicationDataKeychain>(Lifestyle.Instance);
-         Container.Current.Register<IAccountService, AccountService>(Lifestyle.Instance);
+         Container.Current.Register<IDialogManager, DialogViewModel>(Lifestyle.Singleton);
+         Container.Current.Register<IShellWindow, ShellViewModel>(Lifestyle.Singleton);
+         Container.Current.Register<IMessageBox, MessageBoxViewModel>(Lifestyle.Singleton);
+         Container.Current.Register<IKeychain, ApplicationDataKeychain>(Lifestyle.Singleton);
+         Container.Current.Register<IAccountService, AccountService>(Lifestyle.Singleton);
       }
 
       protected override object GetInstance(Type serviceType, string key)

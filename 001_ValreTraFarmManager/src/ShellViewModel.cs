@@ -4,6 +4,7 @@ using ValreTra.FarmManager.Extensions;
 using ValreTra.FarmManager.Infrastructure.Events;
 using ValreTra.FarmManager.Shell;
 using ValreTra.FarmManager.UI;
+using IEventAggregator = ValreTra.FarmManager.Infrastructure.Events.IEventAggregator;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media.Imaging;
@@ -68,7 +69,7 @@ namespace ValreTra.FarmManager
 
             Icon = Brand.Current.Icon.ToBitmap().ToBitmapImage();
             // The handler runs on the main thread because it changes bound properties.
-            eventAggregator.Subscribe<AccountSelected>(AccountSelected, ThreadOption.Main);
+            eventAggregator.Subscribe<AccountSelected>(AccountSelected, ThreadOption.UIThread);
 
             NavigationController = new NavigationController();
             NavigationController.ActivationProcessed += NavigationControllerOnActivationProcessed;

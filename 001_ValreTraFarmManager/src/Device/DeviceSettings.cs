@@ -41,8 +41,9 @@ namespace ValreTra.FarmManager.Device
             }
             finally
             {
-                // Close runs even when OpenRead returned false or threw.
-                localStore.Close();
+                // The store is closed even when reading threw; Dispose closes only a store that
+                // OpenRead opened, as closing one that isn't open throws.
+                localStore.Dispose();
             }
         }
 
@@ -91,8 +92,8 @@ namespace ValreTra.FarmManager.Device
         public void SaveString(string key, string entry)
         {
             // When the store cannot be opened for writing, the value is not saved and no error is
-            // reported.
-            if (localStore.OpenWrite(storeKey))
+            // reported. The other settings in the section are kept.
+            if (localStore.OpenWrite(storeKey, true))
             {
                 localStore.SetValue(key, entry);
                 localStore.Close();
@@ -101,7 +102,7 @@ namespace ValreTra.FarmManager.Device
 
         public void SaveInt(string key, int entry)
         {
-            if (localStore.OpenWrite(storeKey))
+            if (localStore.OpenWrite(storeKey, true))
             {
                 localStore.SetValue(key, entry.ToString());
                 localStore.Close();
@@ -110,7 +111,7 @@ namespace ValreTra.FarmManager.Device
 
         public void SaveBool(string key, bool entry)
         {
-            if (localStore.OpenWrite(storeKey))
+            if (localStore.OpenWrite(storeKey, true))
             {
                 // bool.ToString writes True or False, which bool.TryParse in AsBoolean reads back.
                 localStore.SetValue(key, entry.ToString());

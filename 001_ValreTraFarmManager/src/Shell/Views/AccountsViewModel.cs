@@ -1,5 +1,4 @@
 using ValreTra.FarmManager.Client;
-using ValreTra.FarmManager.Client.Model;
 using ValreTra.FarmManager.Shell.Service;
 using ValreTra.FarmManager.UI;
 using System;

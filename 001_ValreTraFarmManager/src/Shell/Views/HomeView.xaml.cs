@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 
 namespace ValreTra.FarmManager.Shell.Views
@@ -13,6 +14,17 @@ namespace ValreTra.FarmManager.Shell.Views
         public HomeView()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// A module's action button hands its action to the view model.
+        /// </summary>
+        private void ActionClick(object sender, RoutedEventArgs e)
+        {
+            if (DataContext is HomeViewModel model && (sender as FrameworkElement)?.DataContext is IHomeAction action)
+            {
+                model.ActionSelected(action);
+            }
         }
     }
 }
