@@ -92,7 +92,7 @@ namespace ValreTra.FarmManager.Device
         public void SaveString(string key, string entry)
         {
             // When the store cannot be opened for writing, the value is not saved and no error is
-            // reported. The other settings in the section are kept.
+            // reported.
             if (localStore.OpenWrite(storeKey, true))
             {
                 localStore.SetValue(key, entry);
