@@ -43,6 +43,15 @@ namespace ValreTra.FarmManager.Shell.Views
             IsAdding = true;
         }
 
+        /// <summary>
+        /// Opens the server settings. No account is selected yet, so the route is run directly
+        /// rather than through the Navigator's permission check.
+        /// </summary>
+        public void ServerSettings()
+        {
+            Routing.GetRouteInfo("Shell/Settings/Show").Execute();
+        }
+
         bool canOpen;
         public bool CanOpen
         {
