@@ -106,14 +106,14 @@ namespace ValreTra.FarmManager.Converters
             if (value is decimal)
             {
                 // Every unit other than Pound goes through ToKg.
-                if (targetunit != WeightUnit.Pound)
+                if (targetunit != WeightUnit.Lb)
                     return ((decimal)value).ToKg().ToWeightString(targetunit);
                 else
                     return ((decimal)value).ToLb().ToWeightString(targetunit);
             }
             if (value is double)
             {
-                if (targetunit != WeightUnit.Pound)
+                if (targetunit != WeightUnit.Lb)
                     return ((double)value).ToKg().ToWeightString(targetunit);
                 else
                     return ((double)value).ToLb().ToWeightString(targetunit);
