@@ -124,6 +124,7 @@ namespace ValreTra.FarmManager.Common
             if (!this.steps[this.StepIndex].Initialized)
             {
                 this.steps[this.StepIndex].Initialize();
+                this.steps[this.StepIndex].Initialized = true;
             }
 
             this.steps[this.StepIndex].Perform(this, direction);
