@@ -23,7 +23,7 @@ namespace ValreTra.FarmManager.Configuration.Views
         private BonusPayType payType;
         private WorkTypeBonusType type;
         private readonly List<DayOfWeek> dayOfWeeks = new List<DayOfWeek> {DayOfWeek.Sunday, DayOfWeek.Monday, DayOfWeek.Tuesday, DayOfWeek.Wednesday, DayOfWeek.Thursday, DayOfWeek.Friday, DayOfWeek.Saturday};
-        private readonly List<WorkTypeBonusType> types = new List<WorkTypeBonusType> {WorkTypeBonusType.Picking, WorkTypeBonusType.WeekDay, WorkTypeBonusType.Date};
+        private readonly List<WorkTypeBonusType> types = new List<WorkTypeBonusType> {WorkTypeBonusType.Picking, WorkTypeBonusType.Weekly, WorkTypeBonusType.Date};
         /// <summary>
         /// Order matters: BonusPayType maps positions 0-4 to pay types, so reordering or inserting
         /// here changes which pay type a label selects.
@@ -47,7 +47,7 @@ namespace ValreTra.FarmManager.Configuration.Views
             // unknown subtype leaves Type at its default.
             if (bonus is WeekDayBonus weekDayBonus)
             {
-                Type = WorkTypeBonusType.WeekDay;
+                Type = WorkTypeBonusType.Weekly;
                 DayOfWeek = weekDayBonus.DayOfWeek;
             }
             else if (bonus is DateBonus dateBonus)
@@ -151,7 +151,7 @@ namespace ValreTra.FarmManager.Configuration.Views
 
         public bool IsDayOfWeek
         {
-            get => Type == WorkTypeBonusType.WeekDay;
+            get => Type == WorkTypeBonusType.Weekly;
             set { }
         }
 
@@ -162,26 +162,26 @@ namespace ValreTra.FarmManager.Configuration.Views
         {
             // Index 2 ("Percentage") is the fallback, so any pay type not listed here shows as
             // Percentage.
-            get => BonusPayTypes[payType == Entities.BonusPayType.ProductPrice ? 0 : payType == Entities.BonusPayType.Fixed ? 1 : payType == Entities.BonusPayType.WeightUnit ? 3  : payType == Entities.BonusPayType.PerHour ? 4 : 2];
+            get => BonusPayTypes[payType == Entities.BonusPayType.ProductBonusPrice ? 0 : payType == Entities.BonusPayType.FixedValue ? 1 : payType == Entities.BonusPayType.WeightUnit ? 3  : payType == Entities.BonusPayType.HourlyValue ? 4 : 2];
             set
             {
                 // A label not in the list gives -1 and falls to Fixed, as does index 1.
                 switch (bonusPayTypes.IndexOf(value))
                 {
                     case 0:
-                        payType = Entities.BonusPayType.ProductPrice;
+                        payType = Entities.BonusPayType.ProductBonusPrice;
                         break;
                     case 2:
-                        payType = Entities.BonusPayType.Percent;
+                        payType = Entities.BonusPayType.Percentage;
                         break;
                     case 3:
                         payType = Entities.BonusPayType.WeightUnit;
                         break;
                     case 4:
-                        payType = Entities.BonusPayType.PerHour;
+                        payType = Entities.BonusPayType.HourlyValue;
                         break;
                     default:
-                        payType = Entities.BonusPayType.Fixed;
+                        payType = Entities.BonusPayType.FixedValue;
                         break;
                 }
                 NotifyOfPropertyChange(nameof(IsPercent));
@@ -191,16 +191,16 @@ namespace ValreTra.FarmManager.Configuration.Views
             }
         }
 
-        public bool IsPercent => payType == Entities.BonusPayType.Percent;
+        public bool IsPercent => payType == Entities.BonusPayType.Percentage;
 
         /// <summary>
         /// Fixed, per-hour and per-weight all take a plain amount, so they share the fixed-value
         /// input.
         /// </summary>
-        public bool IsFixedValue => payType == Entities.BonusPayType.Fixed || payType == Entities.BonusPayType.PerHour || payType == Entities.BonusPayType.WeightUnit;
+        public bool IsFixedValue => payType == Entities.BonusPayType.FixedValue || payType == Entities.BonusPayType.HourlyValue || payType == Entities.BonusPayType.WeightUnit;
 
-        public bool IsProductBonusPrice => payType == Entities.BonusPayType.ProductPrice;
-        public bool IsNotProductBonusPrice => payType != Entities.BonusPayType.ProductPrice;
+        public bool IsProductBonusPrice => payType == Entities.BonusPayType.ProductBonusPrice;
+        public bool IsNotProductBonusPrice => payType != Entities.BonusPayType.ProductBonusPrice;
 
         public DayOfWeek DayOfWeek { get; set; }
 
