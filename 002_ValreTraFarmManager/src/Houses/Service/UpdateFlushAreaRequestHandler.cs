@@ -98,11 +98,10 @@ namespace ValreTra.FarmManager.Houses.Service
             // and later flushes never see them.
             var cycleTotals=Database.Query<HouseTotalData>("SELECT * FROM HouseTotal where HTL_HCY_GUID=? order by HTL_DATE", request.HouseCycleGuid);
 
-            // Highest flush first: each pass sets every row on or after its date, so a lower flush
-            // processed afterwards overwrites those rows from its own earlier date onward. With
-            // flush 2 starting on the 10th and flush 1 on the 1st, rows from the 10th end up as
-            // flush 1.
-            foreach ( var flushDate in request.FlushDates.OrderByDescending(f => f.Item1) ) {
+            // Lowest flush first: each pass sets every row on or after its date, so a higher flush
+            // processed afterwards takes the rows from its own later date onward. With flush 1
+            // starting on the 1st and flush 2 on the 10th, rows from the 10th end up as flush 2.
+            foreach ( var flushDate in request.FlushDates.OrderBy(f => f.Item1) ) {
 
                 var date=flushDate.Item2;
                 var flush=flushDate.Item1;
