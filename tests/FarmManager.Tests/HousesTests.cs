@@ -29,6 +29,7 @@ namespace ValreTra.FarmManager.Tests
 
 		readonly IDatabase db;
 		readonly Guid farm;
+		int products;
 
 		public HousesTests()
 		{
@@ -315,7 +316,7 @@ namespace ValreTra.FarmManager.Tests
 
 		ProductData AddProduct(string name, decimal weight, decimal pickingValue, string category = null)
 		{
-			var product = new ProductData { Name = name, Weight = weight, PickingValue = pickingValue, Price = pickingValue * 2, PriceCurrency = "EUR", Category = category, Active = true, IsPicked = true };
+			var product = new ProductData { Name = name, Weight = weight, PickingValue = pickingValue, Price = pickingValue * 2, PriceCurrency = "EUR", Order = ++products, Category = category, Active = true, IsPicked = true };
 			Run<AddProductRequest, AddProductResponse>(new AddProductRequest { Product = product });
 			product.ProductAuditGuid = db.ExecuteScalar<Guid>("SELECT PRA_GUID FROM ProductAudit WHERE PRA_PRD_GUID = ?", product.Guid);
 			return product;
