@@ -1,5 +1,4 @@
 using ValreTra.FarmManager;
-using ValreTra.FarmManager.Common.Views;
 using ValreTra.FarmManager.Controls;
 using ValreTra.FarmManager.Houses.Controllers;
 using ValreTra.FarmManager.Houses.Data;

@@ -57,18 +57,18 @@ namespace ValreTra.FarmManager.Houses.Views
 
         static CycleViewOptions()
         {
-            YieldLb = new TotalWeight (WeightUnit.Pound);
-            YieldKg = new TotalWeight(WeightUnit.Kilogram);
-            YieldLbPerMeter = new YieldPerMetre(WeightUnit.Pound);
-            YieldKgPerMeter = new YieldPerMetre(WeightUnit.Kilogram);
-            YieldLbPerTonne = new YieldPerTonne(WeightUnit.Pound);
-            YieldKgPerTonne = new YieldPerTonne(WeightUnit.Kilogram);
+            YieldLb = new TotalWeight (WeightUnit.Lb);
+            YieldKg = new TotalWeight(WeightUnit.Kg);
+            YieldLbPerMeter = new YieldPerMetre(WeightUnit.Lb);
+            YieldKgPerMeter = new YieldPerMetre(WeightUnit.Kg);
+            YieldLbPerTonne = new YieldPerTonne(WeightUnit.Lb);
+            YieldKgPerTonne = new YieldPerTonne(WeightUnit.Kg);
             YieldPercentage = new YieldProductPercentage();
             YieldPickerPercentage = new YieldPickerPercentage();
-            PickedPricePerWeightLb = new PickingPricePerWeight(WeightUnit.Pound);
-            PickedPricePerWeightKg = new PickingPricePerWeight(WeightUnit.Kilogram);
-            SalePricePerWeightLb = new SalePricePerWeight(WeightUnit.Pound);
-            SalePricePerWeightKg = new SalePricePerWeight(WeightUnit.Kilogram);
+            PickedPricePerWeightLb = new PickingPricePerWeight(WeightUnit.Lb);
+            PickedPricePerWeightKg = new PickingPricePerWeight(WeightUnit.Kg);
+            SalePricePerWeightLb = new SalePricePerWeight(WeightUnit.Lb);
+            SalePricePerWeightKg = new SalePricePerWeight(WeightUnit.Kg);
             PickedPrice = new PickingPrice();
             SalePrice = new SalePrice();
             YieldProductUnits = new YieldProductUnits();
@@ -81,7 +81,7 @@ namespace ValreTra.FarmManager.Houses.Views
             // FarmConfiguration.WeightUnit does not alter this list.
             Options = new List<CycleViewOption>()
             {
-                FarmConfiguration.WeightUnit == WeightUnit.Pound ? YieldLb : YieldKg,
+                FarmConfiguration.WeightUnit == WeightUnit.Lb ? YieldLb : YieldKg,
                 YieldPercentage,
                 YieldPickerPercentage,
                 YieldProductUnits

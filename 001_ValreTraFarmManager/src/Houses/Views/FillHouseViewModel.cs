@@ -56,7 +56,7 @@ namespace ValreTra.FarmManager.Houses.Views
             {
                 // One supplier list is split by type so the compost and casing choices never mix.
                 CompostSuppliers = res.Suppliers.Where(s => s.Type == SupplierType.Compost).ToList();
-                CasingSuppliers = res.Suppliers.Where(s => s.Type == SupplierType.Casing).ToList();
+                CasingSuppliers = res.Suppliers.Where(s => s.Type == SupplierType.Peat).ToList();
             });
             this.cycleAdded = cycleAdded;
         }

@@ -1,19 +1,15 @@
 using CsvHelper;
 using ValreTra.FarmManager.Houses.Data;
-using ValreTra.FarmManager.Houses.Forms.Reports;
 using ValreTra.FarmManager.Houses.Service;
 using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Planning.Data;
 using ValreTra.FarmManager.Shell.Data;
 using ValreTra.FarmManager.UI;
-using ValreTra.FarmManager.Views;
-using ValreTra.FarmManager.Views.Forms;
 using Microsoft.Win32;
 using System.Windows;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
-using static ValreTra.FarmManager.Houses.Views.FlushSalesViewModel;
 
 namespace ValreTra.FarmManager.Houses.Views
 {

@@ -10,7 +10,6 @@ using System.Windows.Documents;
 using System.Windows.Media;
 using System.Windows.Shell;
 using Caliburn.Micro;
-using ValreTra.FarmManager.Common.Views;
 using ValreTra.FarmManager.Houses.Entities;
 using ValreTra.FarmManager.Houses.Service;
 using ValreTra.FarmManager.Infrastructure.ServiceLayer;

@@ -5,7 +5,7 @@ namespace ValreTra.FarmManager.Houses.Views
 {
     /// <summary>
     /// Total yield weight in one unit; the label is the lower-case enum name, for example a
-    /// Kilogram unit gives "Total kilogram".
+    /// Kg unit gives "Total kg".
     /// </summary>
     public class TotalWeight : CycleViewOption, IWeightViewOption
     {
@@ -31,7 +31,7 @@ namespace ValreTra.FarmManager.Houses.Views
     }
 
     /// <summary>
-    /// Yield per metre of bed area; a Pound unit gives the label "pound/m".
+    /// Yield per metre of bed area; an Lb unit gives the label "lb/m".
     /// </summary>
     public class YieldPerMetre : CycleViewOption, IWeightViewOption
     {
@@ -57,7 +57,7 @@ namespace ValreTra.FarmManager.Houses.Views
     }
 
     /// <summary>
-    /// Yield per tonne of compost; a Kilogram unit gives the label "kilogram/tonne".
+    /// Yield per tonne of compost; a Kg unit gives the label "kg/tonne".
     /// </summary>
     public class YieldPerTonne : CycleViewOption, IWeightViewOption
     {
