@@ -1,4 +1,3 @@
-using CsvHelper;
 using ValreTra.FarmManager.Houses.Data;
 using ValreTra.FarmManager.Houses.Service;
 using ValreTra.FarmManager.Infrastructure;

@@ -208,7 +208,7 @@ namespace ValreTra.FarmManager.Houses.Views
 
 			FlowDocument doc = HouseOverviewPrinter.Build(houses, FromDate.Value, ToDate.Value, total);
 			var printPreview = new PrintPreview();
-			printPreview.Show(doc, PageOrientation.Landscape);
+			printPreview.Show(doc, PageOrientation.Landscape, true);
 		}
 
 		public void PrintCategories()
@@ -218,7 +218,7 @@ namespace ValreTra.FarmManager.Houses.Views
 
 			FlowDocument doc = HouseOverviewPrinter.BuildCategories(houses, FromDate.Value, ToDate.Value, total);
 			var printPreview = new PrintPreview();
-			printPreview.Show(doc, PageOrientation.Landscape);
+			printPreview.Show(doc, PageOrientation.Landscape, true);
 		}
 
 		public int Compare(HouseTotalView x, HouseTotalView y)
