@@ -86,7 +86,7 @@ namespace ValreTra.FarmManager.Tests
 
 			view.Cycles = null;
 			Fill(AddHouse("House 2", 100), Day, 20m);
-			ServiceLocator.Current.GetInstance<IEventAggregator>().Publish(new HouseFilled());
+			Publish(new HouseFilled());
 			Until(() => view.Cycles != null);
 			Assert.Equal(new[] { "House 2", "House 1" }, view.Cycles.Select(c => c.HouseName));
 		}
