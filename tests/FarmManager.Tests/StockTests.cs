@@ -1,0 +1,354 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using ValreTra.FarmManager.Infrastructure;
+using ValreTra.FarmManager.Infrastructure.Data;
+using ValreTra.FarmManager.Infrastructure.ServiceLayer;
+using ValreTra.FarmManager.Picking.Data;
+using ValreTra.FarmManager.Picking.Service;
+using ValreTra.FarmManager.Shell;
+using ValreTra.FarmManager.Shell.Data;
+using ValreTra.FarmManager.Startup;
+using ValreTra.FarmManager.Stock.Data;
+using ValreTra.FarmManager.Stock.Entities;
+using ValreTra.FarmManager.Stock.Service;
+using ValreTra.FarmManager.Stock.Views;
+using ValreTra.FarmManager.UI;
+using Xunit;
+
+namespace ValreTra.FarmManager.Tests
+{
+	public class StockTests : IDisposable
+	{
+		readonly IDatabase db;
+
+		public StockTests()
+		{
+			db = TestApp.StartWithDatabase(new ModuleLoader().Load().ToArray());
+			// Changes are tracked into the outbound queue; the server is never reached.
+			ServiceLocator.Current.GetInstance<Client.IMobileServer>().SetServerName(new Client.MobileServerName("localhost:1", false));
+			new RegisterSyncStep().Initialize();
+			Container.Current.RegisterInstance<IHud>(new TestHud());
+			FarmConfiguration.Currency = "GBP";
+		}
+
+		public void Dispose() => db.Dispose();
+
+		/// <summary>
+		/// Sends a request through the dispatcher as the controllers do and waits for its answer.
+		/// </summary>
+		public static TResponse Run<TRequest, TResponse>(TRequest request) where TRequest : Request where TResponse : Response
+		{
+			var done = new ManualResetEventSlim();
+			TResponse response = null;
+			Exception error = null;
+			ServiceLocator.Current.GetInstance<IRequestDispatcher>().Execute<TRequest, TResponse>(request, (req, res, ex) =>
+			{
+				response = res;
+				error = ex;
+				done.Set();
+			});
+			Assert.True(done.Wait(TimeSpan.FromSeconds(20)));
+			Assert.Null(error);
+			return response;
+		}
+
+		public static T Open<T>(T view, string route) where T : class, IView
+		{
+			var viewInterface = typeof(T).GetInterfaces().First(i => i != typeof(IView) && typeof(IView).IsAssignableFrom(i));
+			typeof(IContainer).GetMethod("RegisterInstance").MakeGenericMethod(viewInterface).Invoke(Container.Current, new object[] { view });
+			Navigator.Go(route);
+			return view;
+		}
+
+		public static ProductData AddProduct(string name, decimal weight, decimal price = 0)
+		{
+			Run<AddProductRequest, AddProductResponse>(new AddProductRequest { Product = new ProductData { Name = name, Weight = weight, Price = price, Category = "Fruit" } });
+			return Run<GetProductsRequest, GetProductsResponse>(new GetProductsRequest()).Products.Single(p => p.Name == name);
+		}
+
+		public static ContactData AddContact(string name, ProductData product = null, decimal? price = null)
+		{
+			var contact = new ContactData { Name = name, Reference = name, Active = true, IsCustomer = true, SystemCode = name.ToUpper() };
+			if (product != null)
+				contact.Products.Add(new ContactProductData { ProductGuid = product.Guid, Value = price, Grade2Value = price / 2, Active = true });
+			Run<AddContactRequest, AddContactResponse>(new AddContactRequest(contact));
+			return Run<LoadContactRequest, LoadContactResponse>(new LoadContactRequest(contact.Guid)).Contact;
+		}
+
+		/// <summary>
+		/// Builds a one-line transaction priced from the contact's product, as the despatch screen does,
+		/// and saves it through the given screen action or the add request. Requests run one at a time
+		/// on the LOCAL queue, so a later Run sees what an action sent before it.
+		/// </summary>
+		public static StockTransactionData AddTransaction(ContactData contact, ProductData product, int quantity, DateTime date,
+			StockTransactionDirection direction = StockTransactionDirection.Out, StockTransactionStatus status = StockTransactionStatus.Pending,
+			string reference = null, Action<StockTransactionData> save = null)
+		{
+			var contactProduct = contact.Products.FirstOrDefault(p => p.ProductGuid == product.Guid);
+			var detail = new StockTransactionDetailData
+			{
+				ProductGuid = product.Guid, ContactProductGuid = contactProduct?.Guid, Quantity = quantity,
+				UnitWeight = product.Weight, UnitValue = contactProduct?.Value ?? 0, Pallet = "1"
+			};
+			var transaction = new StockTransactionData
+			{
+				ContactGuid = contact.Guid, Date = date, Direction = direction, Status = status, Currency = contact.Currency,
+				Reference = reference, Weight = detail.Weight
+			};
+			transaction.Details.Add(detail);
+			if (save != null)
+			{
+				save(transaction);
+				Settle();
+			}
+			else
+				Run<AddStockTransactionRequest, AddStockTransactionResponse>(new AddStockTransactionRequest(transaction));
+			return transaction;
+		}
+
+		/// <summary>
+		/// Waits until the requests sent before it are handled: the LOCAL queue runs one at a time.
+		/// </summary>
+		public static void Settle() => Run<GetStockTakesRequest, GetStockTakesResponse>(new GetStockTakesRequest());
+
+		public static StockTransactionData Load(Guid transaction) =>
+			Run<LoadStockTransactionRequest, LoadStockTransactionResponse>(new LoadStockTransactionRequest(transaction)).Transaction;
+
+		[Fact]
+		public void Contacts_are_listed_added_updated_and_deleted()
+		{
+			var product = AddProduct("Strawberries", 0.4m);
+			var contacts = Open(new TestContactsView(), "Stock/Contacts/Start");
+			contacts.WaitShown();
+			contacts.WaitShown();
+			Assert.Empty(contacts.Contacts);
+
+			var add = Open(new TestAddContactView(), "Stock/AddContact/Start");
+			add.WaitShown();
+			Assert.Equal("Strawberries", add.Products.Single().Name);
+			add.Add(new ContactData { Name = "Market", Reference = "MKT", Active = true, IsCustomer = true });
+			contacts.WaitShown();
+			var added = contacts.Contacts.Single();
+			Assert.Equal("GBP", added.Currency);
+
+			var update = Open(new TestUpdateContactView(), "Stock/UpdateContact/Start?guid=" + added.Guid);
+			update.WaitShown();
+			update.WaitShown();
+			update.Contact.Products.Add(new ContactProductData { ProductGuid = product.Guid, Value = 2.5m, Active = true });
+			update.SaveContact(update.Contact, new List<ContactProductData>());
+			contacts.WaitShown();
+			Assert.Equal(2.5m, contacts.Contacts.Single().Products.Single().Value);
+
+			contacts.DeleteContact(contacts.Contacts.Single());
+			contacts.WaitShown();
+			Assert.Empty(contacts.Contacts);
+			Assert.False(db.Get<ContactData>(added.Guid).Active);
+		}
+
+		[Fact]
+		public void A_despatch_is_recorded_with_a_generated_reference_then_updated_and_deleted()
+		{
+			var product = AddProduct("Strawberries", 0.4m);
+			var contact = AddContact("Market", product, 2m);
+			Run<Shell.Service.UpdateSettingRequest, Shell.Service.UpdateSettingResponse>(new Shell.Service.UpdateSettingRequest("Test device;DOCKET", "HF"));
+			var view = Open(new TestAddDispatchView(), "Stock/AddDispatch/Start");
+			view.WaitShown();
+			view.WaitShown();
+			Assert.False(view.Receipt);
+			Assert.Equal(string.Format("HF-{0:yy}{1:D3}01", DateTime.Now, DateTime.Now.DayOfYear), view.Reference);
+			Assert.Equal("Market", view.Customers.Single().Name);
+
+			var saved = AddTransaction(view.Customers.Single(), view.Products.Single(), 10, DateTime.Today, reference: view.Reference, save: view.Add);
+			view = Open(new TestAddDispatchView(), "Stock/AddDispatch/StartUpdate?transactionGuid=" + saved.Guid);
+			view.WaitShown();
+			view.WaitShown();
+			Assert.Equal(10, view.Transaction.Details.Single().Quantity);
+			Assert.Equal(20m, view.Transaction.Value);
+
+			view.Transaction.Details.Single().Quantity = 12;
+			view.Update(view.Transaction, new List<StockTransactionDetailData>(), new List<StockTransactionTotalData>());
+			Assert.Equal(12, Load(saved.Guid).Details.Single().Quantity);
+			view.Delete(view.Transaction);
+			Assert.Null(Load(saved.Guid));
+		}
+
+		[Fact]
+		public void The_despatch_list_totals_each_customer_by_weight_and_value_and_receipts_list_apart()
+		{
+			var product = AddProduct("Strawberries", 0.4m);
+			var market = AddContact("Market", product, 2m);
+			var shop = AddContact("Shop", product, 3m);
+			AddTransaction(market, product, 10, DateTime.Today.AddDays(-1));
+			AddTransaction(market, product, 5, DateTime.Today);
+			AddTransaction(shop, product, 20, DateTime.Today);
+			AddTransaction(shop, product, 7, DateTime.Today, StockTransactionDirection.In);
+			AddTransaction(shop, product, 9, DateTime.Today.AddDays(-10));
+
+			var despatches = Open(new TestDispatchView(), "Stock/Dispatch/Show");
+			despatches.Raise(DateTime.Today.AddDays(-2), DateTime.Today);
+			despatches.WaitShown();
+			Assert.Equal(new[] { 6m, 8m }, despatches.Totals.Select(t => t.Weight).OrderBy(w => w));
+			Assert.Equal(30m, despatches.Totals.Single(t => t.Name == "Market").Value);
+			Assert.Equal(60m, despatches.Totals.Single(t => t.Name == "Shop").Value);
+			Assert.Equal(35m, despatches.Total.ProductTotals.Sum(t => t.Quantity));
+			Assert.Equal(14m, despatches.Total.Weight);
+
+			var receipts = Open(new TestDispatchView(), "Stock/Dispatch/ShowReceipts");
+			receipts.Raise(DateTime.Today.AddDays(-2), DateTime.Today);
+			receipts.WaitShown();
+			Assert.Equal(7m, receipts.Totals.Single().ProductTotals.Single().Quantity);
+		}
+
+		[Fact]
+		public void A_despatch_record_is_shown_verified_and_then_neither_updated_nor_deleted_from_its_screen()
+		{
+			var product = AddProduct("Strawberries", 0.4m);
+			var saved = AddTransaction(AddContact("Market", product, 2m), product, 10, DateTime.Today);
+			var record = Open(new TestDespatchRecordView(), "Stock/DespatchRecord/Show?id=" + saved.Guid);
+			record.WaitShown();
+			record.WaitShown();
+			Assert.Equal(StockTransactionStatus.Pending, record.Record.Status);
+
+			record.VerifyAction(record.Record);
+			Settle();
+			Assert.Equal(StockTransactionStatus.Verified, db.Get<StockTransactionData>(saved.Guid).Status);
+			var edit = new TestAddDispatchView();
+			Container.Current.RegisterInstance<IAddDispatchView>(edit);
+			record.UpdateAction(Load(saved.Guid));
+			Assert.Equal(0, edit.Shows);
+
+			record.DeleteAction(record.Record);
+			Settle();
+			Assert.True(record.Closed);
+			Assert.Null(Load(saved.Guid));
+		}
+	}
+
+	public class TestHud : IHud
+	{
+		public void Show(bool allowInteraction = false) { }
+		public void Show(string status, bool allowInteraction = false) { }
+		public void Dismiss(Action action = null) { }
+		public void DismissWithSuccess(string message, Action action = null) { }
+		public void DismissWithError(string message, Action action = null) { }
+		public void ShowToast(string message, bool allowInteraction = false) { }
+	}
+
+	public class TestContactsView : TestView, IContactsView
+	{
+		public List<ContactData> Contacts;
+
+		public void Show(List<ContactData> contacts)
+		{
+			Contacts = contacts;
+			Show();
+		}
+
+		public Action<ContactData> DeleteContact { get; set; }
+		public Action<ContactData> UpdateContact { get; set; }
+		public Action AddContact { get; set; }
+	}
+
+	public class TestAddContactView : TestView, IAddContactView
+	{
+		public List<ProductData> Products;
+
+		public void Show(List<ProductData> products)
+		{
+			Products = products;
+			Show();
+		}
+
+		public Action<ContactData> Add { get; set; }
+	}
+
+	public class TestUpdateContactView : TestView, IUpdateContactView
+	{
+		public ContactData Contact;
+
+		public void Show(ContactData contact, List<ProductData> products)
+		{
+			Contact = contact;
+			Show();
+		}
+
+		public Action<ContactData, List<ContactProductData>> SaveContact { get; set; }
+		public Action<ContactData> DeleteContact { get; set; }
+		public Action<ContactData, DateTime, Action<bool>> BackdatePrices { get; set; }
+	}
+
+	public class TestAddDispatchView : TestView, IAddDispatchView
+	{
+		public bool Receipt;
+		public string Reference;
+		public StockTransactionData Transaction;
+		public List<ContactData> Customers;
+		public List<ProductData> Products;
+
+		public void Show(bool receipt, bool showValue)
+		{
+			Receipt = receipt;
+			Show();
+		}
+
+		public void Show(StockTransactionData transaction, bool showPrices)
+		{
+			Transaction = transaction;
+			Show();
+		}
+
+		/// <summary>
+		/// The reference comes last after products and customers, so its arrival shows the form filled.
+		/// </summary>
+		public void SetReference(string reference)
+		{
+			Reference = reference;
+			Show();
+		}
+
+		public void SetCustomers(List<ContactData> customers) => Customers = customers;
+		public void SetProducts(List<ProductData> products) => Products = products;
+		public void SetSelectedCustomer(Guid customerGuid) { }
+		public Action<StockTransactionData> Add { get; set; }
+		public Action<StockTransactionData, List<StockTransactionDetailData>, List<StockTransactionTotalData>> Update { get; set; }
+		public Action<StockTransactionData> Delete { get; set; }
+	}
+
+	public class TestDispatchView : TestView, IDispatchView
+	{
+		public List<StockTransactionTotal> Totals;
+		public StockTransactionTotal Total;
+
+		public void Show(bool showRecepts, bool showValueAllowed) { }
+
+		public void SetTransaction(List<StockTransactionTotal> transactions, StockTransactionTotal products)
+		{
+			Totals = transactions;
+			Total = products;
+			Show();
+		}
+
+		public event Action<DateTime, DateTime> Load;
+		public event Action<Guid> Display;
+
+		public void Raise(DateTime from, DateTime to) => Load(from, to);
+	}
+
+	public class TestDespatchRecordView : TestView, IDespatchRecordView
+	{
+		public StockTransactionData Record;
+
+		public void Show(StockTransactionData record)
+		{
+			Record = record;
+			Show();
+		}
+
+		public Action<StockTransactionData> DeleteAction { get; set; }
+		public Action<StockTransactionData> VerifyAction { get; set; }
+		public Action<StockTransactionData> UpdateAction { get; set; }
+		public Action<StockTransactionData> SaveGradingAction { get; set; }
+	}
+}
