@@ -33,7 +33,11 @@ namespace ValreTra.FarmManager.Tests
 			FarmConfiguration.Currency = "GBP";
 		}
 
-		public void Dispose() => db.Dispose();
+		public void Dispose()
+		{
+			Settle();
+			db.Dispose();
+		}
 
 		/// <summary>
 		/// Sends a request through the dispatcher as the controllers do and waits for its answer.
@@ -117,9 +121,9 @@ namespace ValreTra.FarmManager.Tests
 			Run<LoadStockTransactionRequest, LoadStockTransactionResponse>(new LoadStockTransactionRequest(transaction)).Transaction;
 
 		[Fact]
-		public void Contacts_are_listed_added_updated_and_deleted()
+		public void A_contact_added_on_its_screen_appears_in_the_contacts_list()
 		{
-			var product = AddProduct("Strawberries", 0.4m);
+			AddProduct("Strawberries", 0.4m);
 			var contacts = Open(new TestContactsView(), "Stock/Contacts/Start");
 			contacts.WaitShown();
 			contacts.WaitShown();
@@ -130,12 +134,22 @@ namespace ValreTra.FarmManager.Tests
 			Assert.Equal("Strawberries", add.Products.Single().Name);
 			add.Add(new ContactData { Name = "Market", Reference = "MKT", Active = true, IsCustomer = true });
 			contacts.WaitShown();
-			var added = contacts.Contacts.Single();
-			Assert.Equal("GBP", added.Currency);
+			Assert.Equal(("Market", "GBP"), (contacts.Contacts.Single().Name, contacts.Contacts.Single().Currency));
+			Assert.True(add.Closed);
+		}
 
-			var update = Open(new TestUpdateContactView(), "Stock/UpdateContact/Start?guid=" + added.Guid);
+		[Fact]
+		public void A_contacts_prices_are_updated_and_a_deleted_contact_leaves_the_list()
+		{
+			var product = AddProduct("Strawberries", 0.4m);
+			var contact = AddContact("Market");
+			var contacts = Open(new TestContactsView(), "Stock/Contacts/Start");
+			contacts.WaitShown();
+			contacts.WaitShown();
+			var update = Open(new TestUpdateContactView(), "Stock/UpdateContact/Start?guid=" + contact.Guid);
 			update.WaitShown();
 			update.WaitShown();
+
 			update.Contact.Products.Add(new ContactProductData { ProductGuid = product.Guid, Value = 2.5m, Active = true });
 			update.SaveContact(update.Contact, new List<ContactProductData>());
 			contacts.WaitShown();
@@ -144,7 +158,7 @@ namespace ValreTra.FarmManager.Tests
 			contacts.DeleteContact(contacts.Contacts.Single());
 			contacts.WaitShown();
 			Assert.Empty(contacts.Contacts);
-			Assert.False(db.Get<ContactData>(added.Guid).Active);
+			Assert.False(db.Get<ContactData>(contact.Guid).Active);
 		}
 
 		[Fact]
@@ -223,6 +237,157 @@ namespace ValreTra.FarmManager.Tests
 			Settle();
 			Assert.True(record.Closed);
 			Assert.Null(Load(saved.Guid));
+		}
+
+		StockData AddStockTake(ProductData product, int quantity, DateTime date)
+		{
+			var take = new StockData { Date = date, CreatedDate = DateTime.Now };
+			take.Details.Add(new StockDetailData { ProductGuid = product.Guid, Quantity = quantity, Pallet = "1" });
+			Run<AddStockTakeRequest, AddStockTakeResponse>(new AddStockTakeRequest(take));
+			return take;
+		}
+
+		[Fact]
+		public void A_stock_take_is_added_loaded_updated_and_deleted()
+		{
+			var product = AddProduct("Strawberries", 0.4m);
+			var overview = new TestStockOverviewView();
+			Container.Current.RegisterInstance<IStockOverviewView>(overview);
+			var view = Open(new TestStockTakeView(), "Stock/StockTake/Show");
+			Settle();
+			var take = new StockData { Date = DateTime.Today, CreatedDate = DateTime.Now };
+			take.Details.Add(new StockDetailData { ProductGuid = view.Products.Single().Guid, Quantity = 40, Pallet = "1" });
+			view.Add(take);
+			overview.WaitListed();
+
+			view = Open(new TestStockTakeView(), "Stock/StockTake/Show?id=" + take.Guid);
+			view.WaitShown();
+			view.WaitShown();
+			Assert.Equal("Strawberries", view.Stock.Details.Single().ProductName);
+			var removed = new List<StockDetailData>(view.Stock.Details);
+			view.Stock.Details.Clear();
+			view.Stock.Details.Add(new StockDetailData { ProductGuid = product.Guid, Quantity = 25, Pallet = "2" });
+			view.UpdateStock(view.Stock, removed);
+			overview.WaitListed();
+			Assert.Equal(25, Run<LoadStockTakeRequest, LoadStockTakeResponse>(new LoadStockTakeRequest(take.Guid)).Stock.Details.Single().Quantity);
+
+			view.DeleteStock(view.Stock);
+			overview.WaitListed();
+			Assert.Null(db.Get<StockData>(take.Guid));
+			Assert.Empty(db.Query<StockDetailData>("SELECT * FROM StockDetail"));
+		}
+
+		[Fact]
+		public void The_stock_overview_lists_the_takes_and_shows_the_movements_after_the_chosen_one()
+		{
+			var product = AddProduct("Strawberries", 0.4m);
+			var contact = AddContact("Market", product, 2m);
+			var take = AddStockTake(product, 100, DateTime.Today.AddDays(-3));
+			AddTransaction(contact, product, 30, DateTime.Today.AddDays(-3));
+			var view = Open(new TestStockOverviewView(), "Stock/StockOverview/Show");
+			view.WaitListed();
+			Assert.Equal(take.Guid, view.StockTakes.Single().Guid);
+
+			view.ShowCurrentStock(view.StockTakes.Single());
+			view.WaitShown();
+			Assert.Equal(100, view.Opening.Details.Single().Quantity);
+			Assert.Empty(view.Out);
+
+			AddTransaction(contact, product, 7, DateTime.Today.AddDays(-1), StockTransactionDirection.In);
+			view.WaitShown();
+			AddTransaction(contact, product, 10, DateTime.Today);
+			view.WaitShown();
+			Assert.Equal(7, view.In.Where(t => t.Reference != "Picking").Single().Totals.Single().Quantity);
+			Assert.Equal(10, view.Out.Single().Totals.Single().Quantity);
+		}
+
+		[Fact]
+		public void The_transaction_query_lists_one_row_per_product_of_each_transaction_in_the_direction()
+		{
+			var product = AddProduct("Strawberries", 0.4m);
+			var contact = AddContact("Market", product, 2m);
+			AddTransaction(contact, product, 10, DateTime.Today);
+			AddTransaction(contact, product, 4, DateTime.Today, StockTransactionDirection.In);
+			var view = Open(new TestStockTransactionQueryView(), "Stock/StockTransactionQuery/Show");
+
+			view.LoadRecords(DateTime.Today, DateTime.Today, StockTransactionDirection.Out);
+			view.WaitShown();
+			view.WaitShown();
+
+			var row = view.Details.Single();
+			Assert.Equal(("Market", "Strawberries", 10, 4m), (row.Customer, row.Product, row.Quantity, row.Weight));
+		}
+
+		[Fact]
+		public void Pending_invoices_are_raised_per_customer_and_then_no_longer_offered()
+		{
+			var product = AddProduct("Strawberries", 0.5m);
+			var contact = AddContact("Market", product, 2m);
+			AddTransaction(contact, product, 10, DateTime.Today, status: StockTransactionStatus.Verified);
+			AddTransaction(contact, product, 5, DateTime.Today.AddDays(-1), status: StockTransactionStatus.Verified);
+			var view = Open(new TestRaiseInvoiceView(), "Stock/RaiseInvoice/Start");
+			view.WaitShown();
+
+			view.Load(DateTime.Today.AddDays(-7), DateTime.Today, view.Customers.Single());
+			view.WaitShown();
+			var invoice = view.Invoices.Single();
+			Assert.Equal((30m, 7.5m, 2), (invoice.Value, invoice.Weight, invoice.Details.Count));
+
+			view.Raise(invoice);
+			view.Load(DateTime.Today.AddDays(-7), DateTime.Today, view.Customers.Single());
+			view.WaitShown();
+			Assert.Empty(view.Invoices);
+			Assert.All(db.Query<StockTransactionData>("SELECT * FROM StockTransaction"), t => Assert.Equal(StockTransactionStatus.Invoiced, t.Status));
+		}
+
+		[Theory]
+		[InlineData(StockTransactionStatus.Pending, false)]
+		[InlineData(StockTransactionStatus.Verified, true)]
+		[InlineData(StockTransactionStatus.Complete, true)]
+		[InlineData(StockTransactionStatus.Invoiced, false)]
+		public void Only_verified_transactions_not_yet_invoiced_are_offered_for_invoicing(StockTransactionStatus status, bool offered)
+		{
+			var product = AddProduct("Strawberries", 0.5m);
+			var contact = AddContact("Market", product, 2m);
+			AddTransaction(contact, product, 10, DateTime.Today, status: status);
+
+			var invoices = Run<LoadPendingInvoiceTransactionsRequest, LoadPendingInvoiceTransactionsResponse>(
+				new LoadPendingInvoiceTransactionsRequest { FromDate = DateTime.Today, ToDate = DateTime.Today }).Invoices;
+
+			Assert.Equal(offered, invoices.Any());
+		}
+
+		[Fact]
+		public void Backdated_prices_reprice_the_contacts_transactions_from_that_date()
+		{
+			var product = AddProduct("Strawberries", 0.4m);
+			var contact = AddContact("Market", product, 2m);
+			var older = AddTransaction(contact, product, 10, DateTime.Today.AddDays(-5));
+			var newer = AddTransaction(contact, product, 10, DateTime.Today.AddDays(-1));
+			var view = Open(new TestUpdateContactView(), "Stock/UpdateContact/Start?guid=" + contact.Guid);
+			view.WaitShown();
+			view.WaitShown();
+
+			view.Contact.Products.Single().Value = 3m;
+			var done = new ManualResetEventSlim();
+			view.BackdatePrices(view.Contact, DateTime.Today.AddDays(-2), ok => { Assert.True(ok); done.Set(); });
+
+			Assert.True(done.Wait(TimeSpan.FromSeconds(20)));
+			Assert.Equal(20m, Load(older.Guid).Value);
+			Assert.Equal(30m, Load(newer.Guid).Value);
+			Assert.Equal(3m, Load(newer.Guid).Details.Single().UnitValue);
+		}
+
+		[Fact]
+		public void Reference_numbers_count_up_through_the_day_under_the_devices_prefix()
+		{
+			Assert.Equal("", Run<GenerateReferenceNumberRequest, GenerateReferenceNumberResponse>(new GenerateReferenceNumberRequest()).Reference);
+			Run<Shell.Service.UpdateSettingRequest, Shell.Service.UpdateSettingResponse>(new Shell.Service.UpdateSettingRequest("Test device;DOCKET", "HF"));
+
+			var references = Enumerable.Range(0, 3).Select(i => Run<GenerateReferenceNumberRequest, GenerateReferenceNumberResponse>(new GenerateReferenceNumberRequest()).Reference).ToList();
+
+			var day = string.Format("HF-{0:yy}{1:D3}", DateTime.Now, DateTime.Now.DayOfYear);
+			Assert.Equal(new[] { day + "02", day + "03", day + "04" }, references);
 		}
 	}
 
@@ -350,5 +515,95 @@ namespace ValreTra.FarmManager.Tests
 		public Action<StockTransactionData> VerifyAction { get; set; }
 		public Action<StockTransactionData> UpdateAction { get; set; }
 		public Action<StockTransactionData> SaveGradingAction { get; set; }
+	}
+
+	public class TestStockOverviewView : TestView, IStockOverviewView
+	{
+		public List<StockData> StockTakes;
+		public StockData Opening;
+		public List<StockTransactionData> In;
+		public List<StockTransactionData> Out;
+
+		public void Show(List<StockData> stockTakes)
+		{
+			StockTakes = stockTakes;
+			Show();
+		}
+
+		/// <summary>
+		/// Opening the overview shows the screen, then the list of takes once it is loaded.
+		/// </summary>
+		public void WaitListed()
+		{
+			WaitShown();
+			WaitShown();
+		}
+
+		public void Show(StockData openingStock, List<StockTransactionData> stockInTransactions, List<StockTransactionData> stockOutTransactions,
+			StockData closingStock, List<ProductData> products)
+		{
+			(Opening, In, Out) = (openingStock, stockInTransactions, stockOutTransactions);
+			Show();
+		}
+
+		public void SetViewOption(ProductViewOption viewOption) { }
+		public Action<ProductViewOption> ViewOptionChanged { get; set; }
+		public Action<StockTransactionData> Display { get; set; }
+		public Action<StockData, StockData> StockSelected { get; set; }
+		public Action<StockData> ShowCurrentStock { get; set; }
+		public Action<StockData> DisplayStockTake { get; set; }
+	}
+
+	public class TestStockTakeView : TestView, IStockTakeView
+	{
+		public List<ProductData> Products;
+		public StockData Stock;
+
+		public void SetProducts(List<ProductData> products) => Products = products;
+
+		public void Show(StockData stock)
+		{
+			Stock = stock;
+			Show();
+		}
+
+		public void SetLastStockTakeInfo(string message) { }
+		public Action<StockData> Add { get; set; }
+		public Action<StockData> DeleteStock { get; set; }
+		public Action<StockData, List<StockDetailData>> UpdateStock { get; set; }
+	}
+
+	public class TestStockTransactionQueryView : TestView, IStockTransactionQueryView
+	{
+		public List<StockTransactionQueryDetail> Details;
+
+		public void Show(List<StockTransactionQueryDetail> details)
+		{
+			Details = details;
+			Show();
+		}
+
+		public Action<DateTime, DateTime, StockTransactionDirection> LoadRecords { get; set; }
+	}
+
+	public class TestRaiseInvoiceView : TestView, IRaiseInvoiceView
+	{
+		public List<ContactData> Customers;
+		public List<Invoice> Invoices;
+
+		public void Show(List<ContactData> customers)
+		{
+			Customers = customers;
+			Show();
+		}
+
+		public void Show(List<Invoice> transactions)
+		{
+			Invoices = transactions;
+			Show();
+		}
+
+		public Action<DateTime, DateTime, ContactData> Load { get; set; }
+		public Action<Invoice> Raise { get; set; }
 	}
 }
