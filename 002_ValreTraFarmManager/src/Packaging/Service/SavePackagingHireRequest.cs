@@ -56,6 +56,7 @@ namespace ValreTra.FarmManager.Packaging.Service
         public override SavePackagingHireResponse Handle(SavePackagingHireRequest request)
         {
             var hire = request.Record;
+            hire.FarmGuid = user.User.FarmGuid;
 
             var change = new Change();
 
