@@ -69,20 +69,20 @@ namespace ValreTra.FarmManager.Tests
 			view.WaitShown();
 			Assert.Equal("PUN", view.Types.Single().Code);
 
-			var punnet = new PackagingData { Description = "Punnet", SystemCode = "PUN", IsHired = "N" };
-			view.SavePackaging(punnet);
-			Settle();
-			view.SavePackagingLink(new PackagingProductLinkData { PackagingGuid = punnet.Guid, ProductGuid = product.Guid, Factor = 8 });
-			punnet.Description = "Punnet 400g";
-			view.SavePackaging(punnet);
-			view = Open(new TestPackagingView(), "Packaging/Packaging/Start");
+			view.SavePackaging(new PackagingData { Description = "Punnet", SystemCode = "PUN", IsHired = "N" });
 			view.WaitShown();
+			view.SavePackagingLink(new PackagingProductLinkData { PackagingGuid = view.Packaging.Single().Guid, ProductGuid = product.Guid, Factor = 8 });
 			view.WaitShown();
-			var link = view.Packaging.Single(p => p.Description == "Punnet 400g").ProductLinks.Single();
-			Assert.Equal(("Strawberries", 8m), (link.Product.Name, link.Factor));
+			view.Packaging.Single().Description = "Punnet 400g";
+			view.SavePackaging(view.Packaging.Single());
+			view.WaitShown();
+			var link = view.Packaging.Single().ProductLinks.Single();
+			Assert.Equal(("Punnet 400g", "Strawberries", 8m), (view.Packaging.Single().Description, link.Product.Name, link.Factor));
 
 			view.DeletePackagingLink(link);
-			Assert.Empty(Run<GetPackagingRequest, GetPackagingResponse>(new GetPackagingRequest()).Packaging.Single().ProductLinks);
+			view.WaitShown();
+			Assert.Empty(view.Packaging.Single().ProductLinks);
+			Assert.Empty(db.Query<PackagingProductLinkData>("SELECT * FROM PackagingProductLink"));
 		}
 
 		[Fact]

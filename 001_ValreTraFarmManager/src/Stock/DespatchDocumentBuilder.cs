@@ -329,7 +329,7 @@ namespace ValreTra.FarmManager.Stock
                     }
                     contentGroup.Rows.Add(row);
                     first = false;
-                    totals[currency] += d.Value;
+                    totals[currency] += d.Value ?? 0;
                 }
                 // Reset so the next transaction prints its own header fields.
                 first = true;

@@ -11,6 +11,14 @@ namespace ValreTra.FarmManager.Shell
         }
 
         public string Ref { get; private set; }
+
+        /// <summary>
+        /// The name shown for the option, which is its stored value.
+        /// </summary>
+        public string Name
+        {
+            get { return Ref; }
+        }
     }
 
     /// <summary>

@@ -43,7 +43,7 @@ namespace ValreTra.FarmManager.Stock.Views
         public void Show(StockTransactionData transaction, bool showValue)
         {
             this.transaction = transaction;
-            Receipt = transaction.Direction == StockTransactionDirection.Receipt;
+            Receipt = transaction.Direction == StockTransactionDirection.In;
             Despatch = !Receipt;
             ShowPrice = showValue;
             Reference = transaction.Reference;
@@ -210,10 +210,10 @@ namespace ValreTra.FarmManager.Stock.Views
             stockTransactionData.ContactGuid = SelectedCustomer.Guid;
             stockTransactionData.Currency = SelectedCustomer.Currency;
             stockTransactionData.Date = Date;
-            stockTransactionData.Direction = Receipt ? StockTransactionDirection.Receipt : StockTransactionDirection.Despatch;
+            stockTransactionData.Direction = Receipt ? StockTransactionDirection.In : StockTransactionDirection.Out;
             stockTransactionData.Reference = Reference;
             stockTransactionData.Notes = Notes;
-            stockTransactionData.Status = StockTransactionStatus.Posted;
+            stockTransactionData.Status = StockTransactionStatus.Pending;
             // Details and running weight and value are rebuilt from AddedProducts on every save,
             // so they always match the grid and never double up on repeated saves of the same
             // object.
@@ -278,7 +278,7 @@ namespace ValreTra.FarmManager.Stock.Views
                 // Quantity is cast to int before being added, so any fractional part of a line's
                 // quantity is dropped from the total.
                 total.Quantity += (int)detail.Quantity;
-                total.GradeTotalValue += detail.Value;
+                total.GradeTotalValue += detail.Value ?? 0;
 
 
                 stockTransactionData.Weight += detail.Weight;

@@ -5,7 +5,6 @@ using System.Printing;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Media;
-using ValreTra.FarmManager.Common.Data;
 using ValreTra.FarmManager.Common.Service;
 using ValreTra.FarmManager.Printing;
 using ValreTra.FarmManager.Shell.Views;
@@ -78,10 +77,10 @@ namespace ValreTra.FarmManager.Stock.Views
 			shell.ShowInContentPanel(this, true);
 
 			// Invoiced and Verified records are locked against delete and update. Verify is
-			// allowed only from Draft.
+			// allowed only from Pending.
 			CanDelete = (record.Status != StockTransactionStatus.Invoiced) && (record.Status != StockTransactionStatus.Verified);
 			CanUpdate = (record.Status != StockTransactionStatus.Invoiced) && (record.Status != StockTransactionStatus.Verified);
-			CanVerify = (record.Status == StockTransactionStatus.Draft);
+			CanVerify = (record.Status == StockTransactionStatus.Pending);
 
 			// The sheet is built only after ProductTotals is assigned, because the second table
 			// reads the ProductTotals property rather than record.Totals. If the assignment moved
@@ -374,7 +373,7 @@ namespace ValreTra.FarmManager.Stock.Views
 				var action = VerifyAction;
 				// The status is checked again here because it may have changed while the sign-in
 				// prompt was open.
-				if (action != null && data != null && data.Status == StockTransactionStatus.Draft)
+				if (action != null && data != null && data.Status == StockTransactionStatus.Pending)
 				{
 					// The status is set before the action runs, so the action receives the record
 					// already marked Verified.
@@ -524,10 +523,10 @@ namespace ValreTra.FarmManager.Stock.Views
 					else tc.ApplyBorder(1, 0, 0, 0);
 					tr.Cells.Add(tc);
 				}
-				var tc2 = new TableCell(new Paragraph(new Run(d.ProductName))) { ColumnSpan = 4};
-				if (tr.Cells.Count > 0) tc2.ApplyBorder(0.2, 0, 0, 0);
-				else tc2.ApplyBorder(1, 0, 0, 0);
-				tr.Cells.Add(tc2);
+				var tc3 = new TableCell(new Paragraph(new Run(d.ProductName))) { ColumnSpan = 4};
+				if (tr.Cells.Count > 0) tc3.ApplyBorder(0.2, 0, 0, 0);
+				else tc3.ApplyBorder(1, 0, 0, 0);
+				tr.Cells.Add(tc3);
 				// When crate size and crate count are both present and positive, this shows "size
 				// x count"; for example, size 12 and 5 crates shows "12x5". Otherwise it shows the
 				// plain quantity in the UI culture.
@@ -615,10 +614,10 @@ namespace ValreTra.FarmManager.Stock.Views
 					else tc.ApplyBorder(1, 0, 0, 0);
 					tr.Cells.Add(tc);
 				}
-				var tc2 = new TableCell(new Paragraph(new Run(d.ProductName))) { ColumnSpan = 4 };
-				if (tr.Cells.Count > 0) tc2.ApplyBorder(0.2, 0, 0, 0);
-				else tc2.ApplyBorder(1, 0, 0, 0);
-				tr.Cells.Add(tc2);
+				var tc3 = new TableCell(new Paragraph(new Run(d.ProductName))) { ColumnSpan = 4 };
+				if (tr.Cells.Count > 0) tc3.ApplyBorder(0.2, 0, 0, 0);
+				else tc3.ApplyBorder(1, 0, 0, 0);
+				tr.Cells.Add(tc3);
 				if (hasGrading)
 				{
 					tr.Cells.Add(new TableCell(new Paragraph(new Run((d.CrateQuantity > 0 && d.CrateSize > 0)

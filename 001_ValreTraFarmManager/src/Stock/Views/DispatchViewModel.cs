@@ -4,13 +4,11 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using SolmeNia.Cropchamp.UI;
 using ValreTra.FarmManager.Common.Service;
 using ValreTra.FarmManager.Houses.Entities;
 using ValreTra.FarmManager.Printing;
 using ValreTra.FarmManager.Stock.Data;
 using ValreTra.FarmManager.Stock.Entities;
-using ValreTra.FarmManager.Stock.Repositories;
 using ValreTra.FarmManager.UI;
 
 namespace ValreTra.FarmManager.Stock.Views

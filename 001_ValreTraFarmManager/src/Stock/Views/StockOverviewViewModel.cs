@@ -86,7 +86,7 @@ namespace ValreTra.FarmManager.Stock.Views
 			SelectedItemIndex = -1;
 			// The selection index is reset before showing, so returning to the screen starts with
 			// no highlighted row.
-			shell.ResetContentPanel(trackHistory: true);
+			shell.ResetContentPanel(true);
             shell.ShowInContentPanel(this, true);
         }
 

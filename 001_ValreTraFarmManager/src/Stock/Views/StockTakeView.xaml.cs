@@ -1,15 +1,10 @@
 using System.Windows;
 using System.Windows.Controls;
-using ValreTra.FarmManager.Contents;
 using ValreTra.FarmManager.Controls;
-using ValreTra.FarmManager.DeliveryWizard;
 using ValreTra.FarmManager.Picking.Data;
 using ValreTra.FarmManager.Shell;
 using ValreTra.FarmManager.Stock.Data;
-using ValreTra.FarmManager.Stock.Display;
 using ValreTra.FarmManager.Stock.Service;
-using ValreTra.FarmManager.Stock.Tasks;
-using ValreTra.FarmManager.Support;
 using ValreTra.FarmManager.UI;
 
 namespace ValreTra.FarmManager.Stock.Views

@@ -3,18 +3,11 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using ValreTra.FarmManager.Controls;
-using ValreTra.FarmManager.DeliveryWizard;
-using ValreTra.FarmManager.Factories;
-using ValreTra.FarmManager.Handling.Service;
 using ValreTra.FarmManager.Picking.Data;
 using ValreTra.FarmManager.Shell;
 using ValreTra.FarmManager.Stock.Data;
-using ValreTra.FarmManager.Stock.Data.Lines;
-using ValreTra.FarmManager.Stock.Display;
 using ValreTra.FarmManager.Stock.Entities;
 using ValreTra.FarmManager.Stock.Service;
-using ValreTra.FarmManager.Support;
-using ValreTra.FarmManager.Support.Services;
 using ValreTra.FarmManager.UI;
 
 namespace ValreTra.FarmManager.Stock.Views

@@ -1,11 +1,7 @@
 using System.Collections.Generic;
-using System.ComponentModel.Composition;
 using System.Windows;
 using System.Windows.Controls;
 using ValreTra.FarmManager.Controls;
-using ValreTra.FarmManager.Service;
-using ValreTra.FarmManager.Services;
-using ValreTra.FarmManager.Utilities;
 
 namespace ValreTra.FarmManager.Stock.Views
 {

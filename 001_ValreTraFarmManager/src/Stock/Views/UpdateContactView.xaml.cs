@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Controls;
-using ValreTra.FarmManager.Support;
 
 namespace ValreTra.FarmManager.Stock.Views
 {

@@ -9,7 +9,7 @@ namespace ValreTra.FarmManager.Packaging.Controllers
 {
   /// <summary>
   /// Lists packaging with its product links and the container types, and saves the packaging and
-  /// links the view adds, changes or removes.
+  /// links the view adds, changes or removes, showing the stored packaging again after each.
   /// </summary>
   public class PackagingController : UI.Controller<IPackagingView>
   {
@@ -31,6 +31,11 @@ namespace ValreTra.FarmManager.Packaging.Controllers
         View.SetupSystemProducts(res.ProductTypes);
       });
 
+      Load();
+    }
+
+    private void Load()
+    {
       dispatcher.Execute(new GetPackagingRequest(), (req, res, ex) =>
       {
         if (!IsViewAssigned || ex != null)
@@ -57,26 +62,17 @@ namespace ValreTra.FarmManager.Packaging.Controllers
 
     private void SavePackaging(PackagingData packaging)
     {
-      dispatcher.Execute(new SavePackagingRequest(packaging), (req, res, ex) =>
-      {
-
-      });
+      dispatcher.Execute(new SavePackagingRequest(packaging), (req, res, ex) => Load());
     }
 
     private void SavePackagingLink(PackagingProductLinkData link)
     {
-      dispatcher.Execute(new SavePackagingLinkRequest(link), (req, res, ex) =>
-      {
-
-      });
+      dispatcher.Execute(new SavePackagingLinkRequest(link), (req, res, ex) => Load());
     }
 
     private void DeletePackagingLink(PackagingProductLinkData link)
     {
-      dispatcher.Execute(new DeletePackagingLinkRequest(link), (req, res, ex) =>
-      {
-
-      });
+      dispatcher.Execute(new DeletePackagingLinkRequest(link), (req, res, ex) => Load());
     }
   }
 }

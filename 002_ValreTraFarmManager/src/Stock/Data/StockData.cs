@@ -31,6 +31,16 @@ namespace ValreTra.FarmManager.Stock.Data
 
         public string Notes { get; set; }
 
+        /// <summary>
+        /// The take's date and whether it was counted at the start or the end of the day, for lists
+        /// and captions.
+        /// </summary>
+        [Ignore]
+        public string Display
+        {
+            get { return string.Format("{0:d} {1}", Date, StartOfDay ? "start of day" : "end of day"); }
+        }
+
         [Ignore]
         public List<StockDetailData> Details { get; private set; }
     }
