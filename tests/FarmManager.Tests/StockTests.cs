@@ -302,6 +302,20 @@ namespace ValreTra.FarmManager.Tests
 		}
 
 		[Fact]
+		public void The_stock_overviews_view_option_is_kept_for_the_next_time()
+		{
+			var view = Open(new TestStockOverviewView(), "Stock/StockOverview/Show");
+			view.WaitListed();
+			Assert.Same(ProductViewOptions.Punnets, view.Option);
+
+			view.ViewOptionChanged(ProductViewOptions.Crates);
+			view = Open(new TestStockOverviewView(), "Stock/StockOverview/Show");
+			view.WaitListed();
+
+			Assert.Same(ProductViewOptions.Crates, view.Option);
+		}
+
+		[Fact]
 		public void The_transaction_query_lists_one_row_per_product_of_each_transaction_in_the_direction()
 		{
 			var product = AddProduct("Strawberries", 0.4m);
@@ -546,7 +560,9 @@ namespace ValreTra.FarmManager.Tests
 			Show();
 		}
 
-		public void SetViewOption(ProductViewOption viewOption) { }
+		public ProductViewOption Option;
+
+		public void SetViewOption(ProductViewOption viewOption) => Option = viewOption;
 		public Action<ProductViewOption> ViewOptionChanged { get; set; }
 		public Action<StockTransactionData> Display { get; set; }
 		public Action<StockData, StockData> StockSelected { get; set; }
