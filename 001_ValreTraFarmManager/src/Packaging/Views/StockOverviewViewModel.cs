@@ -11,5 +11,11 @@ namespace ValreTra.FarmManager.Packaging.Views
         public StockOverviewViewModel()
         {
         }
+
+        public override void Show()
+        {
+            base.Show();
+            shell.ShowInContentPanel(this, true);
+        }
     }
 }
