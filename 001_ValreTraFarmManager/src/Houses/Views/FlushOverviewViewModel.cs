@@ -1,12 +1,9 @@
-using CsvHelper;
 using ValreTra.FarmManager.Houses.Data;
 using ValreTra.FarmManager.Houses.Service;
 using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Infrastructure.ServiceLayer;
-using ValreTra.FarmManager.Search.Service;
 using ValreTra.FarmManager.UI;
 using Microsoft.Win32;
-using Microsoft.Xaml.Behaviors.Layout;
 using System;
 using System.Collections.Generic;
 using System.Windows;

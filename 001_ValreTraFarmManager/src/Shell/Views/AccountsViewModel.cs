@@ -1,5 +1,4 @@
 using ValreTra.FarmManager.Client;
-using ValreTra.FarmManager.Client.Model;
 using ValreTra.FarmManager.Shell.Service;
 using ValreTra.FarmManager.UI;
 using System;
@@ -42,6 +41,15 @@ namespace ValreTra.FarmManager.Shell.Views
         public void Add()
         {
             IsAdding = true;
+        }
+
+        /// <summary>
+        /// Opens the server settings. No account is selected yet, so the route is run directly
+        /// rather than through the Navigator's permission check.
+        /// </summary>
+        public void ServerSettings()
+        {
+            Routing.GetRouteInfo("Shell/Settings/Show").Execute();
         }
 
         bool canOpen;
