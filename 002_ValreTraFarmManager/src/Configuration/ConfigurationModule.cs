@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using ValreTra.FarmManager.Client;
 using ValreTra.FarmManager.Common.Modularity;
 using ValreTra.FarmManager.Common.Service;
 using ValreTra.FarmManager.Configuration.Data;
@@ -21,8 +20,6 @@ namespace ValreTra.FarmManager.Configuration
 		public override void Initialize()
 		{
 			Container.Current.Register<IDbSchema, ConfigurationSchema>(Lifestyle.Transient, typeof(ConfigurationSchema).ToString());
-			// Built on each use, so a send goes to the server configured at that moment.
-			Container.Current.Register<IEmailService, EmailService>(Lifestyle.Transient);
 		}
 
 		public override void Start()
