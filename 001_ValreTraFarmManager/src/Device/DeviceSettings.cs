@@ -41,8 +41,9 @@ namespace ValreTra.FarmManager.Device
             }
             finally
             {
-                // Close runs even when OpenRead returned false or threw.
-                localStore.Close();
+                // The store is closed even when reading threw; Dispose closes only a store that
+                // OpenRead opened, as closing one that isn't open throws.
+                localStore.Dispose();
             }
         }
 
