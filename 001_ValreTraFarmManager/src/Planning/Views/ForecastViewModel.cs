@@ -49,7 +49,7 @@ namespace ValreTra.FarmManager.Planning.Views
             this.TotalItems = new QueryableCollectionView(totals);
             // unitType starts at 1 (lb). Setting IsKg here moves it to 0 when the configuration is
             // in kg and leaves both consistent otherwise.
-            this.IsKg = FarmConfiguration.WeightUnit == WeightUnit.KG;
+            this.IsKg = FarmConfiguration.WeightUnit == WeightUnit.Kg;
         }
 
         public Action<DateTime, DateTime> SubmitAction
@@ -392,12 +392,12 @@ namespace ValreTra.FarmManager.Planning.Views
             // before it is passed on. The kg-on-screen / lb-configured case multiplies by LbsInKg,
             // and the opposite case divides. When screen and configuration agree the value passes
             // through unchanged.
-            if (this.isKg && FarmConfiguration.WeightUnit == WeightUnit.LB)
+            if (this.isKg && FarmConfiguration.WeightUnit == WeightUnit.Lb)
             {
                 quantity = quantity * WeightExtensions.LbsInKg;
             }
 
-            if (!this.isKg && FarmConfiguration.WeightUnit == WeightUnit.KG)
+            if (!this.isKg && FarmConfiguration.WeightUnit == WeightUnit.Kg)
             {
                 quantity = quantity / WeightExtensions.LbsInKg;
             }
