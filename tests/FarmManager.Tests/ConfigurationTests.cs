@@ -217,7 +217,7 @@ namespace ValreTra.FarmManager.Tests
 			home.WaitShown();
 
 			var configuration = home.Actions.Single(a => a.Name == "CONFIGURATION").Actions;
-			Assert.Equal(new[] { "CONFIGURATION_WORKTYPES", "SETTINGS", "PICKING_PICKERS", "PICKING_PRODUCTS", "HOUSES" }, configuration.Select(a => a.Name));
+			Assert.Equal(new[] { "CONFIGURATION_WORKTYPES", "SETTINGS", "PICKING_PICKERS", "PICKING_PRODUCTS", "HOUSES", "CROP_PLAN_SETUP" }, configuration.Select(a => a.Name));
 			Assert.Equal("SETTINGS_DESCRIPTION", configuration[1].Description);
 			configuration[1].Execute();
 			settings.WaitShown();
@@ -231,7 +231,7 @@ namespace ValreTra.FarmManager.Tests
 			var actions = new ConfigurationModule().GetChildActions();
 
 			Assert.DoesNotContain(actions, a => a.Name == "SETTINGS");
-			Assert.Equal(4, actions.Count);
+			Assert.Equal(5, actions.Count);
 		}
 	}
 
