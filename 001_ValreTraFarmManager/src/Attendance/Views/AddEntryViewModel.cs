@@ -25,12 +25,12 @@ namespace ValreTra.FarmManager.Attendance.Views
         private AttendanceViewModel.WorkTypeCategory workTypeCategory;
         private AttendanceViewModel.AttendanceTypeCategory attendanceTypeCategory;
         private Action<TimeData, bool> addTimeEntry;
-        private Action<Attendance> addAttendance;
+        private Action<Data.Attendance> addAttendance;
         private Guid? house;
         private bool allowedShowHouses;
         private bool showHouses;
 
-        public void Show(Action<TimeData, bool> addTimeEntry, Action<Attendance> addAttendance, DateTime date, AttendanceViewModel.PickerResource picker, DateTime start, DateTime end, List<AttendanceViewModel.PickerResource> pickers, List<AttendanceViewModel.WorkTypeCategory> worktypes, List<AttendanceViewModel.AttendanceTypeCategory> attendanceTypeCategories, List<HouseData> houses, bool allowedShowHouses)
+        public void Show(Action<TimeData, bool> addTimeEntry, Action<Data.Attendance> addAttendance, DateTime date, AttendanceViewModel.PickerResource picker, DateTime start, DateTime end, List<AttendanceViewModel.PickerResource> pickers, List<AttendanceViewModel.WorkTypeCategory> worktypes, List<AttendanceViewModel.AttendanceTypeCategory> attendanceTypeCategories, List<HouseData> houses, bool allowedShowHouses)
         {
             this.addTimeEntry = addTimeEntry;
             this.addAttendance = addAttendance;
@@ -240,7 +240,7 @@ namespace ValreTra.FarmManager.Attendance.Views
             if (!CanAdd) return;
             if (IsAttendance)
             {
-                Attendance at = new Attendance();
+                Data.Attendance at = new Data.Attendance();
                 at.AttendanceType = AttendanceTypeCategory.AttendanceType;
                 at.Date = Date.Date;
                 at.Picker = PickerResource.Picker;

@@ -53,7 +53,7 @@ namespace ValreTra.FarmManager.Attendance.Views
 
             // Houses are shown only when allowed by the caller and the entry's category is a work
             // type of the glasshouse kind; any other category gives false.
-            this.ShowHouses = this.allowedShowHouses && (this.appointment.Category as AttendanceViewModel.WorkTypeCategory)?.WorkType.Type == ValreTra.FarmManager.Configuration.Data.WorkTypeType.InGlasshouse;
+            this.ShowHouses = this.allowedShowHouses && (this.appointment.Category as AttendanceViewModel.WorkTypeCategory)?.WorkType.Type == ValreTra.FarmManager.Configuration.Data.WorkTypeType.Picking;
 
             this.Start = appointment.TimeEntry.StartTime;
             this.End = appointment.TimeEntry.EndTime;
