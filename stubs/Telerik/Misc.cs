@@ -1,5 +1,5 @@
-// Stand-in for Telerik UI for WPF (not served by any package registry here): theming, collection helpers and
-// exporting an element to an image. Only the members the app uses.
+// Stand-in for Telerik UI for WPF (not served by any package registry here): theming, collection helpers, a
+// delegate command and exporting an element to an image. Only the members the app uses.
 using System;
 using System.Collections;
 using System.IO;
@@ -64,6 +64,29 @@ namespace Telerik.Windows.Controls
         {
             list.Clear();
         }
+    }
+
+    /// <summary>
+    /// A command that runs the given action with its parameter; it can always execute.
+    /// </summary>
+    public class DelegateCommand : System.Windows.Input.ICommand
+    {
+        private readonly Action<object> execute;
+
+        public DelegateCommand(Action<object> execute)
+        {
+            this.execute = execute;
+        }
+
+        public event EventHandler CanExecuteChanged
+        {
+            add { }
+            remove { }
+        }
+
+        public bool CanExecute(object parameter) => true;
+
+        public void Execute(object parameter) => execute(parameter);
     }
 }
 

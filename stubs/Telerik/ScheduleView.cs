@@ -1,37 +1,87 @@
 // Stand-in for Telerik UI for WPF (not served by any package registry here): the schedule view, its appointments,
-// categories and resources, and the event arguments of its dialogs. Only the members the app uses; nothing is
-// drawn.
+// categories and resources, and the events of its dialogs and appointments with their arguments. Only the
+// members the app uses; nothing is drawn.
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 
 namespace Telerik.Windows.Controls
 {
     /// <summary>
     /// The schedule view. Its visible range is the day of CurrentDate; setting CurrentDate raises
-    /// VisibleRangeChanged.
+    /// VisibleRangeChanged and runs VisibleRangeChangedCommand with the new range. The sources
+    /// are held for binding, and the dialog and appointment events are declared for the views to
+    /// handle; as nothing is drawn, the user raises none of them.
     /// </summary>
     public class RadScheduleView : Control
     {
-        private DateTime currentDate = DateTime.Today;
+        public static readonly DependencyProperty CurrentDateProperty =
+            DependencyProperty.Register("CurrentDate", typeof(DateTime), typeof(RadScheduleView),
+                new FrameworkPropertyMetadata(DateTime.Today, (d, e) => ((RadScheduleView)d).OnVisibleRangeChanged()));
+
+        public static readonly DependencyProperty VisibleRangeChangedCommandProperty =
+            DependencyProperty.Register("VisibleRangeChangedCommand", typeof(ICommand), typeof(RadScheduleView));
+
+        public static readonly DependencyProperty AppointmentsSourceProperty =
+            DependencyProperty.Register("AppointmentsSource", typeof(IEnumerable), typeof(RadScheduleView));
+
+        public static readonly DependencyProperty ResourceTypesSourceProperty =
+            DependencyProperty.Register("ResourceTypesSource", typeof(IEnumerable), typeof(RadScheduleView));
+
+        public static readonly DependencyProperty CategoriesSourceProperty =
+            DependencyProperty.Register("CategoriesSource", typeof(IEnumerable), typeof(RadScheduleView));
 
         public event EventHandler VisibleRangeChanged;
+        public event EventHandler<ShowDialogEventArgs> ShowDialog;
+        public event EventHandler<AppointmentCreatingEventArgs> AppointmentCreating;
+        public event EventHandler<AppointmentEditingEventArgs> AppointmentEditing;
+        public event EventHandler<AppointmentEditedEventArgs> AppointmentEdited;
+        public event EventHandler<AppointmentDeletingEventArgs> AppointmentDeleting;
 
         public ObservableCollection<ViewDefinitionBase> ViewDefinitions { get; } = new ObservableCollection<ViewDefinitionBase>();
 
         public DateTime CurrentDate
         {
-            get { return currentDate; }
-            set
-            {
-                currentDate = value;
-                VisibleRangeChanged?.Invoke(this, EventArgs.Empty);
-            }
+            get { return (DateTime)GetValue(CurrentDateProperty); }
+            set { SetValue(CurrentDateProperty, value); }
+        }
+
+        public ICommand VisibleRangeChangedCommand
+        {
+            get { return (ICommand)GetValue(VisibleRangeChangedCommandProperty); }
+            set { SetValue(VisibleRangeChangedCommandProperty, value); }
+        }
+
+        public IEnumerable AppointmentsSource
+        {
+            get { return (IEnumerable)GetValue(AppointmentsSourceProperty); }
+            set { SetValue(AppointmentsSourceProperty, value); }
+        }
+
+        public IEnumerable ResourceTypesSource
+        {
+            get { return (IEnumerable)GetValue(ResourceTypesSourceProperty); }
+            set { SetValue(ResourceTypesSourceProperty, value); }
+        }
+
+        public IEnumerable CategoriesSource
+        {
+            get { return (IEnumerable)GetValue(CategoriesSourceProperty); }
+            set { SetValue(CategoriesSourceProperty, value); }
         }
 
         public DateSpan VisibleRange => new DateSpan(CurrentDate.Date, CurrentDate.Date.AddDays(1));
+
+        private void OnVisibleRangeChanged()
+        {
+            VisibleRangeChanged?.Invoke(this, EventArgs.Empty);
+            VisibleRangeChangedCommand?.Execute(VisibleRange);
+        }
     }
 
     /// <summary>

@@ -60,6 +60,18 @@ namespace ValreTra.FarmManager.Attendance.Views
             }
         }
 
+        // The schedule view's dialog and appointment events go to the view model's handlers of the
+        // same kind.
+        private void ScheduleView_OnShowDialog(object sender, ShowDialogEventArgs e) => vm?.ShowDialog(e);
+
+        private void ScheduleView_OnAppointmentCreating(object sender, AppointmentCreatingEventArgs e) => vm?.Create(e);
+
+        private void ScheduleView_OnAppointmentEditing(object sender, AppointmentEditingEventArgs e) => vm?.Edit(e);
+
+        private void ScheduleView_OnAppointmentEdited(object sender, AppointmentEditedEventArgs e) => vm?.Edited(e);
+
+        private void ScheduleView_OnAppointmentDeleting(object sender, AppointmentDeletingEventArgs e) => vm?.Delete(e);
+
         private void ScheduleViewBase_OnVisibleRangeChanged(object sender, EventArgs e)
         {
             if (!(DataContext is AttendanceViewModel vm) || !vm.MinDate.HasValue) return;

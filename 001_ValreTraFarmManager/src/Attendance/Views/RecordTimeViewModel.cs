@@ -5,7 +5,6 @@ namespace ValreTra.FarmManager.Attendance.Views
     using ValreTra.FarmManager.Picking.Data;
     using ValreTra.FarmManager.Picking.Service;
     using ValreTra.FarmManager.UI;
-    using ValreTra.FarmManager.UI.Controls;
     using System;
     using System.Collections.Generic;
     using System.Linq;
