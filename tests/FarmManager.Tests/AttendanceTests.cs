@@ -19,6 +19,7 @@ using ValreTra.FarmManager.Shell.Service;
 using ValreTra.FarmManager.Startup;
 using ValreTra.FarmManager.UI;
 using Xunit;
+using static ValreTra.FarmManager.Tests.TestApp;
 
 namespace ValreTra.FarmManager.Tests
 {
@@ -32,10 +33,7 @@ namespace ValreTra.FarmManager.Tests
 
 		public AttendanceTests()
 		{
-			db = TestApp.StartWithDatabase(new ModuleLoader().Load().ToArray());
-			// Saved changes are queued for a server that isn't there.
-			ServiceLocator.Current.GetInstance<IMobileServer>().SetServerName(new MobileServerName("127.0.0.1:9", false));
-			new RegisterSyncStep().Initialize();
+			db = StartWithAllModules();
 			var farm = ServiceLocator.Current.GetInstance<IUserService>().User.FarmGuid;
 			picking = new WorkTypeData { Guid = Guid.NewGuid(), FarmGuid = farm, Name = "Picking", Type = WorkTypeType.Picking };
 			db.Insert(picking);
@@ -54,22 +52,6 @@ namespace ValreTra.FarmManager.Tests
 		{
 			Container.Current.RegisterInstance<TView>(view);
 			Navigator.Go(route);
-		}
-
-		static TResponse Run<TRequest, TResponse>(TRequest request) where TRequest : Request where TResponse : Response
-		{
-			var done = new ManualResetEventSlim();
-			TResponse response = null;
-			Exception error = null;
-			ServiceLocator.Current.GetInstance<IRequestDispatcher>().Execute<TRequest, TResponse>(request, (req, res, ex) =>
-			{
-				response = res;
-				error = ex;
-				done.Set();
-			});
-			Assert.True(done.Wait(TimeSpan.FromSeconds(10)));
-			Assert.Null(error);
-			return response;
 		}
 
 		static void Setting(string key, string value) => Run<UpdateSettingRequest, UpdateSettingResponse>(new UpdateSettingRequest(key, value));

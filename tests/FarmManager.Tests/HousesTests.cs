@@ -20,6 +20,7 @@ using ValreTra.FarmManager.Shell.Service;
 using ValreTra.FarmManager.Startup;
 using ValreTra.FarmManager.UI;
 using Xunit;
+using static ValreTra.FarmManager.Tests.TestApp;
 
 namespace ValreTra.FarmManager.Tests
 {
@@ -33,11 +34,7 @@ namespace ValreTra.FarmManager.Tests
 
 		public HousesTests()
 		{
-			var modules = new ModuleLoader().Load();
-			IModule M(string name) => modules.First(m => m.GetType().Name == name);
-			db = TestApp.StartWithDatabase(M("ShellModule"), M("PickingModule"), M("ConfigurationModule"), M("HousesModule"));
-			ServiceLocator.Current.GetInstance<Client.IMobileServer>().SetServerName(new Client.MobileServerName("127.0.0.1:9"));
-			new RegisterSyncStep().Initialize();
+			db = StartWithAllModules();
 			farm = ServiceLocator.Current.GetInstance<IUserService>().User.FarmGuid;
 		}
 
@@ -234,33 +231,6 @@ namespace ValreTra.FarmManager.Tests
 			Assert.Equal(new[] { ("House 1", 40m), ("House 2", 10m) }, view.Totals.Select(t => (t.HouseName, t.Weight)));
 			Assert.Equal(new[] { ("Closed cup", 50m), ("Open", 50m) }, view.Totals[0].Products.Select(p => (p.ProductName, p.Percentage)));
 			Assert.Equal(40m, view.Totals[0].Prices["EUR"].Weight);
-		}
-
-		static TResponse Run<TRequest, TResponse>(TRequest request) where TRequest : Request where TResponse : Response
-		{
-			var done = new ManualResetEventSlim();
-			TResponse response = null;
-			Exception error = null;
-			ServiceLocator.Current.GetInstance<IRequestDispatcher>().Execute<TRequest, TResponse>(request, (req, res, ex) =>
-			{
-				response = res;
-				error = ex;
-				done.Set();
-			});
-			Assert.True(done.Wait(TimeSpan.FromSeconds(20)), typeof(TRequest).Name + " got no answer");
-			if (error != null)
-				throw new Exception(typeof(TRequest).Name + " failed", error);
-			return response;
-		}
-
-		static void Until(Func<bool> condition)
-		{
-			var end = DateTime.Now.AddSeconds(20);
-			while (!condition())
-			{
-				Assert.True(DateTime.Now < end, "the view was not given what the test waits for");
-				Thread.Sleep(10);
-			}
 		}
 
 		static void Publish<T>(T message) => ServiceLocator.Current.GetInstance<IEventAggregator>().Publish(message);

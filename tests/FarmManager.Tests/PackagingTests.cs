@@ -12,6 +12,7 @@ using ValreTra.FarmManager.Stock.Data;
 using ValreTra.FarmManager.UI;
 using Xunit;
 using static ValreTra.FarmManager.Tests.StockTests;
+using static ValreTra.FarmManager.Tests.TestApp;
 
 namespace ValreTra.FarmManager.Tests
 {
@@ -21,9 +22,7 @@ namespace ValreTra.FarmManager.Tests
 
 		public PackagingTests()
 		{
-			db = TestApp.StartWithDatabase(new ModuleLoader().Load().ToArray());
-			ServiceLocator.Current.GetInstance<Client.IMobileServer>().SetServerName(new Client.MobileServerName("localhost:1", false));
-			new RegisterSyncStep().Initialize();
+			db = StartWithAllModules();
 		}
 
 		public void Dispose()

@@ -19,6 +19,7 @@ using ValreTra.FarmManager.Shell.Data;
 using ValreTra.FarmManager.Startup;
 using ValreTra.FarmManager.UI;
 using Xunit;
+using static ValreTra.FarmManager.Tests.TestApp;
 using PickingRecord = ValreTra.FarmManager.Picking.Data.PickedQuantity;
 
 namespace ValreTra.FarmManager.Tests
@@ -30,42 +31,11 @@ namespace ValreTra.FarmManager.Tests
 
 		public PickingTests()
 		{
-			var modules = new ModuleLoader().Load();
-			IModule M(string name) => modules.First(m => m.GetType().Name == name);
-			db = TestApp.StartWithDatabase(M("ShellModule"), M("PickingModule"), M("ConfigurationModule"), M("HousesModule"), M("AttendanceModule"));
-			ServiceLocator.Current.GetInstance<Client.IMobileServer>().SetServerName(new Client.MobileServerName("127.0.0.1:9"));
-			new RegisterSyncStep().Initialize();
+			db = StartWithAllModules();
 			farm = ServiceLocator.Current.GetInstance<IUserService>().User.FarmGuid;
 		}
 
 		public void Dispose() => db.Dispose();
-
-		internal static TResponse Run<TRequest, TResponse>(TRequest request) where TRequest : Request where TResponse : Response
-		{
-			var done = new ManualResetEventSlim();
-			TResponse response = null;
-			Exception error = null;
-			ServiceLocator.Current.GetInstance<IRequestDispatcher>().Execute<TRequest, TResponse>(request, (req, res, ex) =>
-			{
-				response = res;
-				error = ex;
-				done.Set();
-			});
-			Assert.True(done.Wait(TimeSpan.FromSeconds(20)), typeof(TRequest).Name + " got no answer");
-			if (error != null)
-				throw new Exception(typeof(TRequest).Name + " failed", error);
-			return response;
-		}
-
-		internal static void Until(Func<bool> condition)
-		{
-			var end = DateTime.Now.AddSeconds(20);
-			while (!condition())
-			{
-				Assert.True(DateTime.Now < end, "the view was not given what the test waits for");
-				Thread.Sleep(10);
-			}
-		}
 
 		PickerData AddPicker(string sticker, string name, Guid? workType = null)
 		{

@@ -17,6 +17,7 @@ using ValreTra.FarmManager.Startup;
 using ValreTra.FarmManager.Stock.Data;
 using ValreTra.FarmManager.UI;
 using Xunit;
+using static ValreTra.FarmManager.Tests.TestApp;
 
 namespace ValreTra.FarmManager.Tests
 {
@@ -29,32 +30,11 @@ namespace ValreTra.FarmManager.Tests
 
 		public PlanningTests()
 		{
-			var modules = new ModuleLoader().Load();
-			IModule M(string name) => modules.First(m => m.GetType().Name == name);
-			db = TestApp.StartWithDatabase(M("ShellModule"), M("PickingModule"), M("HousesModule"), M("StockModule"), M("PlanningModule"), M("ConfigurationModule"));
-			ServiceLocator.Current.GetInstance<Client.IMobileServer>().SetServerName(new Client.MobileServerName("127.0.0.1:9"));
-			new RegisterSyncStep().Initialize();
+			db = StartWithAllModules();
 			farm = ServiceLocator.Current.GetInstance<IUserService>().User.FarmGuid;
 		}
 
 		public void Dispose() => db.Dispose();
-
-		static TResponse Run<TRequest, TResponse>(TRequest request) where TRequest : Request where TResponse : Response
-		{
-			var done = new ManualResetEventSlim();
-			TResponse response = null;
-			Exception error = null;
-			ServiceLocator.Current.GetInstance<IRequestDispatcher>().Execute<TRequest, TResponse>(request, (req, res, ex) =>
-			{
-				response = res;
-				error = ex;
-				done.Set();
-			});
-			Assert.True(done.Wait(TimeSpan.FromSeconds(20)), typeof(TRequest).Name + " got no answer");
-			if (error != null)
-				throw new Exception(typeof(TRequest).Name + " failed", error);
-			return response;
-		}
 
 		static CropPlanDetail Detail(int day, int flush, decimal yield, decimal cups = 0) =>
 			new CropPlanDetail { DayOfCrop = day, Flush = flush, Yield = yield, WhiteCups = cups, WhiteButtons = yield - cups };

@@ -16,6 +16,7 @@ using ValreTra.FarmManager.Stock.Service;
 using ValreTra.FarmManager.Stock.Views;
 using ValreTra.FarmManager.UI;
 using Xunit;
+using static ValreTra.FarmManager.Tests.TestApp;
 
 namespace ValreTra.FarmManager.Tests
 {
@@ -25,10 +26,7 @@ namespace ValreTra.FarmManager.Tests
 
 		public StockTests()
 		{
-			db = TestApp.StartWithDatabase(new ModuleLoader().Load().ToArray());
-			// Changes are tracked into the outbound queue; the server is never reached.
-			ServiceLocator.Current.GetInstance<Client.IMobileServer>().SetServerName(new Client.MobileServerName("localhost:1", false));
-			new RegisterSyncStep().Initialize();
+			db = StartWithAllModules();
 			Container.Current.RegisterInstance<IHud>(new TestHud());
 			FarmConfiguration.Currency = "GBP";
 		}
@@ -37,33 +35,6 @@ namespace ValreTra.FarmManager.Tests
 		{
 			Settle();
 			db.Dispose();
-		}
-
-		/// <summary>
-		/// Sends a request through the dispatcher as the controllers do and waits for its answer.
-		/// </summary>
-		public static TResponse Run<TRequest, TResponse>(TRequest request) where TRequest : Request where TResponse : Response
-		{
-			var done = new ManualResetEventSlim();
-			TResponse response = null;
-			Exception error = null;
-			ServiceLocator.Current.GetInstance<IRequestDispatcher>().Execute<TRequest, TResponse>(request, (req, res, ex) =>
-			{
-				response = res;
-				error = ex;
-				done.Set();
-			});
-			Assert.True(done.Wait(TimeSpan.FromSeconds(20)));
-			Assert.Null(error);
-			return response;
-		}
-
-		public static T Open<T>(T view, string route) where T : class, IView
-		{
-			var viewInterface = typeof(T).GetInterfaces().First(i => i != typeof(IView) && typeof(IView).IsAssignableFrom(i));
-			typeof(IContainer).GetMethod("RegisterInstance").MakeGenericMethod(viewInterface).Invoke(Container.Current, new object[] { view });
-			Navigator.Go(route);
-			return view;
 		}
 
 		public static ProductData AddProduct(string name, decimal weight, decimal price = 0)

@@ -1,13 +1,17 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Threading;
 using ValreTra.FarmManager.Common;
 using ValreTra.FarmManager.Common.Modularity;
 using ValreTra.FarmManager.Common.Service;
+using ValreTra.FarmManager.Client;
 using ValreTra.FarmManager.Device;
 using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Infrastructure.Data;
 using ValreTra.FarmManager.Infrastructure.Events;
+using ValreTra.FarmManager.Infrastructure.ServiceLayer;
 using ValreTra.FarmManager.Startup;
 using ValreTra.FarmManager.UI;
 using Xunit;
@@ -56,6 +60,59 @@ namespace ValreTra.FarmManager.Tests
 				module.Initialize();
 			new InitializeDatabaseStep().Initialize();
 			return Container.Current.Resolve<IDatabase>();
+		}
+
+		/// <summary>
+		/// Every module as ModuleLoader lists them, and the sync components as RegisterSyncStep
+		/// registers them: saved changes are queued for a server that is never reached.
+		/// </summary>
+		public static IDatabase StartWithAllModules()
+		{
+			var db = StartWithDatabase(new ModuleLoader().Load().ToArray());
+			ServiceLocator.Current.GetInstance<IMobileServer>().SetServerName(new MobileServerName("127.0.0.1:9"));
+			new RegisterSyncStep().Initialize();
+			return db;
+		}
+
+		/// <summary>
+		/// Sends a request through the dispatcher and waits for its response.
+		/// </summary>
+		public static TResponse Run<TRequest, TResponse>(TRequest request) where TRequest : Request where TResponse : Response
+		{
+			var done = new ManualResetEventSlim();
+			TResponse response = null;
+			Exception error = null;
+			ServiceLocator.Current.GetInstance<IRequestDispatcher>().Execute<TRequest, TResponse>(request, (req, res, ex) =>
+			{
+				response = res;
+				error = ex;
+				done.Set();
+			});
+			Assert.True(done.Wait(TimeSpan.FromSeconds(20)), typeof(TRequest).Name + " got no answer");
+			if (error != null)
+				throw new Exception(typeof(TRequest).Name + " failed", error);
+			return response;
+		}
+
+		public static void Until(Func<bool> condition)
+		{
+			var end = DateTime.Now.AddSeconds(20);
+			while (!condition())
+			{
+				Assert.True(DateTime.Now < end, "the view was not given what the test waits for");
+				Thread.Sleep(10);
+			}
+		}
+
+		/// <summary>
+		/// Puts the test view in place of the view its interface names, then follows the route.
+		/// </summary>
+		public static T Open<T>(T view, string route) where T : class, IView
+		{
+			var viewInterface = typeof(T).GetInterfaces().First(i => i != typeof(IView) && typeof(IView).IsAssignableFrom(i));
+			typeof(IContainer).GetMethod("RegisterInstance").MakeGenericMethod(viewInterface).Invoke(Container.Current, new object[] { view });
+			Navigator.Go(route);
+			return view;
 		}
 	}
 
