@@ -176,23 +176,6 @@ namespace ValreTra.FarmManager.Tests
 			db.Dispose();
 		}
 
-		public class TestWorkTypeDetailView : TestView, IWorkTypeDetailView
-		{
-			public WorkTypeData WorkType;
-
-			public void Show(WorkTypeData workType, List<IWorkTypeBonus> bonus, List<WorkTypeBreakData> breaks, List<WorkTypeData> workTypes)
-			{
-				WorkType = workType;
-				Show();
-			}
-
-			public event Action<IWorkTypeBonus> SaveBonus;
-			public event Action<WorkTypeBreakData> SaveBreak;
-			public event Action<WorkTypeData> SaveWorkType;
-			public event Action<IWorkTypeBonus> DeleteBonus;
-			public event Action<WorkTypeBreakData> DeleteBreak;
-		}
-
 		public class Receiver
 		{
 			public System.Collections.Generic.List<string> Received { get; } = new System.Collections.Generic.List<string>();
