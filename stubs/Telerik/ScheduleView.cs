@@ -15,7 +15,7 @@ namespace Telerik.Windows.Controls
     /// <summary>
     /// The schedule view. Its visible range is the day of CurrentDate; setting CurrentDate raises
     /// VisibleRangeChanged and runs VisibleRangeChangedCommand with the new range. The sources
-    /// are held for binding, and the dialog and appointment events are declared for the views to
+    /// and the selected appointment are held for binding, and the dialog and appointment events are declared for the views to
     /// handle; as nothing is drawn, the user raises none of them.
     /// </summary>
     public class RadScheduleView : Control
@@ -35,6 +35,9 @@ namespace Telerik.Windows.Controls
 
         public static readonly DependencyProperty CategoriesSourceProperty =
             DependencyProperty.Register("CategoriesSource", typeof(IEnumerable), typeof(RadScheduleView));
+
+        public static readonly DependencyProperty SelectedAppointmentProperty =
+            DependencyProperty.Register("SelectedAppointment", typeof(object), typeof(RadScheduleView));
 
         public event EventHandler VisibleRangeChanged;
         public event EventHandler<ShowDialogEventArgs> ShowDialog;
@@ -73,6 +76,12 @@ namespace Telerik.Windows.Controls
         {
             get { return (IEnumerable)GetValue(CategoriesSourceProperty); }
             set { SetValue(CategoriesSourceProperty, value); }
+        }
+
+        public object SelectedAppointment
+        {
+            get { return GetValue(SelectedAppointmentProperty); }
+            set { SetValue(SelectedAppointmentProperty, value); }
         }
 
         public DateSpan VisibleRange => new DateSpan(CurrentDate.Date, CurrentDate.Date.AddDays(1));

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Caliburn.Micro;
+using Telerik.Windows.Controls;
 using ValreTra.FarmManager.Houses.Data;
 using ValreTra.FarmManager.Infrastructure.ServiceLayer;
 using ValreTra.FarmManager.Picking.Data;
@@ -12,9 +13,10 @@ using ValreTra.FarmManager.UI;
 namespace ValreTra.FarmManager.Planning.Views
 {
     /// <summary>
-    /// The house plan: one row per house, day and product type with the estimated and the picked
-    /// weight, for the houses and product types ticked in the filters. The selected row's day opens
-    /// the daily estimate editor, and its cycle can be laid out again from a crop plan.
+    /// The house plan: one appointment per house, day and product type with the estimated and the
+    /// picked weight, for the houses and product types ticked in the filters. The selected
+    /// appointment's day opens the daily estimate editor, and its cycle can be laid out again from a
+    /// crop plan.
     /// </summary>
     public class HousePlanViewModel : ViewModelBase, IHousePlanView
     {
@@ -23,8 +25,8 @@ namespace ValreTra.FarmManager.Planning.Views
         private List<HouseEstimate> actuals = new List<HouseEstimate>();
         private List<FilterItem> houses = new List<FilterItem>();
         private List<FilterItem> productTypes = new List<FilterItem>();
-        private List<HousePlanRow> rows = new List<HousePlanRow>();
-        private HousePlanRow selectedRow;
+        private List<HousePlanAppointment> appointments = new List<HousePlanAppointment>();
+        private HousePlanAppointment selectedAppointment;
         private List<CropPlan> cropPlans = new List<CropPlan>();
         private CropPlan selectedCropPlan;
         private DateTime fromDate;
@@ -64,12 +66,12 @@ namespace ValreTra.FarmManager.Planning.Views
 
         public void Setup(List<ProductType> productTypes)
         {
-            ProductTypes = productTypes.Select(t => new FilterItem(t.Code, t.Description, BuildRows)).ToList();
+            ProductTypes = productTypes.Select(t => new FilterItem(t.Code, t.Description, BuildAppointments)).ToList();
         }
 
         public void Setup(List<HouseData> houses)
         {
-            Houses = houses.Select(h => new FilterItem(h.Guid.ToString(), h.Name, BuildRows)).ToList();
+            Houses = houses.Select(h => new FilterItem(h.Guid.ToString(), h.Name, BuildAppointments)).ToList();
         }
 
         public Action<DateTime, DateTime> LoadData { get; set; }
@@ -78,14 +80,14 @@ namespace ValreTra.FarmManager.Planning.Views
         {
             this.estimates = estimates ?? new List<HouseEstimate>();
             this.actuals = actuals ?? new List<HouseEstimate>();
-            BuildRows();
+            BuildAppointments();
         }
 
         /// <summary>
         /// Estimates and actuals meet on house, day and type. A weight is per tonne times the
         /// cycle's compost weight plus per metre times its area.
         /// </summary>
-        private void BuildRows()
+        private void BuildAppointments()
         {
             var houseNames = Houses.ToDictionary(h => h.Key, h => h.Name);
             var typeNames = ProductTypes.ToDictionary(t => t.Key, t => t.Name);
@@ -95,20 +97,24 @@ namespace ValreTra.FarmManager.Planning.Views
             var all = estimates.Select(e => new { Item = e, Estimate = Weight(e), Actual = 0m })
                 .Concat(actuals.Select(a => new { Item = a, Estimate = 0m, Actual = Weight(a) }));
 
-            Rows = all
+            Appointments = all
                 .Where(x => !hiddenHouses.Contains(x.Item.HouseGuid.ToString()) && !hiddenTypes.Contains(x.Item.Type ?? string.Empty))
                 .GroupBy(x => new { x.Item.HouseGuid, x.Item.Date, x.Item.Type })
-                .Select(g => new HousePlanRow
+                .Select(g =>
                 {
-                    HouseGuid = g.Key.HouseGuid,
-                    House = houseNames.TryGetValue(g.Key.HouseGuid.ToString(), out var house) ? house : string.Empty,
-                    Date = g.Key.Date,
-                    Product = g.Key.Type != null && typeNames.TryGetValue(g.Key.Type, out var type) ? type : g.Key.Type,
-                    Estimate = decimal.Round(g.Sum(x => x.Estimate), 1),
-                    Actual = decimal.Round(g.Sum(x => x.Actual), 1),
-                    Cycle = g.First().Item.Cycle
+                    var house = houseNames.TryGetValue(g.Key.HouseGuid.ToString(), out var name) ? name : string.Empty;
+                    var product = g.Key.Type != null && typeNames.TryGetValue(g.Key.Type, out var type) ? type : g.Key.Type;
+                    return new HousePlanAppointment
+                    {
+                        HouseGuid = g.Key.HouseGuid,
+                        House = house,
+                        Start = g.Key.Date,
+                        End = g.Key.Date.AddDays(1),
+                        Subject = $"{house} {product}: Estimate {decimal.Round(g.Sum(x => x.Estimate), 1)}, Actual {decimal.Round(g.Sum(x => x.Actual), 1)}",
+                        Cycle = g.First().Item.Cycle
+                    };
                 })
-                .OrderBy(r => r.Date).ThenBy(r => r.House).ThenBy(r => r.Product)
+                .OrderBy(a => a.Start).ThenBy(a => a.Subject)
                 .ToList();
         }
 
@@ -151,7 +157,7 @@ namespace ValreTra.FarmManager.Planning.Views
             {
                 houses = value;
                 NotifyOfPropertyChange(() => Houses);
-                BuildRows();
+                BuildAppointments();
             }
         }
 
@@ -162,28 +168,28 @@ namespace ValreTra.FarmManager.Planning.Views
             {
                 productTypes = value;
                 NotifyOfPropertyChange(() => ProductTypes);
-                BuildRows();
+                BuildAppointments();
             }
         }
 
-        public List<HousePlanRow> Rows
+        public List<HousePlanAppointment> Appointments
         {
-            get => rows;
+            get => appointments;
             private set
             {
-                rows = value;
-                NotifyOfPropertyChange(() => Rows);
+                appointments = value;
+                NotifyOfPropertyChange(() => Appointments);
             }
         }
 
-        public HousePlanRow SelectedRow
+        public HousePlanAppointment SelectedAppointment
         {
-            get => selectedRow;
+            get => selectedAppointment;
             set
             {
-                if (Equals(value, selectedRow)) return;
-                selectedRow = value;
-                NotifyOfPropertyChange(() => SelectedRow);
+                if (Equals(value, selectedAppointment)) return;
+                selectedAppointment = value;
+                NotifyOfPropertyChange(() => SelectedAppointment);
                 NotifyOfPropertyChange(() => CanEditEstimate);
                 NotifyOfPropertyChange(() => CanApplyCropPlan);
             }
@@ -243,23 +249,23 @@ namespace ValreTra.FarmManager.Planning.Views
             ProductTypesFilterOpen = !ProductTypesFilterOpen;
         }
 
-        public bool CanEditEstimate => SelectedRow != null;
+        public bool CanEditEstimate => SelectedAppointment != null;
 
         /// <summary>
-        /// Opens the selected row's day of its house in the daily estimate editor; the plan's colours
-        /// say which grades it shows, both when the cycle has no plan. A save reloads the range.
+        /// Opens the selected appointment's day of its house in the daily estimate editor; the plan's
+        /// colours say which grades it shows, both when the cycle has no plan. A save reloads the range.
         /// </summary>
         public void EditEstimate()
         {
-            var row = SelectedRow;
-            if (row == null) return;
+            var appointment = SelectedAppointment;
+            if (appointment == null) return;
 
-            dispatcher.Execute<GetHousePlanRequest, GetHousePlanResponse>(new GetHousePlanRequest(row.HouseGuid, row.Date, row.Date), (req, res, ex) =>
+            dispatcher.Execute<GetHousePlanRequest, GetHousePlanResponse>(new GetHousePlanRequest(appointment.HouseGuid, appointment.Start, appointment.Start), (req, res, ex) =>
             {
                 var total = ex == null ? res.HouseTotals.FirstOrDefault() : null;
                 if (total == null) return;
 
-                var house = new HouseData { Guid = row.HouseGuid, Name = row.House };
+                var house = new HouseData { Guid = appointment.HouseGuid, Name = appointment.House };
                 var plan = total.Cycle.CropPlan;
                 new EditDailyEstimateViewModel().Show(house, total, plan?.IsWhites ?? true, plan?.IsChestnuts ?? true, SaveEstimate);
             });
@@ -273,14 +279,15 @@ namespace ValreTra.FarmManager.Planning.Views
             });
         }
 
-        public bool CanApplyCropPlan => SelectedRow?.Cycle != null && SelectedCropPlan != null;
+        public bool CanApplyCropPlan => SelectedAppointment?.Cycle != null && SelectedCropPlan != null;
 
         /// <summary>
-        /// Lays the selected row's cycle out again from the chosen crop plan, from its fill date.
+        /// Lays the selected appointment's cycle out again from the chosen crop plan, from its fill
+        /// date.
         /// </summary>
         public void ApplyCropPlan()
         {
-            var cycle = SelectedRow?.Cycle;
+            var cycle = SelectedAppointment?.Cycle;
             var plan = SelectedCropPlan;
             if (cycle == null || plan == null) return;
 
@@ -293,16 +300,13 @@ namespace ValreTra.FarmManager.Planning.Views
     }
 
     /// <summary>
-    /// One house's estimated and picked weight of one product type on one day.
+    /// One house's estimated and picked weight of one product type on one day, as an appointment
+    /// over that day.
     /// </summary>
-    public class HousePlanRow
+    public class HousePlanAppointment : Appointment
     {
         public Guid HouseGuid { get; set; }
         public string House { get; set; }
-        public DateTime Date { get; set; }
-        public string Product { get; set; }
-        public decimal Estimate { get; set; }
-        public decimal Actual { get; set; }
         public HouseCycleData Cycle { get; set; }
     }
 
