@@ -1,23 +1,36 @@
 // Stand-in for Telerik UI for WPF (not served by any package registry here): the grid view and its columns,
-// built on WPF's DataGrid. Only the members the app uses.
+// built on WPF's DataGrid, with a footer row for the columns' footers and aggregates. Only the members the app uses.
 using System;
+using System.Collections.Generic;
 using System.Collections.Specialized;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Input;
 using System.Windows.Media;
+using System.Windows.Threading;
 using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.Data;
 
 namespace Telerik.Windows.Controls.GridView
 {
     /// <summary>
-    /// Base of the grid: a DataGrid whose rows are GridViewRow, with the grid view's extra settings.
+    /// Base of the grid: a DataGrid whose rows are GridViewRow, with the grid view's extra settings. With
+    /// ShowColumnFooters, a row under the rows shows each column's Footer and its aggregate results, recomputed
+    /// when the items, the columns or a cell change.
     /// </summary>
     public class GridViewDataControl : DataGrid
     {
+        private readonly StackPanel footerRow = new StackPanel { Orientation = Orientation.Horizontal };
+        private DispatcherOperation footersUpdate;
+
+        public GridViewDataControl()
+        {
+            Columns.CollectionChanged += (s, e) => UpdateFootersLater();
+        }
+
         /// <summary>
         /// Raised each time the grid's items are reloaded (a new ItemsSource or a reset of it).
         /// </summary>
@@ -59,12 +72,84 @@ namespace Telerik.Windows.Controls.GridView
             return new GridViewRow();
         }
 
+        /// <summary>
+        /// With ShowColumnFooters (set in markup), puts the footer row under the template's scroll viewer (the column
+        /// headers and the rows).
+        /// </summary>
+        public override void OnApplyTemplate()
+        {
+            base.OnApplyTemplate();
+            if (ShowColumnFooters && GetTemplateChild("DG_ScrollViewer") is ScrollViewer scrollViewer && VisualTreeHelper.GetParent(scrollViewer) is Border border)
+            {
+                (footerRow.Parent as Panel)?.Children.Remove(footerRow);
+                border.Child = null;
+                var panel = new DockPanel();
+                DockPanel.SetDock(footerRow, Dock.Bottom);
+                panel.Children.Add(footerRow);
+                panel.Children.Add(scrollViewer);
+                border.Child = panel;
+            }
+
+            UpdateFootersLater();
+        }
+
         protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
         {
             base.OnItemsChanged(e);
             if (e.Action == NotifyCollectionChangedAction.Reset)
             {
                 DataLoaded?.Invoke(this, EventArgs.Empty);
+            }
+
+            UpdateFootersLater();
+        }
+
+        protected override void OnCellEditEnding(DataGridCellEditEndingEventArgs e)
+        {
+            base.OnCellEditEnding(e);
+            UpdateFootersLater();
+        }
+
+        /// <summary>
+        /// Rebuilds the footer row once the current changes are done (the edited value committed, all added items in).
+        /// </summary>
+        private void UpdateFootersLater()
+        {
+            if (ShowColumnFooters && footersUpdate?.Status != DispatcherOperationStatus.Pending)
+            {
+                footersUpdate = Dispatcher.BeginInvoke(new Action(UpdateFooters));
+            }
+        }
+
+        /// <summary>
+        /// One cell per column, as wide as the column: its Footer and a line per aggregate (caption and result).
+        /// </summary>
+        private void UpdateFooters()
+        {
+            footerRow.Children.Clear();
+            var rowHeader = new Border();
+            rowHeader.SetBinding(WidthProperty, new Binding(nameof(RowHeaderActualWidth)) { Source = this });
+            footerRow.Children.Add(rowHeader);
+            foreach (var column in Columns.OrderBy(c => c.DisplayIndex))
+            {
+                var gridViewColumn = column as GridViewColumn;
+                var member = (column as GridViewBoundColumnBase)?.DataMemberBinding?.Path?.Path;
+                var lines = gridViewColumn?.AggregateFunctions.Select(f => f.Format(Items, member)).ToList() ?? new List<string>();
+                if (gridViewColumn?.Footer != null)
+                {
+                    lines.Insert(0, gridViewColumn.Footer.ToString());
+                }
+
+                var cell = new TextBlock
+                {
+                    Text = string.Join(Environment.NewLine, lines),
+                    TextAlignment = gridViewColumn?.FooterTextAlignment ?? TextAlignment.Left,
+                    FontWeight = FontWeights.Bold,
+                    Padding = new Thickness(2, 1, 2, 1),
+                };
+                cell.SetBinding(WidthProperty, new Binding(nameof(column.ActualWidth)) { Source = column });
+                cell.SetBinding(VisibilityProperty, new Binding(nameof(column.Visibility)) { Source = column });
+                footerRow.Children.Add(cell);
             }
         }
     }
