@@ -64,9 +64,7 @@ namespace ValreTra.FarmManager.Tests
 		public void A_known_account_is_chosen_and_signed_in_offline_when_the_server_is_gone()
 		{
 			StartAndSignIn();
-			var second = ProgramStart.Create(server.Name);
-			second.Device.UniqueIdentity = app.Device.UniqueIdentity;
-			CopyFolder(app.Root, second.Root);
+			var second = RestartOnThisDevice();
 			server.Dispose();
 
 			second.Start();
@@ -116,10 +114,8 @@ namespace ValreTra.FarmManager.Tests
 			Navigator.Go("Shell/Home/Start");
 			Assert.Equal(shows + 1, app.Home.Shows);
 
-			var second = ProgramStart.Create(server.Name);
-			second.Device.UniqueIdentity = app.Device.UniqueIdentity;
+			var second = RestartOnThisDevice();
 			second.Authenticate.Answer = "hash";
-			CopyFolder(app.Root, second.Root);
 			second.Start();
 			second.Accounts.WaitShown();
 			second.Accounts.Select(second.Accounts.Accounts.Single());
@@ -142,6 +138,19 @@ namespace ValreTra.FarmManager.Tests
 			var saved = SpinWait.SpinUntil(() => ServiceLocator.Current.GetInstance<IMobileServer>().ServerName.Url == "https://farm.example:8443/services/", TimeSpan.FromSeconds(10));
 			Assert.True(saved);
 			Assert.Equal("farm.example:8443", ServiceLocator.Current.GetInstance<ILocalSettings>().AsString("Server_Name"));
+		}
+
+		/// <summary>
+		/// A new start of the program on this device with its folders, once the first start's
+		/// sync round is over.
+		/// </summary>
+		ProgramStart RestartOnThisDevice()
+		{
+			TestApp.Run<SyncRequest, SyncResponse>(new SyncRequest());
+			var second = ProgramStart.Create(server.Name);
+			second.Device.UniqueIdentity = app.Device.UniqueIdentity;
+			CopyFolder(app.Root, second.Root);
+			return second;
 		}
 
 		static void CopyFolder(string from, string to)
