@@ -18,7 +18,8 @@ namespace Caliburn.Micro
         {
             for (var type = model.GetType(); type != null && type != typeof(object); type = type.BaseType)
             {
-                var name = type.FullName;
+                // A generic view model (XViewModel`1[[...]]) is shown by the view named without its generic part.
+                var name = type.IsGenericType ? type.GetGenericTypeDefinition().FullName.Split('`')[0] : type.FullName;
                 if (name == null || !name.EndsWith("ViewModel"))
                 {
                     continue;

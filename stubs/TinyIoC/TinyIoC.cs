@@ -238,7 +238,9 @@ namespace TinyIoC
 				throw new ArgumentNullException(registerType == null ? "registerType" : "registerImplementation");
 			}
 
-			if (!registerType.IsAssignableFrom(implementation) || (instance == null && !IsConstructible(implementation)))
+			// An open generic class may be registered as itself; its closed types are resolved through it.
+			var openGeneric = registerType == implementation && implementation.IsGenericTypeDefinition && implementation.IsClass && !implementation.IsAbstract;
+			if (!registerType.IsAssignableFrom(implementation) || (instance == null && !IsConstructible(implementation) && !openGeneric))
 			{
 				throw new ArgumentException(string.Format("{0} is not a concrete class implementing {1}", implementation, registerType));
 			}
@@ -356,7 +358,21 @@ namespace TinyIoC
 			Registration registration;
 			lock (this.sync)
 			{
-				return this.registrations.TryGetValue(Key(type, name), out registration) ? registration : null;
+				if (this.registrations.TryGetValue(Key(type, name), out registration))
+				{
+					return registration;
+				}
+
+				// A closed generic type gets its own registration, with the lifetime of its open generic's.
+				Registration open;
+				if (!type.IsGenericType || type.ContainsGenericParameters || !this.registrations.TryGetValue(Key(type.GetGenericTypeDefinition(), name), out open))
+				{
+					return null;
+				}
+
+				registration = new Registration { ImplementationType = type, Singleton = open.Singleton, Order = open.Order };
+				this.registrations[Key(type, name)] = registration;
+				return registration;
 			}
 		}
 

@@ -77,6 +77,41 @@ namespace ValreTra.FarmManager.Tests
 		}
 
 		[Fact]
+		public void Two_accounts_on_one_device_each_sign_in_to_their_own_farm_online_and_offline()
+		{
+			var brook = Guid.NewGuid();
+			server.AddUser("joe", "pass", brook);
+			StartAndSignIn();
+			var second = RestartOnThisDevice(app);
+			second.Start();
+			second.Accounts.WaitShown();
+			second.Accounts.Authorise("joe", "pass");
+			second.Accounts.WaitShown();
+			second.Accounts.Register("Brook", "7315");
+			second.SignIn.WaitShown();
+			Assert.Equal(brook, second.SignIn.FarmGuid);
+			second.SignIn.SignIn("7315");
+			second.Home.WaitShown();
+
+			var online = ChooseAndSignIn(RestartOnThisDevice(second), "Hill Farm", "1234");
+			Assert.Equal(farm, online.SignIn.FarmGuid);
+			var offline = RestartOnThisDevice(online);
+			server.Dispose();
+			Assert.Equal(brook, ChooseAndSignIn(offline, "Brook", "7315").SignIn.FarmGuid);
+		}
+
+		static ProgramStart ChooseAndSignIn(ProgramStart start, string account, string pin)
+		{
+			start.Start();
+			start.Accounts.WaitShown();
+			start.Accounts.Select(start.Accounts.Accounts.Single(a => a.Name == account));
+			start.SignIn.WaitShown();
+			start.SignIn.SignIn(pin);
+			start.Home.WaitShown();
+			return start;
+		}
+
+		[Fact]
 		public void A_wrong_PIN_is_refused_and_clearing_the_registration_goes_back_to_the_accounts()
 		{
 			app.Start();
@@ -144,12 +179,13 @@ namespace ValreTra.FarmManager.Tests
 		/// A new start of the program on this device with its folders, once the first start's
 		/// sync round is over.
 		/// </summary>
-		ProgramStart RestartOnThisDevice()
+		ProgramStart RestartOnThisDevice(ProgramStart from = null)
 		{
+			from = from ?? app;
 			TestApp.Run<SyncRequest, SyncResponse>(new SyncRequest());
 			var second = ProgramStart.Create(server.Name);
-			second.Device.UniqueIdentity = app.Device.UniqueIdentity;
-			CopyFolder(app.Root, second.Root);
+			second.Device.UniqueIdentity = from.Device.UniqueIdentity;
+			CopyFolder(from.Root, second.Root);
 			return second;
 		}
 

@@ -69,7 +69,7 @@ namespace ValreTra.FarmManager.Tests
 		static int SyncInCalls(TestServer server) => File.ReadAllLines(Path.Combine(server.DataFolder, "requests.log")).Count(l => l.Contains("sync/in -> 200"));
 
 		[Fact]
-		public void A_saved_row_reaches_the_farms_other_device_and_a_second_round_sends_nothing_new()
+		public void A_saved_row_reaches_the_farms_other_device_at_its_start_and_a_second_round_sends_nothing_new()
 		{
 			Device();
 			AddHouse("Tunnel 1");
@@ -81,10 +81,11 @@ namespace ValreTra.FarmManager.Tests
 			Assert.IsType<SyncEnd>(SyncRound());
 			Assert.Equal(pushes, SyncInCalls(server));
 
+			// The second device's start (its PushStep) pulls the first one's rows.
 			Device();
-			Assert.IsType<SyncEnd>(SyncRound());
-
 			db = ServiceLocator.Current.GetInstance<IDatabase>();
+			Assert.True(SpinWait.SpinUntil(() => db.ExecuteScalar<int>("SELECT COUNT(*) FROM House") == 2, TimeSpan.FromSeconds(30)));
+			Assert.IsType<SyncEnd>(SyncRound());
 			Assert.Equal(new[] { "Tunnel 1", "Tunnel 1a" }, db.Query<HouseData>("SELECT * FROM House ORDER BY HSE_NAME").Select(h => h.Name));
 			var anchor = ServiceLocator.Current.GetInstance<IAnchorStorage>().Load().Client;
 			Assert.True(anchor.last2 > 0);
@@ -134,6 +135,8 @@ namespace ValreTra.FarmManager.Tests
 		public void A_refused_reauthentication_ends_the_round_with_its_error()
 		{
 			Device();
+			// The start's own round ends first.
+			TestApp.Run<SyncRequest, SyncResponse>(new SyncRequest());
 			server.SetUser("grower", "changed", farm);
 
 			var error = Assert.IsType<SyncError>(SyncRound());

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 
@@ -10,6 +11,7 @@ namespace ValreTra.FarmManager.Tests
 	public sealed class TestServer : IDisposable
 	{
 		readonly Process process;
+		readonly List<string> users = new List<string>();
 
 		public TestServer(string user, string password, Guid farmGuid)
 		{
@@ -48,7 +50,17 @@ namespace ValreTra.FarmManager.Tests
 		/// </summary>
 		public void SetUser(string user, string password, Guid farmGuid)
 		{
-			File.WriteAllText(Path.Combine(DataFolder, "users.json"), $"[{{\"Name\":\"{user}\",\"Password\":\"{password}\",\"FarmGuid\":\"{farmGuid}\"}}]");
+			users.Clear();
+			AddUser(user, password, farmGuid);
+		}
+
+		/// <summary>
+		/// One more user, of its own farm.
+		/// </summary>
+		public void AddUser(string user, string password, Guid farmGuid)
+		{
+			users.Add($"{{\"Name\":\"{user}\",\"Password\":\"{password}\",\"FarmGuid\":\"{farmGuid}\"}}");
+			File.WriteAllText(Path.Combine(DataFolder, "users.json"), "[" + string.Join(",", users) + "]");
 		}
 
 		public void Dispose()

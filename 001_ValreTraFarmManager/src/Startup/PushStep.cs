@@ -123,7 +123,7 @@ namespace ValreTra.FarmManager.Startup
 
         private void Sync()
         {
-            dispatcher.Execute<SyncRequest, SyncResponse>(new SyncRequest(SyncDirection.Up), HandleSyncResponse);
+            dispatcher.Execute<SyncRequest, SyncResponse>(new SyncRequest(SyncDirection.Both), HandleSyncResponse);
         }
 
         private void HandleSyncResponse(SyncRequest request, SyncResponse response, Exception exception)

@@ -25,7 +25,8 @@ namespace ValreTra.FarmManager.Client
         private const int CurrentVersion = 2;
 		private const string VersionKeyName = "version";
 		private const string DataKeyName = "data";
-		private const string StoreKeyName = "Offline";
+		// Kept with the selected account, as its registration is.
+		private static string StoreKeyName => System.IO.Path.Combine(ApplicationFolders.Get(AppFolder.Data), "Offline");
 
         public OfflineAuthenticationService(IOnlineAuthenticationService provider, ILocalStore store, ICryptoManager crypto, IDeviceInfo deviceInfo, IMobileServer server)
         {

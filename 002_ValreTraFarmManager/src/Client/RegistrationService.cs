@@ -20,7 +20,8 @@ namespace ValreTra.FarmManager.Client
 
 		RegistrationResponse cachedResponse;
 
-	    const string StoreName = "registration";
+	    // Each account keeps its own registration, in the data folder AccountsController sets for it.
+	    static string StoreName => System.IO.Path.Combine(ApplicationFolders.Get(AppFolder.Data), "registration");
 		const string VersionKeyName = "version";
 		const string TicketKeyName = "ticket";
 		const string DataKeyName = "data";
