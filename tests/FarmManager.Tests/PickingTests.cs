@@ -525,6 +525,19 @@ namespace ValreTra.FarmManager.Tests
 		}
 
 		[Fact]
+		public void Saved_payslip_print_options_are_loaded_with_their_font_size()
+		{
+			Run<Shell.Service.SavePayslipPrintOptionsRequest, Shell.Service.SavePayslipPrintOptionsResponse>(new Shell.Service.SavePayslipPrintOptionsRequest(new PayslipPrintOptions { FontSize = 18 }));
+			var view = new TestWagesView();
+			Container.Current.RegisterInstance<IWagesView>(view);
+
+			Navigator.Go("Picking/Wages/Start");
+			Until(() => view.Options != null);
+
+			Assert.Equal(18, view.Options.FontSize);
+		}
+
+		[Fact]
 		public void A_pay_period_starting_on_a_taken_date_is_refused()
 		{
 			AddPicker("001", "Ann");

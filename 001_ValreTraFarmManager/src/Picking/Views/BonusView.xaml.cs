@@ -11,5 +11,14 @@ namespace ValreTra.FarmManager.Picking.Views
 			InitializeComponent();
 		}
 
+		/// <summary>
+		/// A picker's ticked or cleared box sends that picker's bonus for the chosen dates.
+		/// </summary>
+		private void ToggleBonus(object sender, System.Windows.RoutedEventArgs e)
+		{
+			if ((sender as System.Windows.FrameworkElement)?.DataContext is Entities.PickerBonus bonus)
+				(DataContext as BonusViewModel)?.ToggleBonus(bonus);
+		}
+
 	}
 }

@@ -11,7 +11,7 @@ namespace ValreTra.FarmManager.Picking.Views
     /// Dialog view model that opens the next pay period. It suggests dates from the last period and
     /// works out the reference period and week number.
     /// </summary>
-    public class NewPayPeriodViewModel : ViewModelBase
+    public class NewPayPeriodViewModel : ModalViewModelBase
     {
         private readonly int lastPeriod;
         private readonly int lastPeriodSequence;
@@ -106,6 +106,13 @@ namespace ValreTra.FarmManager.Picking.Views
                 ToDate = DateTime.Now.Date;
                 IsNewReferencePeriod = true;
             }
+        }
+
+        public override void Close()
+        {
+            base.Close();
+            // Closing also removes this dialog from the shell's modal host.
+            this.shell.CloseModalView(true);
         }
 
         public bool CanClose

@@ -1,4 +1,6 @@
+using System.Windows;
 using System.Windows.Controls;
+using ValreTra.FarmManager.Picking.Data;
 
 namespace ValreTra.FarmManager.Picking.Views
 {
@@ -14,6 +16,15 @@ namespace ValreTra.FarmManager.Picking.Views
         public PayRecordView()
         {
             InitializeComponent();
+        }
+
+        /// <summary>
+        /// A detail row's Delete button hands that detail to the view model.
+        /// </summary>
+        private void DeleteDetail(object sender, RoutedEventArgs e)
+        {
+            if ((sender as FrameworkElement)?.DataContext is PayRecordDetailData detail)
+                (DataContext as PayRecordViewModel)?.DeleteDetail(detail);
         }
     }
 }

@@ -20,7 +20,7 @@ namespace ValreTra.FarmManager.Picking.Service
         {
             PayslipPrintOptions cpo = new PayslipPrintOptions();
 
-            String fontSizeSetting = Execute<GetSettingRequest, GetSettingResponse>(new GetSettingRequest("Payslips.Font")).Value;
+            String fontSizeSetting = Execute<GetSettingRequest, GetSettingResponse>(new GetSettingRequest("Payslips.FontSize")).Value;
             int fontSize;
             // A missing or non-numeric font setting gives 14.
             cpo.FontSize = int.TryParse(fontSizeSetting, out fontSize) ? fontSize : 14;
