@@ -1,5 +1,5 @@
 // Stand-in for Telerik UI for WPF (not served by any package registry here): the schedule view, its appointments,
-// categories and resources, and the events of its dialogs and appointments with their arguments. Only the
+// categories, resources and grouping by resource, and the events of its dialogs and appointments with their arguments. Only the
 // members the app uses; nothing is drawn.
 using System;
 using System.Collections;
@@ -35,6 +35,9 @@ namespace Telerik.Windows.Controls
 
         public static readonly DependencyProperty CategoriesSourceProperty =
             DependencyProperty.Register("CategoriesSource", typeof(IEnumerable), typeof(RadScheduleView));
+
+        public static readonly DependencyProperty GroupDescriptionsSourceProperty =
+            DependencyProperty.Register("GroupDescriptionsSource", typeof(IEnumerable), typeof(RadScheduleView));
 
         public static readonly DependencyProperty SelectedAppointmentProperty =
             DependencyProperty.Register("SelectedAppointment", typeof(object), typeof(RadScheduleView));
@@ -76,6 +79,12 @@ namespace Telerik.Windows.Controls
         {
             get { return (IEnumerable)GetValue(CategoriesSourceProperty); }
             set { SetValue(CategoriesSourceProperty, value); }
+        }
+
+        public IEnumerable GroupDescriptionsSource
+        {
+            get { return (IEnumerable)GetValue(GroupDescriptionsSourceProperty); }
+            set { SetValue(GroupDescriptionsSourceProperty, value); }
         }
 
         public object SelectedAppointment
@@ -171,6 +180,21 @@ namespace Telerik.Windows.Controls
 
         public string Name { get; }
         public IList<IResource> Resources { get; } = new ObservableCollection<IResource>();
+    }
+
+    /// <summary>
+    /// The group descriptions of a schedule view's GroupDescriptionsSource.
+    /// </summary>
+    public class GroupDescriptionCollection : ObservableCollection<object>
+    {
+    }
+
+    /// <summary>
+    /// Groups the schedule view in a row per resource of the named resource type.
+    /// </summary>
+    public class ResourceGroupDescription
+    {
+        public string ResourceType { get; set; }
     }
 
     public class ShowDialogEventArgs : CancelEventArgs

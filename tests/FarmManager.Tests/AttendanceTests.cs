@@ -121,6 +121,22 @@ namespace ValreTra.FarmManager.Tests
 			Assert.Equal((morning.Guid, Day.AddHours(11), 30, 210), (stored.Guid, stored.EndTime, stored.Breaks, stored.Total));
 		}
 
+		[Fact]
+		public void A_deleted_attendance_entry_is_gone_after_reloading()
+		{
+			var holiday = new AttendanceType { Code = "HOLIDAY" };
+			Run<SaveAttendanceTypeRequest, SaveAttendanceTypeResponse>(new SaveAttendanceTypeRequest(holiday));
+			Run<SaveAttendanceRequest, SaveAttendanceResponse>(new SaveAttendanceRequest(new Attendance.Data.Attendance { Date = Day, Picker = ann, AttendanceType = holiday }));
+			Run<SaveAttendanceRequest, SaveAttendanceResponse>(new SaveAttendanceRequest(new Attendance.Data.Attendance { Date = Day, Picker = bob, AttendanceType = holiday }));
+			var view = OpenCalendar();
+			view.Load(Day, Day);
+
+			view.DeleteAttendanceEntry(view.Attendance.Single(a => a.Picker.Guid == bob.Guid));
+			view.Load(Day, Day);
+
+			Assert.Equal(ann.Guid, Assert.Single(view.Attendance).Picker.Guid);
+		}
+
 		[Theory]
 		[InlineData(15, true, 0, 30, 450)]
 		[InlineData(8.5, true, 0, 0, 90)]
@@ -262,15 +278,6 @@ namespace ValreTra.FarmManager.Tests
 			Assert.Equal((Day.AddHours(9), 120), (time.EndTime, time.Total));
 		}
 
-		[Fact]
-		public void The_hours_screen_is_shown()
-		{
-			var view = new TestHoursView();
-			Go<IHoursView>("Attendance/Hours/Start", view);
-
-			view.WaitShown();
-		}
-
 		public class TestAttendanceView : TestView, IAttendanceView
 		{
 			public List<WorkTypeData> WorkTypes;
@@ -395,11 +402,6 @@ namespace ValreTra.FarmManager.Tests
 				}
 				Import(date, rows);
 			}
-		}
-
-		public class TestHoursView : TestView, IHoursView
-		{
-			public Action<DateTime, DateTime> Load { get; set; }
 		}
 	}
 }

@@ -21,6 +21,7 @@ namespace ValreTra.FarmManager.Attendance.Views
         private System.Nullable<System.DateTime> start;
         private System.Nullable<System.DateTime> end;
         private int breaks;
+        private bool autoAddBreaks;
 
         private bool allowedShowHouses;
         private bool showHouses;
@@ -60,7 +61,8 @@ namespace ValreTra.FarmManager.Attendance.Views
             this.Breaks = appointment.TimeEntry.Breaks;
             // First() throws if the appointment has no resources.
             this.Resource = appointment.Resources.First().DisplayName;
-            this.Category = appointment.Category.DisplayName;
+            // A shift with no work type has no category.
+            this.Category = appointment.Category?.DisplayName;
             this.Date = appointment.TimeEntry.Date;
             this.House = appointment.TimeEntry.HouseGuid;
 
@@ -127,7 +129,19 @@ namespace ValreTra.FarmManager.Attendance.Views
             }
         }
 
-        public bool AutoAddBreaks { get; set; }
+        public bool AutoAddBreaks
+        {
+            get
+            {
+                return this.autoAddBreaks;
+            }
+            set
+            {
+                this.autoAddBreaks = value;
+                // AddBreaks is the inverse, so bindings to it follow.
+                this.NotifyOfPropertyChange(() => this.AddBreaks);
+            }
+        }
 
         /// <summary>
         /// Always the opposite of AutoAddBreaks; the empty setter lets a two-way binding exist

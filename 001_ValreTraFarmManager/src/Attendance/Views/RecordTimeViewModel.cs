@@ -96,6 +96,7 @@ namespace ValreTra.FarmManager.Attendance.Views
 
             this.NotifyOfPropertyChange("CanClock");
             this.NotifyOfPropertyChange("SelectedPickerName");
+            this.NotifyOfPropertyChange("FilterIsFocused");
 
             this.ClockMessage = string.Empty;
 

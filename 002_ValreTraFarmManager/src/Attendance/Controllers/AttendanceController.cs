@@ -98,7 +98,13 @@ namespace ValreTra.FarmManager.Attendance.Controllers
 
         private void DeleteAttendanceEntry(Data.Attendance attendance)
         {
-            
+            DeleteAttendanceRequest req = new DeleteAttendanceRequest(attendance);
+            this.dispatcher.Execute<DeleteAttendanceRequest, DeleteAttendanceResponse>(
+                req,
+                (sreq, sres, ex) =>
+                {
+
+                });
         }
 
         private void DeleteTimeEntry(Data.TimeData time)

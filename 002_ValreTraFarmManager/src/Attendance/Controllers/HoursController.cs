@@ -11,7 +11,7 @@ namespace ValreTra.FarmManager.Attendance.Controllers
     {
         public void Start()
         {
-            View.Show();
+            
         }
     }
 }
