@@ -304,6 +304,32 @@ namespace ValreTra.FarmManager.Tests
 		}
 
 		[Fact]
+		public void A_despatch_saved_with_its_totals_shows_their_weights_in_the_transaction_query()
+		{
+			var plums = AddProduct("Plums", 0.5m);
+			var damsons = AddProduct("Damsons", 0.25m);
+			var contact = AddContact("Market", plums, 2m);
+			var despatch = Open(new TestAddDispatchView(), "Stock/AddDispatch/Start");
+			despatch.WaitShown();
+			despatch.WaitShown();
+			// The despatch screen saves a total per product with the lines' unit weight.
+			AddTransaction(contact, plums, 20, DateTime.Today, save: t =>
+			{
+				t.Details.Add(new StockTransactionDetailData { ProductGuid = damsons.Guid, Quantity = 5, UnitWeight = 0.25m, Pallet = "2" });
+				t.Totals.AddRange(t.Details.Select(d => new StockTransactionTotalData
+					{ ProductGuid = d.ProductGuid, ContactProductGuid = d.ContactProductGuid, Quantity = d.Quantity, UnitWeight = d.UnitWeight.Value }));
+				despatch.Add(t);
+			});
+			var view = Open(new TestStockTransactionQueryView(), "Stock/StockTransactionQuery/Show");
+
+			view.LoadRecords(DateTime.Today, DateTime.Today, StockTransactionDirection.Out);
+			view.WaitShown();
+			view.WaitShown();
+
+			Assert.Equal(new[] { ("Damsons", 1.25m), ("Plums", 10m) }, view.Details.Select(d => (d.Product, d.Weight)).OrderBy(d => d.Item1));
+		}
+
+		[Fact]
 		public void Pending_invoices_are_raised_per_customer_and_then_no_longer_offered()
 		{
 			var product = AddProduct("Strawberries", 0.5m);

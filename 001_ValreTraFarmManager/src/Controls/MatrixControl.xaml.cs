@@ -1,7 +1,12 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Data;
+using Telerik.Windows.Controls;
 
 namespace ValreTra.FarmManager.Controls
 {
@@ -25,5 +30,26 @@ namespace ValreTra.FarmManager.Controls
         public string Name { get; set; }
         public string Path { get; set; }
         public string StringFormat { get; set; }
+    }
+
+    /// <summary>
+    /// A matrix's grid columns, for RadGridViewHelper.ColumnsCollection: one per matrix column,
+    /// headed by its name and bound to its path with its format.
+    /// </summary>
+    public class MatrixColumnsConverter : IValueConverter
+    {
+        public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            return (value as DataMatrix)?.Columns?.Select(c => new GridViewDataColumn
+            {
+                Header = c.Name,
+                DataMemberBinding = new Binding(c.Path) { StringFormat = c.StringFormat }
+            }).ToList();
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
     }
 }

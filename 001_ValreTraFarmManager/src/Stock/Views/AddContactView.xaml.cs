@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using ValreTra.FarmManager.Stock.Data;
 
 namespace ValreTra.FarmManager.Stock.Views
 {
@@ -12,5 +13,11 @@ namespace ValreTra.FarmManager.Stock.Views
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// A row's Remove button hands its product price to the view model.
+        /// </summary>
+        private void RemoveProduct_Click(object sender, RoutedEventArgs e) =>
+            (DataContext as AddContactViewModel)?.RemoveProduct(((FrameworkElement)sender).DataContext as ContactProductData);
     }
 }

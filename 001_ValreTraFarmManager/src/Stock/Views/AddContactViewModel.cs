@@ -333,6 +333,7 @@ namespace ValreTra.FarmManager.Stock.Views
             newProductd.ProductName = this.selectedProduct.Name;
             newProductd.Reference = this.ProductReference;
             newProductd.Value = this.Price;
+            newProductd.CrateSize = this.CrateSize;
 
             this.usedProducts.Add(this.selectedProduct);
             // Taking the product out of the picker stops the same product from being added twice.
@@ -344,6 +345,7 @@ namespace ValreTra.FarmManager.Stock.Views
             this.SelectedProduct = null;
             this.ProductReference = null;
             this.Price = decimal.Zero;
+            this.CrateSize = null;
 
             this.NotifyOfPropertyChange(() => this.Products);
         }
@@ -406,6 +408,12 @@ namespace ValreTra.FarmManager.Stock.Views
         {
             this.shell.ShowInContentPanel(this, true);
 
+            // A new contact starts afresh: this single view model still holds the last one entered.
+            this.Name = null;
+            this.Reference = null;
+            this.Email = null;
+            this.AddedProducts.Clear();
+            this.usedProducts.Clear();
             this.Products = products.ToObservableCollection();
         }
 

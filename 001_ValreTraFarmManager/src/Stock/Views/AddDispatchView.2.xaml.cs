@@ -392,6 +392,16 @@ namespace ValreTra.FarmManager.Stock.Views
 
         public void Show(bool receipt, bool showValue)
         {
+            // A new record starts afresh: this single view model still holds the last one shown.
+            transaction = null;
+            AddedProducts.Clear();
+            removedProducts.Clear();
+            SelectedCustomer = null;
+            Notes = null;
+            Date = DateTime.Now.Date;
+            PalletReference = "1";
+            NotifyOfPropertyChange(() => Title);
+            NotifyOfPropertyChange(() => CanDeleteTransaction);
             Receipt = receipt;
             Despatch = !receipt;
             ShowPrice = showValue;
@@ -459,6 +469,7 @@ namespace ValreTra.FarmManager.Stock.Views
                 UnitPrice = selectedProduct?.Value;
                 ProductCode = selectedProduct?.Reference;
                 NotifyOfPropertyChange(()=>SelectedProduct);
+                NotifyOfPropertyChange(()=>ProductCode);
                 NotifyOfPropertyChange(()=>CanAddProduct);
                 NotifyOfPropertyChange(()=>SelectedProductHasCrates);
                 NotifyOfPropertyChange(()=>SelectedProductHasNotCrates);

@@ -1,4 +1,6 @@
+using System.Windows;
 using System.Windows.Controls;
+using ValreTra.FarmManager.Stock.Data;
 
 namespace ValreTra.FarmManager.Stock.Views
 {
@@ -15,5 +17,12 @@ namespace ValreTra.FarmManager.Stock.Views
         {
             this.InitializeComponent();
         }
+
+        // A line's Edit and Delete buttons hand that line to the view model.
+        private void UpdateProduct_Click(object sender, RoutedEventArgs e) =>
+            (DataContext as AddDispatchViewModel)?.UpdateProduct(((FrameworkElement)sender).DataContext as StockTransactionDetailData);
+
+        private void DeleteProduct_Click(object sender, RoutedEventArgs e) =>
+            (DataContext as AddDispatchViewModel)?.DeleteProduct(((FrameworkElement)sender).DataContext as StockTransactionDetailData);
     }
 }

@@ -1,5 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
+using ValreTra.FarmManager.Stock.Data;
 
 namespace ValreTra.FarmManager.Stock.Views
 {
@@ -15,5 +16,11 @@ namespace ValreTra.FarmManager.Stock.Views
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// A row's Remove button hands its contact to the view model.
+        /// </summary>
+        private void Remove_Click(object sender, RoutedEventArgs e) =>
+            (DataContext as ContactsViewModel)?.Remove(((FrameworkElement)sender).DataContext as ContactData);
     }
 }

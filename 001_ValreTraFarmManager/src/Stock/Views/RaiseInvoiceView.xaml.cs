@@ -1,4 +1,5 @@
 using System.Windows;
+using ValreTra.FarmManager.Stock.Entities;
 
 namespace ValreTra.FarmManager.Stock.Views
 {
@@ -14,5 +15,11 @@ namespace ValreTra.FarmManager.Stock.Views
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// An invoice's button hands that invoice to the view model to raise.
+        /// </summary>
+        private void Submit_Click(object sender, RoutedEventArgs e) =>
+            (DataContext as RaiseInvoiceViewModel)?.Submit(((FrameworkElement)sender).DataContext as Invoice);
     }
 }

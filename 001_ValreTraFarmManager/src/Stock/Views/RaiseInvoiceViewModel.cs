@@ -54,6 +54,8 @@ namespace ValreTra.FarmManager.Stock.Views
 
         public void Show(List<ContactData> customers)
         {
+            Customers = customers;
+            NotifyOfPropertyChange(() => Customers);
             shell.ResetContentPanel(true);
             shell.ShowInContentPanel(this, true);
         }
@@ -69,6 +71,11 @@ namespace ValreTra.FarmManager.Stock.Views
         public DateTime FromDate { get; set; }
 
         public DateTime ToDate { get; set; }
+
+        /// <summary>
+        /// The customers to choose from, as last shown.
+        /// </summary>
+        public List<ContactData> Customers { get; private set; }
 
         public ContactData SelectedCustomer { get; set; }
 

@@ -19,5 +19,11 @@ namespace ValreTra.FarmManager.Stock.Views
         {
             InitializeComponent();
         }
+
+        /// <summary>
+        /// A line's Delete button hands that line to the view model.
+        /// </summary>
+        private void DeleteProduct_Click(object sender, RoutedEventArgs e) =>
+            (DataContext as StockTakeViewModel)?.DeleteProduct(((FrameworkElement)sender).DataContext as StockDetailData);
     }
 }

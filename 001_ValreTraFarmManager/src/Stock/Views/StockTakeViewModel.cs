@@ -47,6 +47,14 @@ namespace ValreTra.FarmManager.Stock.Views
 
         public override void Show()
         {
+            // Each showing starts a new take afresh; Show(StockData) then loads one to edit.
+            busy = false;
+            stock = null;
+            CanDelete = false;
+            AddedProducts.Clear();
+            Date = DateTime.Now.Date;
+            SelectedTimeOfDay = 0;
+            Notes = null;
             shell.ResetContentPanel(true);
             shell.ShowInContentPanel(this, true);
         }
@@ -338,8 +346,8 @@ namespace ValreTra.FarmManager.Stock.Views
 
         public void Save()
         {
-            // The busy flag is never reset here, so each view instance saves at most once; further
-            // clicks are ignored.
+            // The busy flag is reset only when the screen is shown again, so each showing saves at
+            // most once; further clicks are ignored.
             if (busy) return;
             busy = true;
             if (stock == null)

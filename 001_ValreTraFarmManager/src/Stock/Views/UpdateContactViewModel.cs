@@ -553,6 +553,8 @@ namespace ValreTra.FarmManager.Stock.Views
       Products = products.ToObservableCollection();
       allProducts.Clear();
       allProducts.AddRange(products);
+      AddedProducts.Clear();
+      removedProducts.Clear();
 
       contact.Products.ForEach(p =>
                                {

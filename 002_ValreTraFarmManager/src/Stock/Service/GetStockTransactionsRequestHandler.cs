@@ -145,6 +145,7 @@ namespace ValreTra.FarmManager.Stock.Service
                 // A zero unit weight falls back to the product's weight.
                 if (t.UnitWeight == 0)
                     t.UnitWeight = product.Weight;
+                t.Weight = t.Quantity * t.UnitWeight;
                 if (t.UnitValue == 0 && txn.Contact != null)
                 {
                     // A price matched on the exact contact product is preferred over any price for
