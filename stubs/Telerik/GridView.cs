@@ -26,9 +26,55 @@ namespace Telerik.Windows.Controls.GridView
         private readonly StackPanel footerRow = new StackPanel { Orientation = Orientation.Horizontal };
         private DispatcherOperation footersUpdate;
 
+        private static readonly DependencyProperty ContextBindingsProperty = DependencyProperty.RegisterAttached(
+            "ContextBindings", typeof(Dictionary<DependencyProperty, Binding>), typeof(GridViewDataControl));
+
         public GridViewDataControl()
         {
             Columns.CollectionChanged += (s, e) => UpdateFootersLater();
+            Columns.CollectionChanged += (s, e) => BindColumnsToDataContext();
+            DataContextChanged += (s, e) => BindColumnsToDataContext();
+        }
+
+        /// <summary>
+        /// A grid view's columns take the grid's DataContext, which DataGrid columns lack: each binding that a
+        /// column's markup sets on its own properties (Header, IsVisible) without a source is set again with the
+        /// grid's DataContext as its source.
+        /// </summary>
+        private void BindColumnsToDataContext()
+        {
+            foreach (var column in Columns)
+            {
+                var bindings = (Dictionary<DependencyProperty, Binding>)column.GetValue(ContextBindingsProperty);
+                if (bindings == null)
+                {
+                    bindings = new Dictionary<DependencyProperty, Binding>();
+                    var values = column.GetLocalValueEnumerator();
+                    while (values.MoveNext())
+                    {
+                        if (BindingOperations.GetBinding(column, values.Current.Property) is Binding binding &&
+                            binding.Source == null && binding.RelativeSource == null && binding.ElementName == null)
+                        {
+                            bindings[values.Current.Property] = binding;
+                        }
+                    }
+
+                    column.SetValue(ContextBindingsProperty, bindings);
+                }
+
+                foreach (var pair in bindings)
+                {
+                    BindingOperations.SetBinding(column, pair.Key, new Binding
+                    {
+                        Path = pair.Value.Path,
+                        Converter = pair.Value.Converter,
+                        ConverterParameter = pair.Value.ConverterParameter,
+                        StringFormat = pair.Value.StringFormat,
+                        Mode = BindingMode.OneWay,
+                        Source = DataContext,
+                    });
+                }
+            }
         }
 
         /// <summary>
@@ -184,13 +230,17 @@ namespace Telerik.Windows.Controls
     /// </summary>
     public class GridViewColumn : DataGridTextColumn
     {
+        public static readonly DependencyProperty IsVisibleProperty = DependencyProperty.Register(
+            "IsVisible", typeof(bool), typeof(GridViewColumn), new PropertyMetadata(true,
+                (d, e) => ((GridViewColumn)d).Visibility = (bool)e.NewValue ? Visibility.Visible : Visibility.Collapsed));
+
         /// <summary>
         /// Shown or collapsed through the column's Visibility.
         /// </summary>
         public bool IsVisible
         {
-            get { return Visibility == Visibility.Visible; }
-            set { Visibility = value ? Visibility.Visible : Visibility.Collapsed; }
+            get { return (bool)GetValue(IsVisibleProperty); }
+            set { SetValue(IsVisibleProperty, value); }
         }
 
         public object Footer { get; set; }

@@ -1,9 +1,10 @@
 // Stand-in for Telerik UI for WPF (not served by any package registry here): theming, collection helpers, a
-// delegate command and exporting an element to an image. Only the members the app uses.
+// delegate command, the QR code and exporting an element to an image. Only the members the app uses.
 using System;
 using System.Collections;
 using System.IO;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
 
@@ -87,6 +88,47 @@ namespace Telerik.Windows.Controls
         public bool CanExecute(object parameter) => true;
 
         public void Execute(object parameter) => execute(parameter);
+    }
+
+    /// <summary>
+    /// Draws the QR code of its Text in black squares, as large as its size allows.
+    /// </summary>
+    public class RadBarcodeQR : Control
+    {
+        public static readonly DependencyProperty TextProperty = DependencyProperty.Register(
+            "Text", typeof(string), typeof(RadBarcodeQR), new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.AffectsRender));
+
+        public string Text
+        {
+            get { return (string)GetValue(TextProperty); }
+            set { SetValue(TextProperty, value); }
+        }
+
+        protected override void OnRender(DrawingContext drawingContext)
+        {
+            base.OnRender(drawingContext);
+            if (string.IsNullOrEmpty(Text))
+            {
+                return;
+            }
+
+            using (var generator = new QRCoder.QRCodeGenerator())
+            using (var code = generator.CreateQrCode(Text, QRCoder.QRCodeGenerator.ECCLevel.M))
+            {
+                var modules = code.ModuleMatrix;
+                var size = Math.Min(ActualWidth, ActualHeight) / modules.Count;
+                for (var y = 0; y < modules.Count; y++)
+                {
+                    for (var x = 0; x < modules[y].Count; x++)
+                    {
+                        if (modules[y][x])
+                        {
+                            drawingContext.DrawRectangle(Brushes.Black, null, new Rect(x * size, y * size, size, size));
+                        }
+                    }
+                }
+            }
+        }
     }
 }
 

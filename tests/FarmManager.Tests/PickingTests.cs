@@ -408,7 +408,7 @@ namespace ValreTra.FarmManager.Tests
 		}
 
 		[Fact]
-		public void Flush_dates_of_a_cycle_are_shown_and_a_moved_start_renumbers_its_days()
+		public void Flush_dates_of_a_cycle_are_shown_and_a_moved_start_renumbers_its_days_and_closes_the_dialog()
 		{
 			var house = AddHouse("House 1");
 			var cycle = new HouseCycleData { Guid = Guid.NewGuid(), FarmGuid = farm, HouseGuid = house.Guid, FillDate = new DateTime(2026, 3, 1) };
@@ -416,16 +416,21 @@ namespace ValreTra.FarmManager.Tests
 			var day = new DateTime(2026, 3, 20);
 			for (int i = 0; i < 4; i++)
 				db.Insert(new HouseTotalData { Guid = Guid.NewGuid(), FarmGuid = farm, HouseGuid = house.Guid, HouseCycleGuid = cycle.Guid, Date = day.AddDays(i), Flush = 1, Weight = 100 });
-			var view = new TestUpdateFlushDatesView();
+			var shell = new TestShell();
+			Container.Current.RegisterInstance<IShellWindow>(shell);
+			var view = new UpdateFlushDatesViewModel();
 			Container.Current.RegisterInstance<IUpdateFlushDatesView>(view);
 
 			Navigator.Go("Picking/UpdateFlushDates/Start?cycleGuid=" + cycle.Guid);
-			Until(() => view.Days != null);
-			Assert.Equal(4, view.Days.Count);
-			view.Update(view.Cycle, new List<Tuple<int, DateTime>> { Tuple.Create(2, day.AddDays(2)) });
+			Until(() => view.FlushStarts.Count == 1);
+			Assert.Same(view, shell.Modal);
+			Assert.Equal(day, view.FlushStarts[0].StartDate);
+			view.AddFlush();
+			view.FlushStarts[1].StartDate = day.AddDays(2);
+			view.Save();
 
 			Until(() => db.ExecuteScalar<int>("SELECT COUNT(*) FROM HouseTotal WHERE HTL_FLUSH = 2") == 2);
-			Assert.True(view.Closed);
+			Assert.Null(shell.Modal);
 		}
 
 		// ---- pay ----
@@ -895,21 +900,6 @@ namespace ValreTra.FarmManager.Tests
 			public event Action<DayOfWeek> DayOfWeekChanged;
 
 			public void Select(DateTime date) => DateSelected(date);
-		}
-
-		public class TestUpdateFlushDatesView : TestView, IUpdateFlushDatesView
-		{
-			public HouseCycleData Cycle;
-			public List<Tuple<DateTime, int, decimal>> Days;
-			public Action<HouseCycleData, List<Tuple<int, DateTime>>> Update;
-
-			public void Show(HouseCycleData cycle, List<Tuple<DateTime, int, decimal>> pickingdays)
-			{
-				Cycle = cycle;
-				Days = pickingdays;
-			}
-
-			public Action<HouseCycleData, List<Tuple<int, DateTime>>> UpdateFlushStartDates { set => Update = value; }
 		}
 
 		public class ContextDispatcher : IDispatcherFacade

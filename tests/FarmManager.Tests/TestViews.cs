@@ -130,4 +130,31 @@ namespace ValreTra.FarmManager.Tests
 			authenticated(Answer == password);
 		}
 	}
+
+	/// <summary>
+	/// Stands for the shell window: keeps the view shown in its modal panel until that panel is closed.
+	/// </summary>
+	public class TestShell : IShellWindow
+	{
+		public IView Modal;
+
+		public void ShowInModal(IView view, bool animated = true) => Modal = view;
+		public void CloseModalView(bool animated = true) => Modal = null;
+		public void ShowInFullPanel(IView view, bool animated = true) { }
+		public void ShowInNavigationPanel(IView view, bool animated = true) { }
+		public void ShowInContentPanel(IView view, bool animated = true) { }
+		public void ResetNavigationPanels(bool animated = true) { }
+		public void ResetContentPanel(bool animated = true) { }
+		public void ResetFullPanel(bool animated = true) { }
+	}
+}
+
+namespace ValreTra.FarmManager.Converters
+{
+	/// <summary>
+	/// Stands for the app's dialog height converter, a WPF value converter that the linked view model base holds.
+	/// </summary>
+	public class DialogHeightConverter
+	{
+	}
 }

@@ -8,7 +8,7 @@ namespace ValreTra.FarmManager.Picking.Views
     public partial class BarcodeCard : UserControl
     {
         /// <summary>
-        /// Loads the XAML layout, which declares only an empty grid.
+        /// Loads the XAML layout: the farm's name, the picker's name and the QR code of QrText.
         /// </summary>
         public BarcodeCard()
         {

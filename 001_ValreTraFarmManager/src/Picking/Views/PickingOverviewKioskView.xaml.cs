@@ -12,7 +12,8 @@ namespace ValreTra.FarmManager.Picking.Views
     public partial class PickingOverviewKioskView : UserControl
     {
         /// <summary>
-        /// Only loads the XAML, which holds an empty grid. The view has no logic of its own.
+        /// Only loads the XAML: the date, the house shown, when its data was last updated and its
+        /// pickers' grid. The view has no logic of its own.
         /// </summary>
         public PickingOverviewKioskView()
         {

@@ -22,6 +22,14 @@ namespace ValreTra.FarmManager.Picking.Views
         }
 
         /// <summary>
+        /// Opens the Everyone chart's options under its button.
+        /// </summary>
+        private void ResultsChartSettings_OnClick(object sender, RoutedEventArgs e)
+        {
+            this.ResultsChartSettingsPopup.IsOpen = true;
+        }
+
+        /// <summary>
         /// The Charts tab (index 2) prints both of its charts together; any other tab, including
         /// Rates, prints the Everyone chart.
         /// </summary>

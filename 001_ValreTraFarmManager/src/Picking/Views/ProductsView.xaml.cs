@@ -9,7 +9,8 @@ namespace ValreTra.FarmManager.Picking.Views
     {
         public ProductsView()
         {
-            // Loads the Add and Reactivate buttons declared in ProductsView.xaml.
+            // Loads the Add and Reactivate buttons and the product and category lists declared in
+            // ProductsView.xaml.
             InitializeComponent();
         }
     }

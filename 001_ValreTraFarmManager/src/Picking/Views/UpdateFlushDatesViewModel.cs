@@ -86,6 +86,16 @@ namespace ValreTra.FarmManager.Picking.Views
             shell.CloseModalView(true);
         }
 
+        /// <summary>
+        /// The controller closes the dialog after a save; the base alone only closes screens held
+        /// by a navigation controller.
+        /// </summary>
+        public override void Close()
+        {
+            base.Close();
+            shell.CloseModalView(true);
+        }
+
         public DateTime MinDate
         {
             get { return minDate; }

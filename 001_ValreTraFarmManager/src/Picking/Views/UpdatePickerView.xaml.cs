@@ -9,8 +9,8 @@ namespace ValreTra.FarmManager.Picking.Views
         {
         public UpdatePickerView()
             {
-            // Loads the XAML, creating the Cancel, Delete and Save buttons that Caliburn.Micro
-            // binds by name.
+            // Loads the XAML, creating the picker's fields and the Cancel, Delete and Save buttons
+            // that Caliburn.Micro binds by name.
             InitializeComponent();
             }
         }
