@@ -6,6 +6,7 @@ using ValreTra.FarmManager.Common.Modularity;
 using ValreTra.FarmManager.Common.Service;
 using ValreTra.FarmManager.Configuration;
 using ValreTra.FarmManager.Houses.Data;
+using ValreTra.FarmManager.Houses.Service;
 using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Infrastructure.Data;
 using ValreTra.FarmManager.Infrastructure.ServiceLayer;
@@ -231,6 +232,20 @@ namespace ValreTra.FarmManager.Tests
 
 			var totals = HousePlan(cycle);
 			Assert.Equal(new[] { "17 300 0 0", "19 0 10 4" }, totals.Select(t => (t.Date - Fill).Days + " " + t.Weight + " " + t.EstimatedWeightPerTonne.ToString("0.#") + " " + t.Estimates.Count));
+		}
+
+		[Fact]
+		public void A_house_filled_with_a_crop_plan_gets_its_estimates_from_the_plan()
+		{
+			var plan = SavePlan("Standard", PlanUnit.Tonne, Detail(17, 1, 10, 4));
+			var house = new HouseData { Guid = Guid.NewGuid(), FarmGuid = farm, Name = "House 1", Area = 250, Active = "Y" };
+			db.Insert(house);
+
+			var cycle = Run<AddCycleRequest, AddCycleResponse>(new AddCycleRequest { House = house, FillDate = Fill, Area = 250, CompostWeight = 20, CropPlan = plan }).Cycle;
+
+			var total = HousePlan(cycle).Single();
+			Assert.Equal((17, 10m, "Standard"), ((total.Date - Fill).Days, total.EstimatedWeightPerTonne, total.Cycle.CropPlan.Name));
+			Assert.Equal(4m, total.Estimates.Single(e => e.Type == "WhiteCups").WeightPerTonne);
 		}
 
 		[Fact]

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Windows.Controls;
 using ValreTra.FarmManager.UI;
 
@@ -15,6 +16,19 @@ namespace ValreTra.FarmManager.Houses.Views
         public CycleHomeFilterView()
         {
             InitializeComponent();
+        }
+
+        // The lists' selections go into the view model's selected houses and compost suppliers;
+        // each change there publishes the filter.
+        private void SelectedHouses(object sender, SelectionChangedEventArgs e) => Copy(e, (DataContext as CycleHomeFilterViewModel)?.SelectedHouses);
+
+        private void SelectedSuppliers(object sender, SelectionChangedEventArgs e) => Copy(e, (DataContext as CycleHomeFilterViewModel)?.SelectedSuppliers);
+
+        private static void Copy<T>(SelectionChangedEventArgs e, ICollection<T> selected)
+        {
+            if (selected == null) return;
+            foreach (T item in e.RemovedItems) selected.Remove(item);
+            foreach (T item in e.AddedItems) selected.Add(item);
         }
     }
 }

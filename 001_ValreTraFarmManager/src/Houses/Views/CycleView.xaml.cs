@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using System.Windows;
 
 namespace ValreTra.FarmManager.Houses.Views
 {
@@ -12,6 +13,11 @@ namespace ValreTra.FarmManager.Houses.Views
         {
             InitializeComponent();
         }
+
+        // A flush's buttons pass the flush to the view model.
+        private void UpdateArea(object sender, RoutedEventArgs e) => (DataContext as CycleViewModel)?.UpdateArea((CycleViewModel.FlushInfo)((FrameworkElement)sender).DataContext);
+
+        private void PrintFlush(object sender, RoutedEventArgs e) => (DataContext as CycleViewModel)?.PrintFlush((CycleViewModel.FlushInfo)((FrameworkElement)sender).DataContext);
     }
 
     /// <summary>

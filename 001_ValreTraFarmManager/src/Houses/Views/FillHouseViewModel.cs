@@ -2,6 +2,7 @@ using ValreTra.FarmManager.Houses.Data;
 using ValreTra.FarmManager.Houses.Service;
 using ValreTra.FarmManager.Infrastructure.ServiceLayer;
 using ValreTra.FarmManager.Planning.Data;
+using ValreTra.FarmManager.Planning.Service;
 using ValreTra.FarmManager.UI;
 using System;
 using System.Collections.Generic;
@@ -57,6 +58,10 @@ namespace ValreTra.FarmManager.Houses.Views
                 // One supplier list is split by type so the compost and casing choices never mix.
                 CompostSuppliers = res.Suppliers.Where(s => s.Type == SupplierType.Compost).ToList();
                 CasingSuppliers = res.Suppliers.Where(s => s.Type == SupplierType.Peat).ToList();
+            });
+            dispatcher.Execute<GetCropPlansRequest, GetCropPlansResponse>(new GetCropPlansRequest(), (req, res, ex) =>
+            {
+                CropPlans = res?.Plans;
             });
             this.cycleAdded = cycleAdded;
         }
@@ -268,6 +273,29 @@ namespace ValreTra.FarmManager.Houses.Views
             }
         }
 
+        /// <summary>
+        /// The active crop plans; the one chosen is laid out over the new cycle from its fill date.
+        /// </summary>
+        public List<CropPlan> CropPlans
+        {
+            get { return cropPlans; }
+            set
+            {
+                cropPlans = value;
+                NotifyOfPropertyChange("CropPlans");
+            }
+        }
+
+        public CropPlan CropPlan
+        {
+            get { return cropPlan; }
+            set
+            {
+                cropPlan = value;
+                NotifyOfPropertyChange("CropPlan");
+            }
+        }
+
         public string Info
         {
             get { return info; }
@@ -345,6 +373,7 @@ namespace ValreTra.FarmManager.Houses.Views
             req.Moisture = Moisture;
             req.StartPicking = StartPickingDate;
             req.Type = Type;
+            req.CropPlan = CropPlan;
             dispatcher.Execute<AddCycleRequest, AddCycleResponse>(req, (rq, res, ex) =>
             {
                 // The callback runs before the modal closes, so the caller's list already holds

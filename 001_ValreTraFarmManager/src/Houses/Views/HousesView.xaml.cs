@@ -1,4 +1,5 @@
 using Caliburn.Micro;
+using ValreTra.FarmManager.Houses.Data;
 using ValreTra.FarmManager.UI;
 using System.Windows;
 using System.Windows.Controls;
@@ -14,5 +15,8 @@ namespace ValreTra.FarmManager.Houses.Views
         {
             InitializeComponent();
         }
+
+        // A house's button opens it for an update.
+        private void HouseSelected(object sender, RoutedEventArgs e) => (DataContext as HousesViewModel)?.HouseSelected((HouseData)((FrameworkElement)sender).DataContext);
     }
 }

@@ -30,6 +30,9 @@ namespace ValreTra.FarmManager.Houses.Service
 		public string Notes { get; set; }
 		public decimal? Moisture { get; set; }
 
+		/// <summary>
+		/// When set, laid out over the new cycle from its fill date.
+		/// </summary>
 		public CropPlan CropPlan { get; set; }
 
 		public DateTime StartPicking { get; set; }

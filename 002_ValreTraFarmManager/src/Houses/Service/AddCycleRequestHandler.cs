@@ -6,6 +6,7 @@ using ValreTra.FarmManager.Caching;
 using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Houses.Data;
 using ValreTra.FarmManager.Infrastructure.Data;
+using ValreTra.FarmManager.Planning.Service;
 using ValreTra.FarmManager.Sync;
 
 namespace ValreTra.FarmManager.Houses.Service
@@ -63,6 +64,10 @@ namespace ValreTra.FarmManager.Houses.Service
 			// row.
 			var change = BuildChange(newCycle);
 			changeTracker.Track(change);
+
+			// A crop plan chosen at the fill lays out the new cycle's estimates from its fill date.
+			if (request.CropPlan != null)
+				Execute<AdjustHousePlanRequest, AdjustHousePlanResponse>(new AdjustHousePlanRequest { HouseCycle = newCycle, CropPlan = request.CropPlan, NewFillDate = newCycle.FillDate });
 
 			// The previous cycle is the latest one filled strictly before this one, whether or not
 			// it is marked deleted.
