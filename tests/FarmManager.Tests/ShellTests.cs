@@ -33,15 +33,15 @@ namespace ValreTra.FarmManager.Tests
 		/// <summary>
 		/// Starts the program, adds the server's account for this device and signs in with its PIN.
 		/// </summary>
-		public static void StartAndSignIn(ProgramStart app)
+		public static void StartAndSignIn(ProgramStart app, string user = "grower", string password = "secret", string farmName = "Hill Farm", string pin = "1234")
 		{
 			app.Start();
 			app.Accounts.WaitShown();
-			app.Accounts.Authorise("grower", "secret");
+			app.Accounts.Authorise(user, password);
 			app.Accounts.WaitShown();
-			app.Accounts.Register("Hill Farm", "1234");
+			app.Accounts.Register(farmName, pin);
 			app.SignIn.WaitShown();
-			app.SignIn.SignIn("1234");
+			app.SignIn.SignIn(pin);
 			app.Home.WaitShown();
 		}
 
@@ -83,15 +83,8 @@ namespace ValreTra.FarmManager.Tests
 			server.AddUser("joe", "pass", brook);
 			StartAndSignIn();
 			var second = RestartOnThisDevice(app);
-			second.Start();
-			second.Accounts.WaitShown();
-			second.Accounts.Authorise("joe", "pass");
-			second.Accounts.WaitShown();
-			second.Accounts.Register("Brook", "7315");
-			second.SignIn.WaitShown();
+			StartAndSignIn(second, "joe", "pass", "Brook", "7315");
 			Assert.Equal(brook, second.SignIn.FarmGuid);
-			second.SignIn.SignIn("7315");
-			second.Home.WaitShown();
 
 			var online = ChooseAndSignIn(RestartOnThisDevice(second), "Hill Farm", "1234");
 			Assert.Equal(farm, online.SignIn.FarmGuid);
