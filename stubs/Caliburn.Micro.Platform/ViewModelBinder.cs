@@ -15,7 +15,7 @@ namespace Caliburn.Micro
     /// <summary>
     /// Makes the view model the view's DataContext, attaches the view to it (IViewAware) and binds each element
     /// named in the view's markup (x:Name) to the view model member of the same name:
-    /// a button to a parameterless method, run on Click (a returned Task is awaited), enabled by a Can{Name}
+    /// a button to a parameterless method, run on Click on the view model last bound (a returned Task is awaited), enabled by a Can{Name}
     /// property when there is one; otherwise to a property: a toggle button's IsChecked, a text box's Text (as
     /// typed), a text block's Text, a date picker's SelectedDate, an items control's ItemsSource (a selector's
     /// SelectedItem also to Selected{singular name}, e.g. Houses and SelectedHouse), a content control's
@@ -24,6 +24,12 @@ namespace Caliburn.Micro
     /// </summary>
     public static class ViewModelBinder
     {
+        /// <summary>
+        /// The view model a bound button's method runs on; the button's Click is attached once, when it is first set.
+        /// </summary>
+        private static readonly DependencyProperty TargetProperty =
+            DependencyProperty.RegisterAttached("Target", typeof(object), typeof(ViewModelBinder));
+
         public static void Bind(object viewModel, DependencyObject view)
         {
             if (view is FrameworkElement root)
@@ -52,16 +58,16 @@ namespace Caliburn.Micro
             var type = viewModel.GetType();
             if (element is ButtonBase button && !(element is ToggleButton))
             {
-                var method = type.GetMethods().FirstOrDefault(m => m.Name == name && m.GetParameters().Length == 0);
+                var method = FindAction(type, name);
                 if (method != null)
                 {
-                    button.Click += async (s, e) =>
+                    var attached = button.ReadLocalValue(TargetProperty) != DependencyProperty.UnsetValue;
+                    button.SetValue(TargetProperty, viewModel);
+                    if (!attached)
                     {
-                        if (Invoke(viewModel, method) is Task task)
-                        {
-                            await task;
-                        }
-                    };
+                        button.Click += async (s, e) => await Click(button, name);
+                    }
+
                     if (type.GetProperties().Any(p => p.Name == "Can" + name))
                     {
                         SetBinding(element, UIElement.IsEnabledProperty, "Can" + name, BindingMode.OneWay);
@@ -106,6 +112,26 @@ namespace Caliburn.Micro
                     SetBinding(contentControl, View.ModelProperty, name, BindingMode.OneWay);
                     break;
             }
+        }
+
+        /// <summary>
+        /// Runs the named method on the view model the button was last bound to (a view shown again is bound to
+        /// the view model it now shows), if its Can{Name} guard allows.
+        /// </summary>
+        private static async Task Click(ButtonBase button, string name)
+        {
+            var target = button.GetValue(TargetProperty);
+            var method = target == null ? null : FindAction(target.GetType(), name);
+            var guard = method == null ? null : target.GetType().GetProperties().FirstOrDefault(p => p.Name == "Can" + name);
+            if (method != null && !(guard?.GetValue(target) is false) && Invoke(target, method) is Task task)
+            {
+                await task;
+            }
+        }
+
+        private static MethodInfo FindAction(System.Type type, string name)
+        {
+            return type.GetMethods().FirstOrDefault(m => m.Name == name && m.GetParameters().Length == 0);
         }
 
         private static object Invoke(object target, MethodInfo method)

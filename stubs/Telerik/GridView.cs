@@ -17,7 +17,8 @@ using Telerik.Windows.Data;
 namespace Telerik.Windows.Controls.GridView
 {
     /// <summary>
-    /// Base of the grid: a DataGrid whose rows are GridViewRow, with the grid view's extra settings. With
+    /// Base of the grid: a DataGrid whose rows are GridViewRow, with the grid view's extra settings; no blank new row
+    /// (BeginInsert adds one), and a grouped view's rows under a header per group (its key). With
     /// ShowColumnFooters, a row under the rows shows each column's Footer and its aggregate results, recomputed
     /// when the items, the columns or a cell change.
     /// </summary>
@@ -31,6 +32,11 @@ namespace Telerik.Windows.Controls.GridView
 
         public GridViewDataControl()
         {
+            CanUserAddRows = false;
+            var header = new FrameworkElementFactory(typeof(TextBlock));
+            header.SetBinding(TextBlock.TextProperty, new Binding("Name"));
+            header.SetValue(TextBlock.FontWeightProperty, FontWeights.Bold);
+            GroupStyle.Add(new GroupStyle { HeaderTemplate = new DataTemplate { VisualTree = header } });
             Columns.CollectionChanged += (s, e) => UpdateFootersLater();
             Columns.CollectionChanged += (s, e) => BindColumnsToDataContext();
             DataContextChanged += (s, e) => BindColumnsToDataContext();
@@ -89,7 +95,7 @@ namespace Telerik.Windows.Controls.GridView
         public Visibility RowIndicatorVisibility { get; set; }
 
         /// <summary>
-        /// Groups are not drawn by this stand-in, so there is nothing to expand.
+        /// Groups are always drawn expanded, so there is nothing to expand.
         /// </summary>
         public void ExpandAllGroups()
         {

@@ -1,24 +1,31 @@
 // Stand-in for Telerik UI for WPF (not served by any package registry here): the schedule view, its appointments,
 // categories, resources and grouping by resource, and the events of its dialogs and appointments with their arguments. Only the
-// members the app uses; nothing is drawn.
+// members the app uses; drawn as a list of the day's appointments per resource, with no drag, resize or theme.
 using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
+using Telerik.Windows.Controls.ScheduleView;
 
 namespace Telerik.Windows.Controls
 {
     /// <summary>
     /// The schedule view. Its visible range is the day of CurrentDate; setting CurrentDate raises
-    /// VisibleRangeChanged and runs VisibleRangeChangedCommand with the new range. The sources
-    /// and the selected appointment are held for binding, and the dialog and appointment events are declared for the views to
-    /// handle; as nothing is drawn, the user raises none of them.
+    /// VisibleRangeChanged and runs VisibleRangeChangedCommand with the new range. It draws the appointments of the
+    /// visible range, each by its subject and times, in a row per resource of the resource type that its
+    /// ResourceGroupDescription names (one list without one). Selecting an appointment sets SelectedAppointment;
+    /// double-clicking one raises AppointmentEditing, then ShowDialog with an AppointmentDialogViewModel; the Delete
+    /// key raises ShowDialog with a ConfirmDialogViewModel of the selected appointment, then AppointmentDeleting
+    /// unless that is cancelled; double-clicking a row's free space raises AppointmentCreating with a new appointment
+    /// of that row's resource, starting on CurrentDate at the first view definition's DayStartTime.
     /// </summary>
-    public class RadScheduleView : Control
+    public class RadScheduleView : ContentControl
     {
         public static readonly DependencyProperty CurrentDateProperty =
             DependencyProperty.Register("CurrentDate", typeof(DateTime), typeof(RadScheduleView),
@@ -28,19 +35,27 @@ namespace Telerik.Windows.Controls
             DependencyProperty.Register("VisibleRangeChangedCommand", typeof(ICommand), typeof(RadScheduleView));
 
         public static readonly DependencyProperty AppointmentsSourceProperty =
-            DependencyProperty.Register("AppointmentsSource", typeof(IEnumerable), typeof(RadScheduleView));
+            DependencyProperty.Register("AppointmentsSource", typeof(IEnumerable), typeof(RadScheduleView),
+                new PropertyMetadata(null, (d, e) => ((RadScheduleView)d).OnAppointmentsSourceChanged(e)));
 
         public static readonly DependencyProperty ResourceTypesSourceProperty =
-            DependencyProperty.Register("ResourceTypesSource", typeof(IEnumerable), typeof(RadScheduleView));
+            DependencyProperty.Register("ResourceTypesSource", typeof(IEnumerable), typeof(RadScheduleView),
+                new PropertyMetadata(null, (d, e) => ((RadScheduleView)d).Draw()));
 
         public static readonly DependencyProperty CategoriesSourceProperty =
             DependencyProperty.Register("CategoriesSource", typeof(IEnumerable), typeof(RadScheduleView));
 
         public static readonly DependencyProperty GroupDescriptionsSourceProperty =
-            DependencyProperty.Register("GroupDescriptionsSource", typeof(IEnumerable), typeof(RadScheduleView));
+            DependencyProperty.Register("GroupDescriptionsSource", typeof(IEnumerable), typeof(RadScheduleView),
+                new PropertyMetadata(null, (d, e) => ((RadScheduleView)d).Draw()));
 
         public static readonly DependencyProperty SelectedAppointmentProperty =
-            DependencyProperty.Register("SelectedAppointment", typeof(object), typeof(RadScheduleView));
+            DependencyProperty.Register("SelectedAppointment", typeof(object), typeof(RadScheduleView),
+                new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault,
+                    (d, e) => ((RadScheduleView)d).ShowSelection()));
+
+        private readonly List<ListBox> rows = new List<ListBox>();
+        private bool drawing;
 
         public event EventHandler VisibleRangeChanged;
         public event EventHandler<ShowDialogEventArgs> ShowDialog;
@@ -99,6 +114,126 @@ namespace Telerik.Windows.Controls
         {
             VisibleRangeChanged?.Invoke(this, EventArgs.Empty);
             VisibleRangeChangedCommand?.Execute(VisibleRange);
+            Draw();
+        }
+
+        private void OnAppointmentsSourceChanged(DependencyPropertyChangedEventArgs e)
+        {
+            if (e.OldValue is INotifyCollectionChanged oldSource)
+            {
+                oldSource.CollectionChanged -= OnAppointmentsChanged;
+            }
+
+            if (e.NewValue is INotifyCollectionChanged newSource)
+            {
+                newSource.CollectionChanged += OnAppointmentsChanged;
+            }
+
+            Draw();
+        }
+
+        private void OnAppointmentsChanged(object sender, NotifyCollectionChangedEventArgs e) => Draw();
+
+        /// <summary>
+        /// A row per resource of the grouped resource type (or one row with no resource), each a header and a list of
+        /// the resource's appointments in the visible range.
+        /// </summary>
+        private void Draw()
+        {
+            var range = VisibleRange;
+            var appointments = (AppointmentsSource ?? new object[0]).OfType<IAppointment>()
+                .Where(a => a.Start < range.End && a.End > range.Start).OrderBy(a => a.Start).ToList();
+            var typeName = GroupDescriptionsSource?.OfType<ResourceGroupDescription>().FirstOrDefault()?.ResourceType;
+            var resources = typeName == null
+                ? new IResource[] { null }
+                : (ResourceTypesSource?.OfType<IResourceType>().FirstOrDefault(t => t.Name == typeName)?.Resources ?? new List<IResource>()).ToArray();
+
+            drawing = true;
+            rows.Clear();
+            var panel = new StackPanel();
+            foreach (var resource in resources)
+            {
+                var row = new ListBox { MinHeight = 24, Tag = resource };
+                foreach (var appointment in appointments.Where(a => resource == null || a.Resources.Contains(resource)))
+                {
+                    var subject = (appointment as Appointment)?.Subject;
+                    row.Items.Add(new ListBoxItem { Content = $"{subject} {appointment.Start:g} - {appointment.End:g}", Tag = appointment });
+                }
+
+                row.SelectionChanged += OnSelectionChanged;
+                row.MouseDoubleClick += OnDoubleClick;
+                row.KeyDown += OnKeyDown;
+                rows.Add(row);
+
+                var line = new DockPanel();
+                if (resource != null)
+                {
+                    var header = new TextBlock { Text = resource.DisplayName, Width = 150 };
+                    DockPanel.SetDock(header, Dock.Left);
+                    line.Children.Add(header);
+                }
+
+                line.Children.Add(row);
+                panel.Children.Add(line);
+            }
+
+            Content = new ScrollViewer { Content = panel };
+            drawing = false;
+            ShowSelection();
+        }
+
+        private void ShowSelection()
+        {
+            drawing = true;
+            foreach (var row in rows)
+            {
+                row.SelectedItem = row.Items.OfType<ListBoxItem>().FirstOrDefault(i => Equals(i.Tag, SelectedAppointment));
+            }
+
+            drawing = false;
+        }
+
+        private void OnSelectionChanged(object sender, SelectionChangedEventArgs e)
+        {
+            if (!drawing && ((ListBox)sender).SelectedItem is ListBoxItem item)
+            {
+                SelectedAppointment = item.Tag;
+            }
+        }
+
+        private void OnDoubleClick(object sender, MouseButtonEventArgs e)
+        {
+            var row = (ListBox)sender;
+            if (ItemsControl.ContainerFromElement(row, e.OriginalSource as DependencyObject) is ListBoxItem item)
+            {
+                AppointmentEditing?.Invoke(this, new AppointmentEditingEventArgs((IAppointment)item.Tag));
+                ShowDialog?.Invoke(this, new ShowDialogEventArgs(new AppointmentDialogViewModel()));
+                return;
+            }
+
+            var start = CurrentDate.Date + (ViewDefinitions.FirstOrDefault()?.DayStartTime ?? TimeSpan.Zero);
+            var appointment = new Appointment { Start = start, End = start.AddHours(1) };
+            if (row.Tag is IResource resource)
+            {
+                appointment.Resources.Add(resource);
+            }
+
+            AppointmentCreating?.Invoke(this, new AppointmentCreatingEventArgs(appointment));
+        }
+
+        private void OnKeyDown(object sender, KeyEventArgs e)
+        {
+            if (e.Key != Key.Delete || !(SelectedAppointment is IAppointment appointment))
+            {
+                return;
+            }
+
+            var confirm = new ShowDialogEventArgs(new ConfirmDialogViewModel(new[] { appointment }));
+            ShowDialog?.Invoke(this, confirm);
+            if (!confirm.Cancel)
+            {
+                AppointmentDeleting?.Invoke(this, new AppointmentDeletingEventArgs());
+            }
         }
     }
 
