@@ -74,10 +74,12 @@ namespace ValreTra.FarmManager.Houses.Views
         }
 
         /// <summary>
-        /// Appends without clearing, so calling this twice lists each house and supplier twice.
+        /// Clears and refills the houses and suppliers, so each visit lists them once.
         /// </summary>
         public void Setup(CycleFilterStats filterStats)
         {
+            Houses.Clear();
+            CompostSuppliers.Clear();
             foreach (HouseData house in filterStats.Houses)
             {
                 Houses.Add(house);

@@ -52,6 +52,7 @@ namespace ValreTra.FarmManager.Houses.Views
             dispatcher.Execute<GetCycleTypesRequest, GetCycleTypesResponse>(new GetCycleTypesRequest(), (req, res, ex) =>
             {
                 CycleTypes = res.Types;
+                NotifyOfPropertyChange("CycleTypes");
             });
             dispatcher.Execute<GetSuppliersRequest, GetSuppliersResponse>(new GetSuppliersRequest(), (req, res, ex) =>
             {

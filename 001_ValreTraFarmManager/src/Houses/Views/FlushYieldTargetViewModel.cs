@@ -366,6 +366,7 @@ namespace ValreTra.FarmManager.Houses.Views
                 fillWeight = value;
                 NotifyOfPropertyChange(() => FillWeight);
                 NotifyOfPropertyChange(()=>CanSetTarget);
+                NotifyOfPropertyChange(() => CanNotSetTarget);
             }
         }
 
@@ -427,6 +428,7 @@ namespace ValreTra.FarmManager.Houses.Views
                 fillArea = value;
                 NotifyOfPropertyChange(() => FillArea);
                 NotifyOfPropertyChange(() => CanSetTarget);
+                NotifyOfPropertyChange(() => CanNotSetTarget);
             }
         }
 

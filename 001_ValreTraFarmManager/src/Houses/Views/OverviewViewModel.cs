@@ -98,7 +98,7 @@ namespace ValreTra.FarmManager.Houses.Views
 
 		public void Show(List<HouseTotal> data)
 		{
-			ObservableCollection<HouseTotalView> ret = Houses;
+			ObservableCollection<HouseTotalView> ret = Houses == null ? null : new ObservableCollection<HouseTotalView>(Houses);
 			if (ret == null)
 			{
 				ret = new ObservableCollection<HouseTotalView>();

@@ -358,6 +358,19 @@ namespace ValreTra.FarmManager.Planning.Views
         {
             isAdding = true;
             plan = new CropPlan();
+            firstFlush.Clear();
+            secondFlush.Clear();
+            thirdFlush.Clear();
+            Name = null;
+            IsWhite = false;
+            IsChestnut = false;
+            FirstFlushStartDay = 17;
+            FirstFlushLength = 7;
+            SecondFlushDelay = 1;
+            SecondFlushLength = 6;
+            NumberOfFlushes = 1;
+            ThirdFlushDelay = 1;
+            ThirdFlushLength = 6;
 
             // add some initial values
             for (var d = 1; d <= 14; d++)
@@ -384,7 +397,11 @@ namespace ValreTra.FarmManager.Planning.Views
         /// </summary>
         public void Show(CropPlan cropPlan)
         {
+            isAdding = false;
             plan = cropPlan;
+            firstFlush.Clear();
+            secondFlush.Clear();
+            thirdFlush.Clear();
             Name = cropPlan.Name;
             IsChestnut = cropPlan.IsChestnuts;
             IsWhite = cropPlan.IsWhites;
