@@ -124,6 +124,7 @@ namespace ValreTra.FarmManager.Configuration.Views
                 NotifyOfPropertyChange(nameof(IsNotPicking));
                 NotifyOfPropertyChange(nameof(IsDate));
                 NotifyOfPropertyChange(nameof(IsDayOfWeek));
+                NotifyOfPropertyChange(nameof(CanSave));
             }
         }
 

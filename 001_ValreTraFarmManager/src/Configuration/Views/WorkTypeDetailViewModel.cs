@@ -38,13 +38,16 @@ namespace ValreTra.FarmManager.Configuration.Views
 
         public void Show(WorkTypeData workType, List<IWorkTypeBonus> bonus, List<WorkTypeBreakData> breaks, List<WorkTypeData> workTypes)
         {
-            WorkType = workType;
             Bonuses = new ObservableCollection<IWorkTypeBonus>(bonus);
             Breaks = new ObservableCollection<WorkTypeBreakData>(breaks);
             NonPickingWorkTypes = workTypes;
             NotifyOfPropertyChange(() => Bonuses);
             NotifyOfPropertyChange(() => Breaks);
             NotifyOfPropertyChange(() => NonPickingWorkTypes);
+            // The combo box selects by reference, so the link points at the listed work type,
+            // set once the list is in place.
+            workType.NonPickingWorktype = workTypes.FirstOrDefault(w => w.Guid == workType.NonPickingWorktypeGuid);
+            WorkType = workType;
             NotifyCanAdd();
         }
 

@@ -37,8 +37,8 @@ namespace ValreTra.FarmManager.Picking.Views
 			// Show must run first, because it resets IsUpdate and the titles. The counts and
 			// update mode are then applied over it.
 			Show(product, picker);
-			UnitCount = product.UnitCount;
-			CrateCount = product.CrateCount;
+			UnitCount = product.ThisDeviceQuantity.UnitCount.GetValueOrDefault();
+			CrateCount = product.ThisDeviceQuantity.CrateCount;
 			IsUpdate = true;
 			ActionTitle = Locale.Current.GetText("PICKING_UPDATE_ENTRY");
 			ActionText = Locale.Current.GetText("UPDATE");

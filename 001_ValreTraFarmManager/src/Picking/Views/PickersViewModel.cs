@@ -102,8 +102,6 @@ namespace ValreTra.FarmManager.Picking.Views {
         private void PickerAdded(PickerData picker) {
             allPickers.Add(picker);
             Pickers.Add(picker);
-            // Sorting rebuilds Pickers from whatever is shown, so if a filter is active,
-            // allPickers shrinks to the filtered set plus the new picker.
             SortPickers();
         }
 
@@ -111,7 +109,7 @@ namespace ValreTra.FarmManager.Picking.Views {
             // Replaces the collection rather than reordering it, so the property change is needed
             // for the grid to rebind.
             Pickers = Pickers.OrderBy(p => p.Sticker).ToObservableCollection();
-            allPickers = Pickers.OrderBy(p => p.Sticker).ToList();
+            allPickers = allPickers.OrderBy(p => p.Sticker).ToList();
             NotifyOfPropertyChange(() => Pickers);
         }
 

@@ -405,8 +405,7 @@ namespace ValreTra.FarmManager.Picking.Views
                     return;
                 }
 
-                selectedPayPeriod = null;
-                NotifyOfPropertyChange(() => SelectedPayPeriod);
+                SelectedPayPeriod = null;
                 PayPeriods = PayPeriods.Where(p => p.Guid != period.Guid).ToList();
                 Records = new List<PayRecordData>();
             });

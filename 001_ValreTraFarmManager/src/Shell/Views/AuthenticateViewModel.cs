@@ -33,6 +33,8 @@ namespace ValreTra.FarmManager.Shell.Views
             requiredPassword = farmService.Farm.Level1Password;
 
             Title = "Level 1";
+            Password = null;
+            NotifyOfPropertyChange("Title");
 
             if (resetContentPanel)
                 shell.ResetContentPanel(true);
@@ -53,6 +55,8 @@ namespace ValreTra.FarmManager.Shell.Views
             requiredPassword = farmService.Farm.Level2Password;
 
             Title = "Level 2";
+            Password = null;
+            NotifyOfPropertyChange("Title");
 
             shell.ShowInModal(this);
         }
@@ -68,6 +72,8 @@ namespace ValreTra.FarmManager.Shell.Views
             requiredPassword = password;
 
             Title = "Password";
+            Password = null;
+            NotifyOfPropertyChange("Title");
 
             if (resetContentPanel)
                 shell.ResetContentPanel(true);
@@ -83,6 +89,7 @@ namespace ValreTra.FarmManager.Shell.Views
             set
             {
                 password = value;
+                NotifyOfPropertyChange("Password");
                 NotifyOfPropertyChange("CanPerformAuthenticate");
             } 
         }

@@ -40,6 +40,7 @@ namespace ValreTra.FarmManager.Picking.Entities
 					// units.
 					crateCount = Product.HasCrate && Product.CrateQuantity.GetValueOrDefault(0) > 0 ? Quantity.GetValueOrDefault() / Product.CrateQuantity.GetValueOrDefault(0) : 0;
 					unitCount = Quantity.GetValueOrDefault(0) - (Product.CrateQuantity.GetValueOrDefault(0) * CrateCount);
+					OnPropertyChanged("Quantity");
 					OnPropertyChanged("CrateCount");
 					OnPropertyChanged("UnitCount");
 					// The listener is told only after the crate and unit counts agree with the
