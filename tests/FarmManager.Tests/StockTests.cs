@@ -234,6 +234,7 @@ namespace ValreTra.FarmManager.Tests
 			view = Open(new TestStockTakeView(), "Stock/StockTake/Show?id=" + take.Guid);
 			view.WaitShown();
 			view.WaitShown();
+			Assert.Equal("Last stock take: " + take.Display, view.LastStockTakeInfo);
 			Assert.Equal("Strawberries", view.Stock.Details.Single().ProductName);
 			var removed = new List<StockDetailData>(view.Stock.Details);
 			view.Stock.Details.Clear();
@@ -580,7 +581,9 @@ namespace ValreTra.FarmManager.Tests
 			Show();
 		}
 
-		public void SetLastStockTakeInfo(string message) { }
+		public string LastStockTakeInfo;
+
+		public void SetLastStockTakeInfo(string message) => LastStockTakeInfo = message;
 		public Action<StockData> Add { get; set; }
 		public Action<StockData> DeleteStock { get; set; }
 		public Action<StockData, List<StockDetailData>> UpdateStock { get; set; }

@@ -37,6 +37,7 @@ namespace ValreTra.FarmManager.Attendance.Views
             base.Show();
 
             this.Date = DateTime.Now.Date;
+            this.NotifyOfPropertyChange("Date");
             this.shell.ResetContentPanel(true);
             this.shell.ShowInContentPanel(this, true);
         }

@@ -155,8 +155,8 @@ namespace ValreTra.FarmManager.Stock.Views
         }
 
         /// <summary>
-        /// Setting RestrictProducts or ShowGrades raises no change notification, so bindings only
-        /// see the value they read first.
+        /// Setting RestrictProducts or ShowGrades raises no change notification; Show announces
+        /// them after resetting.
         /// </summary>
         public bool RestrictProducts
         {
@@ -412,6 +412,17 @@ namespace ValreTra.FarmManager.Stock.Views
             this.Name = null;
             this.Reference = null;
             this.Email = null;
+            this.IsCustomer = true;
+            this.IsSupplier = false;
+            this.RestrictProducts = true;
+            this.ShowGrades = false;
+            this.NotifyOfPropertyChange(() => this.RestrictProducts);
+            this.NotifyOfPropertyChange(() => this.ShowGrades);
+            this.Currency = this.Currencies.FirstOrDefault(c => c.Code.Equals(FarmConfiguration.Currency));
+            this.SelectedProduct = null;
+            this.ProductReference = null;
+            this.Price = decimal.Zero;
+            this.CrateSize = null;
             this.AddedProducts.Clear();
             this.usedProducts.Clear();
             this.Products = products.ToObservableCollection();

@@ -657,6 +657,14 @@ namespace ValreTra.FarmManager.Stock.Views
         public void UpdateProduct(StockTransactionDetailData detail)
         {
             var vm = new UpdateStockTransactionDetailViewModel();
+            // The dialog writes into the line, which raises no change notification, so the line
+            // is put back in its place to be drawn again.
+            vm.DidClose += (s, e) =>
+            {
+                var i = AddedProducts.IndexOf(detail);
+                AddedProducts.RemoveAt(i);
+                AddedProducts.Insert(i, detail);
+            };
             vm.Show(detail, true, selectedCustomer?.Currency);
         }
     }

@@ -70,6 +70,9 @@ namespace ValreTra.FarmManager.Stock.Views
 			// This sets the field directly rather than going through the GradeByCrate setter, so
 			// the value just read is not written straight back to the store.
 			LoadGradeByCrateOption(record);
+			NotifyOfPropertyChange(() => GradeByCrate);
+			NotifyOfPropertyChange(() => ShowCrateGrading);
+			NotifyOfPropertyChange(() => ShowUnitGrading);
 
 			ProductTotals = record.Totals;
 			NotifyOfPropertyChange(() => Title);

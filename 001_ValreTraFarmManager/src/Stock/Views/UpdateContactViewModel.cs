@@ -549,6 +549,12 @@ namespace ValreTra.FarmManager.Stock.Views
       Email = contact.Email;
       RestrictProducts = contact.RestrictProducts;
       ShowGrades = contact.ShowGrades;
+      SelectedProduct = null;
+      ProductReference = null;
+      Price = 0;
+      Grade2Price = 0;
+      Grade3Price = 0;
+      CrateSize = null;
 
       Products = products.ToObservableCollection();
       allProducts.Clear();

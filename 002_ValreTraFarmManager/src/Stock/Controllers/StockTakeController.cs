@@ -43,6 +43,16 @@ namespace ValreTra.FarmManager.Stock.Controllers
         public void Show(string id = null)
         {
             this.View.Show();
+            // The takes come newest first, so the first is the last one taken.
+            this.dispatcher.Execute<GetStockTakesRequest, GetStockTakesResponse>(
+                new GetStockTakesRequest(),
+                (req, res, ex) => {
+                    if (this.IsViewAssigned && ex == null)
+                    {
+                        var last = res.Stock.FirstOrDefault();
+                        this.View.SetLastStockTakeInfo(last == null ? null : "Last stock take: " + last.Display);
+                    }
+                });
             // Every path below dismisses this indicator, including the early return on error.
             this.hud.Show("Loading");
             this.dispatcher.Execute<GetProductsRequest, GetProductsResponse>(
