@@ -11,7 +11,17 @@ namespace ValreTra.FarmManager.Shell.Views
     /// </summary>
     public class AuthenticateViewModel : ModalViewModelBase, IAuthenticateView
     {
-        public string Title { get; set; }
+        private string title;
+
+        public string Title
+        {
+            get => title;
+            set
+            {
+                title = value;
+                NotifyOfPropertyChange("Title");
+            }
+        }
 
         private readonly IFarmService farmService;
         public AuthenticateViewModel()
@@ -34,7 +44,6 @@ namespace ValreTra.FarmManager.Shell.Views
 
             Title = "Level 1";
             Password = null;
-            NotifyOfPropertyChange("Title");
 
             if (resetContentPanel)
                 shell.ResetContentPanel(true);
@@ -56,7 +65,6 @@ namespace ValreTra.FarmManager.Shell.Views
 
             Title = "Level 2";
             Password = null;
-            NotifyOfPropertyChange("Title");
 
             shell.ShowInModal(this);
         }
@@ -73,7 +81,6 @@ namespace ValreTra.FarmManager.Shell.Views
 
             Title = "Password";
             Password = null;
-            NotifyOfPropertyChange("Title");
 
             if (resetContentPanel)
                 shell.ResetContentPanel(true);
