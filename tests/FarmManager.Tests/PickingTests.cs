@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using ValreTra.FarmManager.Attendance.Data;
 using ValreTra.FarmManager.Common.Modularity;
 using ValreTra.FarmManager.Common.Service;
 using ValreTra.FarmManager.Configuration.Data;
@@ -243,10 +244,14 @@ namespace ValreTra.FarmManager.Tests
 			Container.Current.RegisterInstance<IPickingKioskView>(view);
 
 			Navigator.Go("Picking/PickingKiosk/Start");
+			var before = DateTime.Now;
 			view.FinishTime(ann, true);
 
 			Until(() => db.ExecuteScalar<int>("SELECT COUNT(*) FROM Time") == 1);
-			Assert.Equal(10, db.ExecuteScalar<int>("SELECT TMS_TOTAL FROM Time"));
+			// Ends now and starts ten minutes earlier (times are stored to the second).
+			var time = db.Query<TimeData>("SELECT * FROM Time").Single();
+			Assert.InRange(time.EndTime.Value, before.AddSeconds(-1), DateTime.Now);
+			Assert.InRange(time.EndTime.Value - time.StartTime.Value, TimeSpan.FromMinutes(10), TimeSpan.FromSeconds(601));
 			Assert.Equal("Y", db.ExecuteScalar<string>("SELECT TMS_FINALISED FROM Time"));
 		}
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using ValreTra.FarmManager.Client;
 using ValreTra.FarmManager.Common;
 using ValreTra.FarmManager.Device;
@@ -9,6 +10,7 @@ using ValreTra.FarmManager.Infrastructure.Events;
 using ValreTra.FarmManager.Shell.Service;
 using ValreTra.FarmManager.Shell.Views;
 using ValreTra.FarmManager.Startup;
+using ValreTra.FarmManager.Sync;
 using ValreTra.FarmManager.UI;
 
 namespace ValreTra.FarmManager.Tests
@@ -26,6 +28,8 @@ namespace ValreTra.FarmManager.Tests
 		public readonly TestAuthenticateView Authenticate = new TestAuthenticateView();
 		public readonly TestSettingsView Settings = new TestSettingsView();
 		public readonly TestDevice Device = new TestDevice();
+		/// <summary>Set when the first sync round of this start (its PushStep's) has ended.</summary>
+		public readonly ManualResetEventSlim SyncRoundEnded = new ManualResetEventSlim();
 		public readonly string Root = Path.Combine(Path.GetTempPath(), "fm-tests", Guid.NewGuid().ToString("N"));
 		public readonly string ServerName;
 
@@ -89,6 +93,9 @@ namespace ValreTra.FarmManager.Tests
 				container.RegisterInstance<IHomeView>(app.Home);
 				container.RegisterInstance<IAuthenticateView>(app.Authenticate);
 				container.RegisterInstance<ISettingsView>(app.Settings);
+				var events = container.Resolve<IEventAggregator>();
+				events.Subscribe<SyncEnd>(e => app.SyncRoundEnded.Set());
+				events.Subscribe<SyncError>(e => app.SyncRoundEnded.Set());
 				container.Resolve<ILocalSettings>().SaveString(ConfigurationService.NameKey, app.ServerName);
 			}
 

@@ -33,28 +33,38 @@ namespace ValreTra.FarmManager.Tests
 		}
 
 		/// <summary>
-		/// Starts a device of the farm: its own folder, registration and database.
+		/// Starts a device of the farm: its own folder, registration and database, used once its
+		/// start's own sync round has ended.
 		/// </summary>
 		ProgramStart Device()
 		{
 			Container.Current?.TryResolve<IDatabase>()?.Dispose();
 			var app = ProgramStart.Create(server.Name);
 			ShellTests.StartAndSignIn(app);
+			Assert.True(app.SyncRoundEnded.Wait(TimeSpan.FromSeconds(30)), "the start's sync round did not end");
 			return app;
 		}
 
 		/// <summary>
-		/// Runs one sync round both ways and returns its end or its error.
+		/// Runs one sync round both ways and returns its end or its error. The rounds run one at a
+		/// time on the sync queue, each publishing its start, then its end or error, before its
+		/// response; a round refused because another was running publishes neither and is asked
+		/// for again.
 		/// </summary>
 		static object SyncRound()
 		{
-			var done = new ManualResetEventSlim();
 			object result = null;
 			var events = ServiceLocator.Current.GetInstance<IEventAggregator>();
-			events.Subscribe<SyncEnd>(e => { result = e; done.Set(); }, e => e.Direction == SyncDirection.Both);
-			events.Subscribe<SyncError>(e => { result = e; done.Set(); });
-			ServiceLocator.Current.GetInstance<IRequestDispatcher>().Execute<SyncRequest, SyncResponse>(new SyncRequest(SyncDirection.Both), null);
-			Assert.True(done.Wait(TimeSpan.FromSeconds(30)), "no sync round ended");
+			events.Subscribe<SyncStart>(e => result = null);
+			events.Subscribe<SyncEnd>(e => result = e);
+			events.Subscribe<SyncError>(e => result = e);
+			SyncResponse response;
+			do
+			{
+				result = null;
+				response = TestApp.Run<SyncRequest, SyncResponse>(new SyncRequest(SyncDirection.Both));
+			}
+			while (!response.SyncRan && !(result is SyncError));
 			return result;
 		}
 
@@ -84,7 +94,7 @@ namespace ValreTra.FarmManager.Tests
 			// The second device's start (its PushStep) pulls the first one's rows.
 			Device();
 			db = ServiceLocator.Current.GetInstance<IDatabase>();
-			Assert.True(SpinWait.SpinUntil(() => db.ExecuteScalar<int>("SELECT COUNT(*) FROM House") == 2, TimeSpan.FromSeconds(30)));
+			Assert.Equal(2, db.ExecuteScalar<int>("SELECT COUNT(*) FROM House"));
 			Assert.IsType<SyncEnd>(SyncRound());
 			Assert.Equal(new[] { "Tunnel 1", "Tunnel 1a" }, db.Query<HouseData>("SELECT * FROM House ORDER BY HSE_NAME").Select(h => h.Name));
 			var anchor = ServiceLocator.Current.GetInstance<IAnchorStorage>().Load().Client;
@@ -101,8 +111,10 @@ namespace ValreTra.FarmManager.Tests
 			AddHouse("Tunnel 2");
 			Assert.IsType<SyncEnd>(SyncRound());
 
+			// The second device's start pulled the row; it is pulled again into a dropped table.
 			Device();
 			ServiceLocator.Current.GetInstance<IDatabase>().Execute("DROP TABLE House");
+			ServiceLocator.Current.GetInstance<IAnchorStorage>().SaveClientAnchor(new Anchor());
 			Assert.IsType<SyncEnd>(SyncRound());
 
 			Assert.Equal("Tunnel 2", ServiceLocator.Current.GetInstance<IDatabase>().ExecuteScalar<string>("SELECT HSE_NAME FROM House"));
@@ -135,8 +147,6 @@ namespace ValreTra.FarmManager.Tests
 		public void A_refused_reauthentication_ends_the_round_with_its_error()
 		{
 			Device();
-			// The start's own round ends first.
-			TestApp.Run<SyncRequest, SyncResponse>(new SyncRequest());
 			server.SetUser("grower", "changed", farm);
 
 			var error = Assert.IsType<SyncError>(SyncRound());
