@@ -83,7 +83,7 @@ namespace ValreTra.FarmManager.Attendance
                 cell.Blocks.Add(AddSignBox(timesheet));
             }
           
-            doc.Blocks.Add(table);
+            if (table.Parent == null) doc.Blocks.Add(table);
             // The break is set only after the content has been built, and never for the first
             // timesheet, so the document does not open with a blank page.
             if (!first) par.BreakPageBefore = true;
