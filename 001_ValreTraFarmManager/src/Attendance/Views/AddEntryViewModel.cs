@@ -158,6 +158,7 @@ namespace ValreTra.FarmManager.Attendance.Views
                 if (value == breaks) return;
                 breaks = value;
                 NotifyOfPropertyChange(() => Breaks);
+                NotifyOfPropertyChange(() => CanAdd);
             }
         }
 
