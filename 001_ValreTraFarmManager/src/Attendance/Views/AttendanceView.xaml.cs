@@ -80,9 +80,9 @@ namespace ValreTra.FarmManager.Attendance.Views
             // Skips the MinValue range the control can report before it has a real range.
             if (range.Start.Date != DateTime.MinValue)
             {
-                // Navigating before MinDate snaps back to MinDate and tells the user the date is
-                // not allowed.
-                if (range.Start < vm.MinDate.Value)
+                // Navigating to a period wholly before MinDate snaps back to MinDate and tells the
+                // user the date is not allowed.
+                if (range.End <= vm.MinDate.Value)
                 {
                     view.CurrentDate = vm.MinDate.Value;
                     MessageBox.Show("Unable to select date");
