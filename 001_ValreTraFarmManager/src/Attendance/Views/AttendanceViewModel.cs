@@ -79,7 +79,7 @@ namespace ValreTra.FarmManager.Attendance.Views
             var span = param as DateSpan;
             // Only reload when the first visible day changes; repeated notifications for the same
             // range would otherwise refetch everything.
-            if (span == null || span.Start.Date == this.fromDate.Date)
+            if (span == null || (span.Start.Date == this.fromDate.Date && span.End.Date == this.toDate.Date))
             {
                 return;
             }
@@ -349,6 +349,13 @@ namespace ValreTra.FarmManager.Attendance.Views
             if (maxTime.Minutes > 0 || maxTime.Seconds > 0)
             {
                 maxTime = TimeSpan.FromHours(maxTime.Hours + 1);
+            }
+
+            // With no start before any end, the whole day is shown.
+            if (minTime > maxTime)
+            {
+                minTime = new TimeSpan(0, 0, 0);
+                maxTime = new TimeSpan(23, 59, 59);
             }
 
             // Equal bounds would give the view an empty day range, so one hour is added, e.g.
@@ -675,7 +682,8 @@ namespace ValreTra.FarmManager.Attendance.Views
                     time.TimeEntry.StartTime = time.Start;
                 }
 
-                if (time.CurrentEntTime != time.End)
+                if (time.CurrentEntTime != time.End
+                    && (time.TimeEntry.EndTime.HasValue || time.End - time.Start != time.CurrentEntTime - time.CurrentStartTime))
                 {
                     time.TimeEntry.EndTime = time.End;
                 }
