@@ -105,7 +105,7 @@ namespace ValreTra.FarmManager.Configuration.Views
                         Body = "Test email settings from Cropchamp."
                     }).ContinueWith(o =>
                     {
-                        if (o.IsCompleted)
+                        if (o.Status == TaskStatus.RanToCompletion)
                         {
                             // A null result counts as a failure.
                             if (o.Result?.Success ?? false)
@@ -115,8 +115,8 @@ namespace ValreTra.FarmManager.Configuration.Views
                             }
                         }
                         // May run off the UI thread; the message change is raised from there.
-                        this.Message = "Send Failed: " + o.Result?.FailedResponseMessage;
-                    }, TaskContinuationOptions.OnlyOnRanToCompletion);
+                        this.Message = "Send Failed: " + (o.Status == TaskStatus.RanToCompletion ? o.Result?.FailedResponseMessage : o.Exception?.GetBaseException().Message);
+                    });
                 }
             }
             catch (Exception ex)
