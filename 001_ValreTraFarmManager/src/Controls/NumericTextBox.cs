@@ -88,6 +88,7 @@ namespace ValreTra.FarmManager.Controls
             if (!pasteData) { return; }
             string text = e.SourceDataObject.GetData(DataFormats.Text) as string;
             ValidateInput(sender, text, e);
+            if (e.Handled) { e.CancelCommand(); }
         }
        
         private void ValidateInput(object sender, string text, RoutedEventArgs e)
@@ -234,8 +235,10 @@ namespace ValreTra.FarmManager.Controls
             {
                 if (!IncludeNegativeValue || text != negativeSign || previousValue.Contains(text))
                     return DecimalPlace > 0 && text == decimalSeparator && !previousValue.Contains(text);
+                return true;
             }
-            return true;
+            decimal d;
+            return decimal.TryParse(text, NumberStyles.AllowDecimalPoint, CultureInfo.CurrentCulture, out d);
         }
 
         /// <summary>
