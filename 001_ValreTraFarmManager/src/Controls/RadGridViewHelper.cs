@@ -24,12 +24,25 @@ namespace ValreTra.FarmManager.Controls
             typeof(RadGridViewHelper),
             new PropertyMetadata(new PropertyChangedCallback(ColumnsCollectionsChanged)));
 
+        private static readonly DependencyProperty ColumnsChangedHandlerProperty =
+            DependencyProperty.RegisterAttached(
+            "ColumnsChangedHandler",
+            typeof(NotifyCollectionChangedEventHandler),
+            typeof(RadGridViewHelper),
+            new PropertyMetadata(null));
+
         private static void ColumnsCollectionsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
 
             var grid = d as GridViewDataControl;
             if (grid != null)
             {
+                var oldHandler = grid.GetValue(ColumnsChangedHandlerProperty) as NotifyCollectionChangedEventHandler;
+                var oldColumns = e.OldValue as INotifyCollectionChanged;
+                if (oldHandler != null && oldColumns != null)
+                    oldColumns.CollectionChanged -= oldHandler;
+                grid.ClearValue(ColumnsChangedHandlerProperty);
+
                 var columns = e.NewValue as IEnumerable;
                 // Clearing first makes each new value replace all columns. A null value leaves the
                 // grid empty.
@@ -54,7 +67,7 @@ namespace ValreTra.FarmManager.Controls
                 var gridViewColumns = columns as ObservableCollection<GridViewColumn>;
                 if (gridViewColumns != null)
                 {
-                    gridViewColumns.CollectionChanged += (sender, args) =>
+                    NotifyCollectionChangedEventHandler handler = (sender, args) =>
                          {
                              if (args.Action == NotifyCollectionChangedAction.Reset)
                              {
@@ -76,7 +89,7 @@ namespace ValreTra.FarmManager.Controls
                              {
                                  if (args.NewItems != null)
                                  {
-                                     foreach (GridViewDataColumn column in args.NewItems)
+                                     foreach (GridViewColumn column in args.NewItems)
                                      {
                                          // Inserts at the column's position in the source, which
                                          // is correct only while the grid's columns mirror the
@@ -95,7 +108,7 @@ namespace ValreTra.FarmManager.Controls
                              else if (args.Action == NotifyCollectionChangedAction.Remove)
                              {
                                  // Removes by reference, so positions do not matter here.
-                                 foreach (GridViewDataColumn column in args.OldItems)
+                                 foreach (GridViewColumn column in args.OldItems)
                                  {
                                      grid.Columns.Remove(column);
                                  }
@@ -107,13 +120,15 @@ namespace ValreTra.FarmManager.Controls
                                  grid.Columns[args.NewStartingIndex] = args.NewItems[0] as GridViewColumn;
                              }
                          };
+                    gridViewColumns.CollectionChanged += handler;
+                    grid.SetValue(ColumnsChangedHandlerProperty, handler);
                 }
                 else
                 {
                     var datacolumns = columns as ObservableCollection<GridViewDataColumn>;
                     if (datacolumns != null)
                     {
-                        datacolumns.CollectionChanged += (sender, args) =>
+                        NotifyCollectionChangedEventHandler handler = (sender, args) =>
                         {
                             if (args.Action == NotifyCollectionChangedAction.Reset)
                             {
@@ -153,6 +168,8 @@ namespace ValreTra.FarmManager.Controls
                                 grid.Columns[args.NewStartingIndex] = args.NewItems[0] as GridViewDataColumn;
                             }
                         };
+                        datacolumns.CollectionChanged += handler;
+                        grid.SetValue(ColumnsChangedHandlerProperty, handler);
                     }
                 }
             }
