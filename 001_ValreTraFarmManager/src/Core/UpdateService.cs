@@ -47,6 +47,11 @@ namespace ValreTra.FarmManager.Core
                     {
                         lastStatus = UpdateStatus.Unknown;
                     }
+                    // An Updated status from an earlier run does not hold back checks in this run.
+                    if (lastStatus == UpdateStatus.Updated)
+                    {
+                        lastStatus = UpdateStatus.Unknown;
+                    }
                 }
 
                 if (!string.IsNullOrWhiteSpace(timeS))
@@ -66,7 +71,7 @@ namespace ValreTra.FarmManager.Core
 
         private void TimerCallback(object state)
         {
-            // A stored Updated status, including one loaded at startup, stops every timer-driven
+            // An Updated status set in this run stops every timer-driven
             // check. Only a direct Update call checks again.
             if (lastStatus == UpdateStatus.Updated)
                 return;
@@ -105,7 +110,9 @@ namespace ValreTra.FarmManager.Core
                 if (!result)
                 {
                     // Unable to update the application for whatever reason.
+                    SaveStatus(UpdateStatus.Error);
                     aggregator.Publish<UpdateServiceStatus>(new UpdateServiceStatus { Time = DateTime.Now, UpdateStatus = UpdateStatus.Error });
+                    return;
                 }
                 SaveStatus(UpdateStatus.Updated);
                 aggregator.Publish<UpdateServiceStatus>(new UpdateServiceStatus { Time = DateTime.Now, UpdateStatus = UpdateStatus.Updated });
