@@ -91,7 +91,7 @@ namespace ValreTra.FarmManager.Houses
                 var pickerTotal = pickerData.Item4 != null && pickerData.Item4.Count > 0 ? (double)pickerData.Item4.Sum(s => s.CalculateWeight()) : 0;
                 var area1 = pickerData.Item3;
                 // ToDictionary throws if a picker lists the same product Guid twice.
-                var flushPickerProductData = pickerData.Item4.ToDictionary(i => i.ProductGuid);
+                var flushPickerProductData = (pickerData.Item4 ?? new List<PickerProductTotal>()).ToDictionary(i => i.ProductGuid);
                 foreach (var productTotal in productTotals)
                 {
                     PickerProductTotal p;
