@@ -220,7 +220,7 @@ namespace ValreTra.FarmManager.Houses
                 }
             }
 
-            for (var i = 0; i < subHeadingRow.Cells.Count; i++)
+            for (var i = details.Columns.Count; i < subHeadingRow.Cells.Count + 1; i++)
             {
                 details.Columns.Add(new TableColumn());
             }
