@@ -86,6 +86,11 @@ namespace ValreTra.FarmManager.Houses.Views
             dispatcher.Execute<AddHouseRequest, AddHouseResponse>(request, (req, res, ex) =>
             {
                 MessageHud.Dismiss(null);
+                if (ex != null)
+                {
+                    MessageBox.Show(ex.Message);
+                    return;
+                }
                 shell.CloseModalView(true);
                 houseAdded(house);
             });
