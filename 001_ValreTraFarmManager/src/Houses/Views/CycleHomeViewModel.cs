@@ -498,13 +498,16 @@ namespace ValreTra.FarmManager.Houses.Views
 		        selectedViewOption = value;
 		        NotifyOfPropertyChange("SelectedViewOption");
 		        
-                // The prompt appears only when moving from a non-sale option to one of these three
+                // The prompt appears only when moving from a non-sale option to one of these five
                 // sale options. Moving between them does not prompt again. The new option is
                 // already stored and announced before the check, but the grid is rebuilt only
                 // after it passes.
                 if (oldVal != CycleViewOptions.SalePricePerWeightKg && oldVal != CycleViewOptions.SalePricePerWeightLb && oldVal != CycleViewOptions.SalePrice
+                    && oldVal != CycleViewOptions.SalePricePerMeter && oldVal != CycleViewOptions.SalePricePerTonne
                     && (selectedViewOption == CycleViewOptions.SalePricePerWeightKg
                     || selectedViewOption == CycleViewOptions.SalePricePerWeightLb
+                    || selectedViewOption == CycleViewOptions.SalePricePerMeter
+                    || selectedViewOption == CycleViewOptions.SalePricePerTonne
                     || selectedViewOption == CycleViewOptions.SalePrice))
 		        {
                     // The prompt is shown only while the stored value is "1" or "2". The default
