@@ -47,15 +47,21 @@ namespace ValreTra.FarmManager.Houses.Views
             // be null while the form is first shown.
             dispatcher.Execute<GetHousesRequest, GetHousesResponse>(new GetHousesRequest() { ActiveOnly = true }, (req, res, ex) =>
             {
+                if (ex != null)
+                    return;
                 Houses = res.Houses;
             });
             dispatcher.Execute<GetCycleTypesRequest, GetCycleTypesResponse>(new GetCycleTypesRequest(), (req, res, ex) =>
             {
+                if (ex != null)
+                    return;
                 CycleTypes = res.Types;
                 NotifyOfPropertyChange("CycleTypes");
             });
             dispatcher.Execute<GetSuppliersRequest, GetSuppliersResponse>(new GetSuppliersRequest(), (req, res, ex) =>
             {
+                if (ex != null)
+                    return;
                 // One supplier list is split by type so the compost and casing choices never mix.
                 CompostSuppliers = res.Suppliers.Where(s => s.Type == SupplierType.Compost).ToList();
                 CasingSuppliers = res.Suppliers.Where(s => s.Type == SupplierType.Peat).ToList();
@@ -130,6 +136,8 @@ namespace ValreTra.FarmManager.Houses.Views
                 return;
             dispatcher.Execute<GetHouseCyclesRequest, GetHouseCyclesResponse>(new GetHouseCyclesRequest() { House = value.Guid }, (req, res, ex) =>
             {
+                if (ex != null)
+                    return;
                 // A house with no cycles leaves lastFilledDate null, which lets any fill date be
                 // saved.
                 if (res.Cycles == null || res.Cycles.Count == 0)
@@ -377,6 +385,14 @@ namespace ValreTra.FarmManager.Houses.Views
             req.CropPlan = CropPlan;
             dispatcher.Execute<AddCycleRequest, AddCycleResponse>(req, (rq, res, ex) =>
             {
+                if (ex != null)
+                {
+                    isSaving = false;
+                    NotifyOfPropertyChange("CanSave");
+                    NotifyOfPropertyChange("CanCancel");
+                    MessageBox.Show("The cycle could not be saved.");
+                    return;
+                }
                 // The callback runs before the modal closes, so the caller's list already holds
                 // the new cycle.
                 cycleAdded(res.Cycle);
