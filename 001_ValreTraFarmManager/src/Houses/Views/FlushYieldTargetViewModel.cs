@@ -135,14 +135,14 @@ namespace ValreTra.FarmManager.Houses.Views
             GridViewDataColumn flushYieldLbCol = new GridViewDataColumn();
             flushYieldLbCol.Header = DateYieldPerTonneLb;
             flushYieldLbCol.DataMemberBinding = new Binding("DateYieldPerTonneLb") { StringFormat = "{0:N1}" };
-            flushYieldLbCol.ColumnGroupName = flushColumnGroup;
+            flushYieldLbCol.ColumnGroupName = dateColumnGroup;
             flushYieldLbCol.IsFilterable = false;
             cols.Add(flushYieldLbCol);
 
             GridViewDataColumn flushYieldKgCol = new GridViewDataColumn();
             flushYieldKgCol.Header = DateYieldPerTonneKg;
             flushYieldKgCol.DataMemberBinding = new Binding("DateYieldPerTonneKg") { StringFormat = "{0:N1}" };
-            flushYieldKgCol.ColumnGroupName = flushColumnGroup;
+            flushYieldKgCol.ColumnGroupName = dateColumnGroup;
             flushYieldKgCol.IsFilterable = false;
             cols.Add(flushYieldKgCol);
 
@@ -592,7 +592,8 @@ namespace ValreTra.FarmManager.Houses.Views
                                                                                     Supervisor, TargetValuePerMetre);
             dispatcher.Execute(request, (req, res, ex) =>
             {
-
+                if(ex != null)
+                    MessageBox.Show(ex.Message, Title);
             });
         }
 
