@@ -58,10 +58,14 @@ namespace ValreTra.FarmManager.Houses.Views
         }
 
         public bool CanSave => !string.IsNullOrWhiteSpace(name)
-                               && (string.IsNullOrEmpty(area) || int.TryParse(area, out areaInt) || originalActiveValue != Active);
+                               && (string.IsNullOrEmpty(area) || int.TryParse(area, out areaInt));
 
         public void Save()
         {
+            var originalName = house.Name;
+            var originalArea = house.Area;
+            var originalActive = house.Active;
+
             house.Name = name;
             house.Area = string.IsNullOrEmpty(area) ? 0 : areaInt;
             house.Active = Active ? "Y" : "N";
@@ -71,6 +75,14 @@ namespace ValreTra.FarmManager.Houses.Views
 
             requestDispatcher.Execute<UpdateHouseRequest, UpdateHouseResponse>(req, (request, response, ex) =>
             {
+                if (ex != null)
+                {
+                    house.Name = originalName;
+                    house.Area = originalArea;
+                    house.Active = originalActive;
+                    return;
+                }
+
                 shell.CloseModalView();
 
                 houseUpdated.Invoke(house);
