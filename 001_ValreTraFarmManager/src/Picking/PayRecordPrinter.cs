@@ -79,7 +79,13 @@ namespace ValreTra.FarmManager.Picking
             table.RowGroups.Add(rows);
             // The header goes in first so it stays the top row of the single row group. An empty
             // records list yields a table with only the header.
-            rows.Rows.Add(BuildHeader(showOvertime, showTime, showBonus, showTopup, showReferencePeriodVariance, showReference, showStatutory));
+            var header = BuildHeader(showOvertime, showTime, showBonus, showTopup, showReferencePeriodVariance, showReference, showStatutory);
+            int basicIndex = (showReference ? 2 : 1) + (showOvertime ? 2 : 0) + (showTime ? 2 : 0);
+            if (showBasicValue && !(showBonus || showStatutory))
+                header.Cells.Insert(basicIndex, new TableCell(new Paragraph(new Run(FarmConfiguration.Currency.ToCurrencyString()))).ApplyHeaderBorder());
+            else if (!showBasicValue && (showBonus || showStatutory))
+                header.Cells.RemoveAt(basicIndex);
+            rows.Rows.Add(header);
             records.ForEach((PayRecordData pr) =>
                 rows.Rows.Add(BuildRow(pr, showOvertime, showTime, showBonus, showTopup, showReferencePeriodVariance, showReference, showStatutory, showBasicValue)));
             return document;
@@ -128,8 +134,8 @@ namespace ValreTra.FarmManager.Picking
                 row.Cells.Add(new TableCell(new Paragraph(new Run(pr.DecimalHours?.ToString() ?? " "))).ApplyBorder());
             }
 
-            // In the header, this position is filled when bonus or statutory is shown, not by
-            // showBasicValue. The two conditions decide the column count separately.
+            // BuildHeader fills this position when bonus or statutory is shown; Build then
+            // adjusts the header so that this position follows showBasicValue.
             if (showBasicValue)
                 row.Cells.Add(new TableCell(new Paragraph(new Run(pr.Value.ToPrintCurrencyString(2)))).ApplyBorder());
 
