@@ -323,9 +323,9 @@ namespace ValreTra.FarmManager.Picking
             {
                 row2 = new TableRow();
                 rowGroup.Rows.Add(row2);
-                // Span 2 on the label makes this row one column wider than the header. The header
+                // The label uses a single-width cell, matching the header. The header
                 // and detail rows in this table use single-width first cells.
-                row2.Cells.Add(AddParagraph("Top up", FontWeights.Bold, 2).SetBottomBorder());
+                row2.Cells.Add(AddParagraph("Top up", FontWeights.Bold, 1).SetBottomBorder());
                 row2.Cells.Add(AddParagraph(payRecordData.TopUp.ToPrintCurrencyString()).SetBottomBorder());
                 if (withBonus)
                 {
@@ -338,7 +338,7 @@ namespace ValreTra.FarmManager.Picking
 
                 row2 = new TableRow();
                 rowGroup.Rows.Add(row2);
-                row2.Cells.Add(AddParagraph("Total " + FarmConfiguration.Currency.ToCurrencyString(), FontWeights.Bold, 2).SetBottomBorder());
+                row2.Cells.Add(AddParagraph("Total " + FarmConfiguration.Currency.ToCurrencyString(), FontWeights.Bold, 1).SetBottomBorder());
                 row2.Cells.Add(AddParagraph(payRecordData.ActualPay.ToPrintCurrencyString()).SetBottomBorder());
                 if (withBonus)
                 {
@@ -353,7 +353,7 @@ namespace ValreTra.FarmManager.Picking
             {
                 row2 = new TableRow();
                 rowGroup.Rows.Add(row2);
-                row2.Cells.Add(AddParagraph("Total " + FarmConfiguration.Currency.ToCurrencyString(), FontWeights.Bold, 2).SetBottomBorder());
+                row2.Cells.Add(AddParagraph("Total " + FarmConfiguration.Currency.ToCurrencyString(), FontWeights.Bold, 1).SetBottomBorder());
                 row2.Cells.Add(AddParagraph(payRecordData.ActualPay.ToPrintCurrencyString()).SetBottomBorder());
                 if (withBonus)
                 {
