@@ -12,7 +12,7 @@ namespace ValreTra.FarmManager.Picking.Views
 		private int crateCount;
 		private int crateSize;
 		private bool hasCrates;
-		private bool hasNoCrates;
+		private bool hasNoCrates = true;
 		private bool isUpdate;
 		private string actionTitle;
 		private string actionText;
