@@ -287,10 +287,15 @@ namespace ValreTra.FarmManager.Picking.Views
 
             var request = new AddPickerRequest { Picker = picker };
             var dispatcher = ServiceLocator.Current.GetInstance<IRequestDispatcher>();
-            // The callback closes the modal and reports the picker for any response, whether or
-            // not ex is set.
+            // The callback closes the modal and reports the picker when ex is not set; otherwise
+            // the forename is restored and the form stays open.
             dispatcher.Execute<AddPickerRequest, AddPickerResponse>(request, (req, res, ex) =>
             {
+                if (ex != null)
+                {
+                    Forename = picker.Forename;
+                    return;
+                }
                 // The handler is copied before Close, because Close sets pickerAdded to null.
                 var handler = pickerAdded;
                 Close();
