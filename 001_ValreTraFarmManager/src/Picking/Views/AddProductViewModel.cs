@@ -49,7 +49,7 @@ namespace ValreTra.FarmManager.Picking.Views
 		public AddProductViewModel(List<string> categories, List<string> subCategories, List<ProductType> productTypes, List<ProductType> systemTypes,
                                    Action<ProductData> productAdded)
 		{
-		    // The callback is invoked unconditionally after the request, so it must exist before
+		    // The callback is invoked after a successful request, so it must exist before
 		    // the view opens.
 		    if (productAdded == null)
 		    {
@@ -433,11 +433,18 @@ namespace ValreTra.FarmManager.Picking.Views
             MessageHud.Show("Adding", false);
 
 			var requestDispatcher = ServiceLocator.Current.GetInstance<IRequestDispatcher>();
-			// The completion callback ignores the exception argument, so the caller is notified
-			// and the modal closes whether or not the request failed.
+			// On failure the error is shown and the modal stays open; otherwise the caller is
+			// notified and the modal closes.
 			requestDispatcher.Execute<AddProductRequest, AddProductResponse>(new AddProductRequest { Product = product },
 			(req, res, ex) =>
 			{
+                if (ex != null)
+                {
+                    MessageHud.Dismiss();
+                    MessageBox.Show(ex.Message);
+                    return;
+                }
+
                 productAdded(product);
                 MessageHud.Dismiss();
                 shell.CloseModalView();
