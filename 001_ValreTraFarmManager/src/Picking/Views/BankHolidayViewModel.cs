@@ -229,6 +229,7 @@ namespace ValreTra.FarmManager.Picking.Views {
                 MessageHud.Show("Saving", false);
 
                 var list = new List<PayRecordData>();
+                var undo = new List<Action>();
                 foreach(var ent in records)
                 {
                     // Zero values are skipped, so no detail line is written for them.
@@ -241,6 +242,17 @@ namespace ValreTra.FarmManager.Picking.Views {
                         d.PayPeriodGuid = ent.Record.PayPeriodGuid;
                         d.StatutoryValue = ent.Value;
                         d.TotalValue = ent.Value;
+                        var rec = ent.Record;
+                        var oldStatutory = rec.StatutoryValue;
+                        var oldActualPay = rec.ActualPay;
+                        var oldTotal = rec.TotalValue;
+                        undo.Add(() =>
+                        {
+                            rec.Details.Remove(d);
+                            rec.StatutoryValue = oldStatutory;
+                            rec.ActualPay = oldActualPay;
+                            rec.TotalValue = oldTotal;
+                        });
                         ent.Record.Details.Add(d);
 
                         // update the record values
@@ -262,6 +274,7 @@ namespace ValreTra.FarmManager.Picking.Views {
                                 if (ex != null || res is null)
                                 {
                                     MessageHud.DismissWithError($"Failed to save items");
+                                    undo.ForEach(u => u());
                                 }
                                 else
                                 {
@@ -272,6 +285,7 @@ namespace ValreTra.FarmManager.Picking.Views {
 
                                 CanAdd = true;
                             });
+                    return;
                 }                
             }
 
