@@ -35,6 +35,14 @@ namespace ValreTra.FarmManager.Picking.Views
                     detail.PropertyChanged -= DetailPropertyChanged;
                 }
             }
+
+            if (this.Time != null)
+            {
+                foreach (var timeToRemove in this.Time)
+                {
+                    timeToRemove.PropertyChanged -= TimePropertyChanged;
+                }
+            }
         }
 
         /// <summary>
