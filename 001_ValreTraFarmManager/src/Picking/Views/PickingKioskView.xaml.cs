@@ -76,10 +76,10 @@ namespace ValreTra.FarmManager.Picking.Views
             this.dispatcher = dispatcher;
             StyleManager.ApplicationTheme = new Windows8TouchTheme();
             // This constructor creates the timer without starting it. UpdateTimer arms it, and the
-            // callback runs on a thread-pool thread.
+            // callback runs on a thread-pool thread and hands Reset to the UI thread.
             timer = new Timer((c) =>
                 {
-                    Reset();
+                    System.Windows.Application.Current.Dispatcher.BeginInvoke(new Action(Reset));
                 });
         }
 
