@@ -72,6 +72,7 @@ namespace ValreTra.FarmManager.Picking.Views
             using (var stream = new System.IO.MemoryStream())
             {
                 chart.ExportToImage(stream, new PngBitmapEncoder());
+                stream.Position = 0;
                 
                 BitmapImage image = new BitmapImage();
                 image.BeginInit();
