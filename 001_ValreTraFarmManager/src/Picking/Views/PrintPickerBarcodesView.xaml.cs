@@ -60,7 +60,7 @@ namespace ValreTra.FarmManager.Picking.Views
                 figure1.Blocks.Add(container);
                 paragraph1.Inlines.Add(figure1);
 
-                var cell = new TableCell(container);
+                var cell = new TableCell(paragraph1);
                 row.Cells.Add(cell);
             }
 
