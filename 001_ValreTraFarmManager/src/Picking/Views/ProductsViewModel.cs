@@ -178,6 +178,14 @@ namespace ValreTra.FarmManager.Picking.Views
         private void ProductRemoved(ProductData product)
         {
             Products.Remove(product);
+            if (Products.Count > 0)
+            {
+                BuildCategories();
+            }
+            else
+            {
+                Categories = new List<ProductAvgPrice>();
+            }
         }
 
 
