@@ -320,6 +320,11 @@ namespace ValreTra.FarmManager.Picking.Views
                 instance.Execute<DeactivatePickerRequest, DeactivatePickerResponse>(request, delegate (DeactivatePickerRequest req, DeactivatePickerResponse res, Exception ex)
                 {
                     MessageHud.Dismiss();
+                    if (ex != null)
+                    {
+                        MessageBox.Show(ex.Message);
+                        return;
+                    }
                     // Close clears removed, so the callback is copied before closing.
                     Action<PickerData> value = removed;
                     Close();
@@ -387,6 +392,11 @@ namespace ValreTra.FarmManager.Picking.Views
             instance.Execute<UpdatePickerRequest, UpdatePickerResponse>(request, (req, res, ex) =>
             {
                 MessageHud.Dismiss();
+                if (ex != null)
+                {
+                    MessageBox.Show(ex.Message);
+                    return;
+                }
 
                 // Close clears updated, so the callback is copied before closing.
                 var value = updated;
