@@ -666,10 +666,16 @@ namespace ValreTra.FarmManager.Picking.Views
             this.product.WaterWeight = WaterWeight;
 
             var requestDispatcher = ServiceLocator.Current.GetInstance<IRequestDispatcher>();
-            // The callback runs when the request completes, and it ignores the exception argument.
+            // The callback runs when the request completes. On an error the modal stays open.
             // The product has already been changed in place before the request is sent.
             requestDispatcher.Execute(new UpdateProductRequest { Product = this.product }, (req, res, ex) =>
             {
+                if (ex != null)
+                {
+                    MessageBox.Show(ex.Message);
+                    return;
+                }
+
                 productUpdated.Invoke(this.product);
                 this.shell.CloseModalView(true);
             });
@@ -686,6 +692,12 @@ namespace ValreTra.FarmManager.Picking.Views
                 requestDispatcher.Execute(new DeactivateProductRequest { Product = this.product }, (req, res, ex) =>
                 {
                     MessageHud.Dismiss();
+                    if (ex != null)
+                    {
+                        MessageBox.Show(ex.Message);
+                        return;
+                    }
+
                     this.shell.CloseModalView(true);
                     productRemoved.Invoke(this.product);
                 });
