@@ -301,8 +301,8 @@ namespace ValreTra.FarmManager.Picking.Views
             {
                 if (ss.Kind == PaperKind.A4)
                 {
-                    document.PageWidth = ss.Width;
-                    document.PageHeight = ss.Height;
+                    document.PageWidth = ss.Width * 96.0 / 100.0;
+                    document.PageHeight = ss.Height * 96.0 / 100.0;
                 }
             }
 
@@ -378,7 +378,7 @@ namespace ValreTra.FarmManager.Picking.Views
                             // Success means EmailAsync returned true. Exceptions thrown while
                             // building or sending are caught there and turned into false, after
                             // the details have been written to the record's log.
-                            if (a.IsCompleted && a.Result)
+                            if (a.Status == TaskStatus.RanToCompletion && a.Result)
                             {
                                 // Clearing the selection on success means pressing Email again
                                 // only resends the records that failed.
