@@ -317,8 +317,8 @@ namespace ValreTra.FarmManager.Picking.Views
                 // We set 'Width' and 'Height' of our flow document using kind of paper we intend to print on
                 if (paperSize.Kind == PaperKind.A4)
                 {
-                    doc.PageWidth = paperSize.Width;
-                    doc.PageHeight = paperSize.Height;
+                    doc.PageWidth = paperSize.Width * 96.0 / 100.0;
+                    doc.PageHeight = paperSize.Height * 96.0 / 100.0;
 
                 }
             }
@@ -389,10 +389,9 @@ namespace ValreTra.FarmManager.Picking.Views
                 // interleaved within one record's block.
                 tasks.Add(EmailAsync(recordView.Record, recordWriter).ContinueWith(a =>
                 {
-                    // A faulted EmailAsync is not expected here because it catches its own
-                    // exceptions and returns false; a completed true result is the only success
-                    // path.
-                    if (a.IsCompleted && a.Result)
+                    // A faulted EmailAsync is treated as a failure; a completed true result is the
+                    // only success path.
+                    if (a.Status == TaskStatus.RanToCompletion && a.Result)
                     {
                         // A successfully sent record is unticked so pressing Email again only
                         // retries the failures.
