@@ -49,6 +49,9 @@ namespace ValreTra.FarmManager.Picking.Views
                 if (_PaperSize.Kind == PaperKind.A4)
                     this.a4 = _PaperSize;
             }
+
+            if (this.a4 == null)
+                this.a4 = new PaperSize("A4", 827, 1169);
         }
 
         public override string Title
