@@ -672,7 +672,7 @@ namespace ValreTra.FarmManager.Planning.Views
 
                                 var aggregateValue = 0M;
 
-                                foreach (var item in this.TotalItems)
+                                foreach (var item in FlattenItems(this.TotalItems))
                                 {
                                     try
                                     {
@@ -739,6 +739,24 @@ namespace ValreTra.FarmManager.Planning.Views
                             firstCol = false;
                         }
                     }
+                }
+            }
+        }
+
+        private static IEnumerable<IDictionary<string, object>> FlattenItems(IEnumerable items)
+        {
+            foreach (var item in items)
+            {
+                if (item is AggregateFunctionsGroup group)
+                {
+                    foreach (var inner in FlattenItems(group.Items))
+                    {
+                        yield return inner;
+                    }
+                }
+                else if (item is IDictionary<string, object> entry)
+                {
+                    yield return entry;
                 }
             }
         }
