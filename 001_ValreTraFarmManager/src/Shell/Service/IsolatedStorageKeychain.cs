@@ -72,7 +72,9 @@ namespace ValreTra.FarmManager.Shell.Service
         {
             using (var fileSystem = GetIsolatedStorageFile())
             {
-                fileSystem.DeleteFile(GetFullPath(path));
+                var fullPath = GetFullPath(path);
+                if (fileSystem.FileExists(fullPath))
+                    fileSystem.DeleteFile(fullPath);
             }
         }
 
