@@ -270,7 +270,7 @@ namespace ValreTra.FarmManager.Stock
             // The date, invoice, note and docket are printed only on the first shown detail line
             // of each transaction. Later lines leave those cells blank.
             var first = true;
-            var contactCurrency = contact.Currency;
+            var contactCurrency = contact?.Currency ?? FarmConfiguration.Currency;
             var totals = new Dictionary<string, decimal>();
             TableRow row = null;
             foreach (var t in stockTransactionDatas)
