@@ -233,6 +233,7 @@ namespace ValreTra.FarmManager.Stock.Views
             {
                 t.CrateQuantity = 0;
                 t.Quantity = 0.0m;
+                t.GradeTotalValue = 0;
             }
             foreach (var detail in AddedProducts)
             {
