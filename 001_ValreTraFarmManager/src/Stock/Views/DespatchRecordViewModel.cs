@@ -647,7 +647,7 @@ namespace ValreTra.FarmManager.Stock.Views
 			trg.Rows.Add(trFooter);
 			trFooter.Cells.Add(new TableCell(new Paragraph(new Run("")))
 			{
-				ColumnSpan = trHeader.Cells.Count + 1
+				ColumnSpan = hasGrading ? trHeader.Cells.Count - 2 : trHeader.Cells.Count + 1
 			}.ApplyBorder(0, 1, 0, 0));
 			trFooter.Cells.Add(new TableCell(new Paragraph(new Run("Total")) { FontWeight = FontWeights.Bold }).ApplyBorder(1, 0.5, 0, 1));
 			if (hasGrading)
