@@ -423,6 +423,7 @@ namespace ValreTra.FarmManager.Stock.Views
             // New data takes on the current ShowValue, because the ShowValue setter only reached
             // the wrappers that existed when it ran.
             transactions.ForEach(t => t.ShowValue = ShowValue);
+            total.ShowValue = ShowValue;
 
             var wrappers = transactions
                 .Select(stockTransactionTotal => new StockTransactionTotalWrapper
@@ -528,12 +529,11 @@ namespace ValreTra.FarmManager.Stock.Views
                             hasGrades = true;
                     }
 
-                    // Stops early once both codes and grades are found. Any lines after that point
-                    // are not checked for a price.
-                    if (hasCodes && hasGrades)
+                    // Stops early once codes, grades and a price have all been found.
+                    if (hasCodes && hasGrades && hasPrice)
                         break;
                 }
-                if (hasCodes && hasGrades)
+                if (hasCodes && hasGrades && hasPrice)
                     break;
             }
             // Values only print when they are allowed and at least one line has a price. This
@@ -730,7 +730,7 @@ namespace ValreTra.FarmManager.Stock.Views
             rows.Rows.Add(row);
 
             var firsttransaction = true;
-            var currency = contact.Currency;
+            var currency = contact.Currency ?? FarmConfiguration.Currency;
             var totals = new Dictionary<string,decimal>();
 
             foreach (var txn in stockTransactionDatas)
