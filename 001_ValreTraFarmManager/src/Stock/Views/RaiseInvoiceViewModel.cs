@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using ValreTra.FarmManager.Client;
@@ -37,12 +38,12 @@ namespace ValreTra.FarmManager.Stock.Views
             ToDate = DateTime.Now.Date;
             string fromDateString = localSettings.AsString(Despatchfromdate);
             string toDateString = localSettings.AsString(Despatchtodate);
-            if (DateTime.TryParse(fromDateString, out var fromDate))
+            if (DateTime.TryParse(fromDateString, CultureInfo.CurrentCulture, DateTimeStyles.AdjustToUniversal, out var fromDate))
             {
                 FromDate = fromDate.Date;
             }
 
-            if (DateTime.TryParse(toDateString, out var toDate))
+            if (DateTime.TryParse(toDateString, CultureInfo.CurrentCulture, DateTimeStyles.AdjustToUniversal, out var toDate))
             {
                 ToDate = toDate.Date;
             }
