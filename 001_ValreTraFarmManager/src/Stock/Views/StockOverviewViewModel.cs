@@ -589,6 +589,11 @@ namespace ValreTra.FarmManager.Stock.Views
 
 		private static string GetQuantityString(ProductData p, decimal quantity, bool crate, bool negate = false)
 		{
+			if (negate)
+			{
+				quantity = -quantity;
+			}
+
 			// Punnet view, or a product without crates, shows the raw quantity unchanged.
 			if (!crate || !p.HasCrate)
 			{
