@@ -196,13 +196,13 @@ namespace ValreTra.FarmManager.Stock.Views
     {
       get
       {
-        if ((selectedProduct == null) || (Price == 0))
+        if ((selectedProduct == null) || (Price == 0) || !(selectedProduct.Weight > 0) || (Currency == null))
         {
           return string.Empty;
         }
 
-        // Weight of zero would throw DivideByZeroException here; only the null product and zero
-        // price cases are guarded.
+        // A missing product, zero price, non-positive weight or missing currency gives an empty
+        // message.
         decimal kg = Price / selectedProduct.Weight.ToKg();
         decimal lb = Price / selectedProduct.Weight.ToLb();
         return $"{kg.ToCurrencyString(Currency.Code)}/kg   {lb.ToCurrencyString(Currency.Code)}/lb";
@@ -228,7 +228,7 @@ namespace ValreTra.FarmManager.Stock.Views
         if ((lb < 30) || (lb > 90))
         {
           MessageBoxResult result = this.MessageBoxShow(
-                                          $"This product price {Price.ToCurrencyString(Currency.Code)} works out as {lb.ToCurrencyString(Currency.Code)}/lb. Are you sure this is correct? Click No to change the price.",   "Product Price",  MessageBoxButton.YesNo);
+                                          $"This product price {Price.ToCurrencyString(Currency?.Code)} works out as {lb.ToCurrencyString(Currency?.Code)}/lb. Are you sure this is correct? Click No to change the price.",   "Product Price",  MessageBoxButton.YesNo);
           if (result == MessageBoxResult.No)
             return;
         }
@@ -573,11 +573,10 @@ namespace ValreTra.FarmManager.Stock.Views
                                    removedProducts.Add(p);
                                  }
 
-                                 // Every product on the contact, active or not, is taken out of
-                                 // the pick list, so it can only be brought back through
-                                 // RemoveProduct.
+                                 // Every active product on the contact is taken out of the pick
+                                 // list, so it can only be brought back through RemoveProduct.
                                  ProductData d = products.FirstOrDefault(p1 => p1.Guid == p.ProductGuid);
-                                 if (d != null)
+                                 if ((d != null) && p.Active)
                                  {
                                    Products.Remove(d);
                                  }
