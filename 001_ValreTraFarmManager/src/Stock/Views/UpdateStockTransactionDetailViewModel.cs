@@ -233,9 +233,9 @@ namespace ValreTra.FarmManager.Stock.Views
 
         d.CrateSize = CrateSize;
         d.CrateQuantity = CrateQuantity;
-        // With crates shown, the saved quantity is crates times crate size only, leaving out any
-        // loose units that are part of the displayed Quantity.
-        d.Quantity = ShowCrates ? CrateSize.GetValueOrDefault() * CrateQuantity.GetValueOrDefault() : Quantity;
+        // With crates shown, the saved quantity is crates times crate size plus any loose units,
+        // matching the displayed Quantity.
+        d.Quantity = ShowCrates ? CrateSize.GetValueOrDefault() * CrateQuantity.GetValueOrDefault() + Units.GetValueOrDefault() : Quantity;
         d.UnitValue = UnitValue;
       }
 
