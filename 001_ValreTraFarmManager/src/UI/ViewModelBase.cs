@@ -47,7 +47,10 @@ namespace ValreTra.FarmManager.UI
             {
                 await controller.DeactivateItemAsync(this, true, CancellationToken.None);
             }
-            OnDidClose();
+            else
+            {
+                OnDidClose();
+            }
         }
 
         public virtual void Close()
