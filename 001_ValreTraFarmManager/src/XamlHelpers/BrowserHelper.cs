@@ -23,10 +23,10 @@ namespace ValreTra.FarmManager.XamlHelpers
 
         static void OnHtmlChanged(DependencyObject dependencyObject, DependencyPropertyChangedEventArgs e)
         {
-            // Every change navigates to the new string; targets that are not a WebBrowser are
-            // ignored.
+            // Every change navigates to the new string, or to a blank page when it is null; targets
+            // that are not a WebBrowser are ignored.
             if (dependencyObject is WebBrowser browser)
-                browser.NavigateToString(e.NewValue as string);
+                browser.NavigateToString((e.NewValue as string) ?? " ");
         }
     }
 }
