@@ -5,6 +5,7 @@ using ValreTra.FarmManager.Attendance.Service;
 using ValreTra.FarmManager.Picking.Service;
 using ValreTra.FarmManager.Sync;
 using ValreTra.FarmManager.Attendance.Views;
+using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Infrastructure.ServiceLayer;
 using ValreTra.FarmManager.UI;
 
@@ -75,11 +76,11 @@ namespace ValreTra.FarmManager.Attendance.Controllers
 
         private void ViewClockOff(PickerData arg1, DateTime arg2, WorkTypeData workType)
         {
-            // The chosen work type is not passed on; only picker and time are sent, and the result
-            // is ignored.
+            // The chosen work type is not passed on; only picker and time are sent.
             dispatcher.Execute(new ClockOffRequest { Picker = arg1, Time = arg2 },
             (req, res, ex) =>
             {
+                if (ex != null) { ServiceLocator.Current.GetInstance<IHud>().ShowToast("Not clocked off"); }
             });
         }
 
@@ -88,6 +89,8 @@ namespace ValreTra.FarmManager.Attendance.Controllers
             dispatcher.Execute(new ClockOnRequest { Picker = arg1, Time = arg2 },
             (req, res, ex) =>
             {
+                // A failed clock-on is told, since the view has already moved on to the next picker.
+                if (ex != null) { ServiceLocator.Current.GetInstance<IHud>().ShowToast("Not clocked on"); }
             });
         }
 
