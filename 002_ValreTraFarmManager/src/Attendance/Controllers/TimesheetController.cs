@@ -28,7 +28,7 @@ namespace ValreTra.FarmManager.Attendance.Controllers
         public void Start()
         {
             // Loads configuration, work types and the two display flags one after another; the
-            // view is shown only when every step returns a response.
+            // view is shown only when the work types and both flags return a response.
             dispatcher.Execute(new GetConfigurationSettingsRequest(),
                 (configReq, configRes, configEx) =>
                 {
@@ -52,9 +52,9 @@ namespace ValreTra.FarmManager.Attendance.Controllers
                                                     if (res2 != null)
                                                     {
                                                         var showBreaks = res2.Value == "Y";
-                                                        // configRes is used without a null check, unlike the
-                                                        // later responses.
-                                                        View.Show(workTypes, showSignBox, showBreaks, configRes.Setting);
+                                                        // Without configuration settings the view is shown
+                                                        // with none, which only turns e-mail off.
+                                                        View.Show(workTypes, showSignBox, showBreaks, configRes != null ? configRes.Setting : null);
                                                     }
                                                 });
                                         }
