@@ -81,12 +81,17 @@ namespace ValreTra.FarmManager.Client
 
         public void DeleteAccount(IAccount account)
         {
-            // The farm folder is deleted before the list is saved, so if the account is missing
-            // the folder is already gone.
-            Directory.Delete(GetFarmDirectory(account), true);
-
+            // The account is looked up before its farm folder is deleted, so if the account is
+            // missing the folder is left in place.
             var existing = GetAvailableAccounts().ToList();
             var match = existing.Single(a => a.Guid == account.Guid);
+
+            var farmDirectory = GetFarmDirectory(account);
+            if (Directory.Exists(farmDirectory))
+            {
+                Directory.Delete(farmDirectory, true);
+            }
+
             existing.Remove(match);
             SaveAccounts(existing);
         }
