@@ -25,9 +25,9 @@ namespace ValreTra.FarmManager.Client
 
         public EmailResponse SendEmail(EmailRequest request)
         {
-            // Blocks on the async call; the await inside does not use ConfigureAwait(false), so a
-            // single-threaded caller context can deadlock.
-            return SendEmailAsync(request).ConfigureAwait(true).GetAwaiter().GetResult();
+            // Blocks on the async call, which runs on the thread pool so its continuations do not
+            // need the caller's context.
+            return Task.Run(() => SendEmailAsync(request)).GetAwaiter().GetResult();
         }
 
         public async Task<EmailResponse> SendEmailAsync(EmailRequest email)
