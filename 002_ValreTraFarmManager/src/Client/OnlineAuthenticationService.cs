@@ -15,6 +15,8 @@ namespace ValreTra.FarmManager.Client
     {
         private readonly IRegistrationService registrationService;
         private HttpClient authenticateClient;
+        private string authenticateUsername;
+        private string authenticatePassword;
 
         public OnlineAuthenticationService(IMobileServer server, IRegistrationService registrationService)
             : base(server)
@@ -38,11 +40,19 @@ namespace ValreTra.FarmManager.Client
                         DeviceGuid = deviceGuid.ToString()
                     }), Encoding.UTF8, "text/json");
 
-                    // The client is built once with the first caller's credentials and reused, so
-                    // later calls with other credentials still use those first ones.
-                    if (authenticateClient == null)
+                    // The client is reused while the credentials stay the same and rebuilt when
+                    // they change.
+                    if (authenticateClient == null
+                        || !string.Equals(authenticateUsername, username, StringComparison.Ordinal)
+                        || !string.Equals(authenticatePassword, password, StringComparison.Ordinal))
                     {
+                        if (authenticateClient != null)
+                        {
+                            authenticateClient.Dispose();
+                        }
                         authenticateClient = CreateClient(new NetworkCredential(username, password));
+                        authenticateUsername = username;
+                        authenticatePassword = password;
                     }
 
                     using (var response = authenticateClient.SendAsync(request).Result)
@@ -147,7 +157,7 @@ namespace ValreTra.FarmManager.Client
                        
                             // A body without a Status field comes back Authorised through the
                             // constructor default.
-                            return response.Content == null
+                            return response.Content == null || !response.IsSuccessStatusCode
                                 ? new AuthorisationResponse {Status = AuthenticationStatus.NotAvailable}
                                 : JsonSerialization.Deserialize<AuthorisationResponse>(response.Content.ReadAsStringAsync().Result);
                         }
