@@ -38,7 +38,7 @@ namespace ValreTra.FarmManager.Configuration.Controllers
                     {
                         // The response can arrive after the view is destroyed; without this check
                         // the callback would touch a view that is gone.
-                        if (this.IsViewAssigned)
+                        if (this.IsViewAssigned && e == null)
                         {
                             // Only hour-based work types are passed as the selectable list; other
                             // types are filtered out here.
@@ -55,7 +55,7 @@ namespace ValreTra.FarmManager.Configuration.Controllers
             this.dispatcher.Execute<GetWorkTypesRequest, GetWorkTypesResponse>(new GetWorkTypesRequest(),
                 (req, res, e) =>
                 {
-                    if (this.IsViewAssigned)
+                    if (this.IsViewAssigned && e == null)
                     {
                         this.View.Show(new WorkTypeData(),new System.Collections.Generic.List<IWorkTypeBonus>(),new System.Collections.Generic.List<WorkTypeBreakData>(), res.WorkTypes.Where(wkt => wkt.Type == WorkTypeType.Hour).ToList());
                     }
