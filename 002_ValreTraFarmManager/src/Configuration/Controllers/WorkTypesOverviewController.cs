@@ -44,7 +44,7 @@ namespace ValreTra.FarmManager.Configuration.Controllers
             this.dispatcher.Execute<GetWorkTypesRequest, GetWorkTypesResponse>(new GetWorkTypesRequest(),
                 (req, res, e) =>
                     {
-                        if (this.IsViewAssigned)
+                        if (this.IsViewAssigned && e == null)
                         {
                             this.View.Show(res.WorkTypes);
                             // A null or empty list opens the create screen at once, so the user
