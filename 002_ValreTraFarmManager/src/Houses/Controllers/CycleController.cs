@@ -38,6 +38,11 @@ namespace ValreTra.FarmManager.Houses.Controllers
         {
             dispatcher.Execute<GetSuppliersRequest, GetSuppliersResponse>(new GetSuppliersRequest(), (req, res, ex) =>
                                                                         {
+                                                                            if (ex != null)
+                                                                            {
+                                                                                LogManager.Log<CycleController>(ex);
+                                                                                return;
+                                                                            }
                                                                             if (!IsViewAssigned)
                                                                                 return;
                                                                             View.CompostSuppliers =
@@ -57,6 +62,11 @@ namespace ValreTra.FarmManager.Houses.Controllers
         {
             dispatcher.Execute<GetCycleTypesRequest, GetCycleTypesResponse>(new GetCycleTypesRequest(), (req, res, ex) =>
                                                                                                 {
+                                                                                                    if (ex != null)
+                                                                                                    {
+                                                                                                        LogManager.Log<CycleController>(ex);
+                                                                                                        return;
+                                                                                                    }
                                                                                                     if (!IsViewAssigned)
                                                                                                         return;
                                                                                                     View.SetCycleTypes(
@@ -99,6 +109,11 @@ namespace ValreTra.FarmManager.Houses.Controllers
         {
             dispatcher.Execute<UpdateCycleRequest, UpdateCycleResponse>(new UpdateCycleRequest { Cycle = cycle }, (req, res, ex) =>
                                                                                         {
+                                                                                            if (ex != null)
+                                                                                            {
+                                                                                                LogManager.Log<CycleController>(ex);
+                                                                                                return;
+                                                                                            }
                                                                                             aggregator.Publish(new CycleUpdated());
                                                                                         });
         }
