@@ -43,6 +43,8 @@ namespace ValreTra.FarmManager.Houses.Controllers
             dispatcher.Execute<GetSettingRequest, GetSettingResponse>(new GetSettingRequest("HouseCycles.SalesValue.Password"),
                 (req, res, ex) =>
                     {
+                        if (ex != null)
+                            return;
                         var password = res.Value;
                         if (string.IsNullOrWhiteSpace(password))
                             password = "1";
@@ -54,9 +56,9 @@ namespace ValreTra.FarmManager.Houses.Controllers
             dispatcher.Execute<GetSettingRequest, GetSettingResponse>(new GetSettingRequest("HouseCycleHome.HiddenColumns"),
                                                                       (req, res, ex) =>
                                                                           {
-                                                                              if (!IsViewAssigned || ex != null)
+                                                                              if (!IsViewAssigned)
                                                                                   return;
-                                                                              if (
+                                                                              if (ex == null &&
                                                                                   !string.IsNullOrWhiteSpace(
                                                                                       res.Value))
                                                                               {
@@ -83,7 +85,7 @@ namespace ValreTra.FarmManager.Houses.Controllers
                                                                             CurrentCycles = currentCycles
                                                                         }, (req, res, ex) =>
                                                                                {
-                                                                                   if (!IsViewAssigned)
+                                                                                   if (!IsViewAssigned || ex != null)
                                                                                        return;
                                                                                    cycles = res.Cycles;
                                                                                    Filter();
