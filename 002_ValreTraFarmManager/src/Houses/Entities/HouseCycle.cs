@@ -109,10 +109,10 @@ namespace ValreTra.FarmManager.Houses.Entities
 
                 foreach (var sv in this.SalesValues)
                 {
-                    if (sv.Item3 > 0)
+                    if (sv.Item3 > 0 && sv.Item2.ToKg() != 0)
                     {
-                        // A currency whose weight is zero while its value is positive throws
-                        // DivideByZeroException here.
+                        // A currency whose weight is zero while its value is positive is skipped
+                        // here.
                         val = sv.Item3 / sv.Item2.ToKg();
                         count++;
                         sb.Append($" {Common.Service.Currencies.GetSymbol(sv.Item1)}{val:N3}");
@@ -145,7 +145,7 @@ namespace ValreTra.FarmManager.Houses.Entities
 
                 foreach (var sv in this.SalesValues)
                 {
-                    if (sv.Item3 > 0)
+                    if (sv.Item3 > 0 && sv.Item2.ToLb() != 0)
                     {
                         val = sv.Item3 / sv.Item2.ToLb();
                         count++;
