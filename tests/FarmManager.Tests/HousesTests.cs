@@ -209,9 +209,9 @@ namespace ValreTra.FarmManager.Tests
 			var cycle = Fill(house, Day.AddDays(-20), 40m);
 			db.Insert(new HouseEstimate { Guid = Guid.NewGuid(), HouseGuid = house.Guid, HouseCycleGuid = cycle.Guid, Date = Day, WeightPerTonne = 25m, WeightPerMeter = 4m });
 
-			var estimates = ShowCycle(cycle).Details.DailyTotals.Where(s => s.Item1 == "Estimate").ToList();
+			var estimates = ShowCycle(cycle).Details.DailyTotals.Where(s => s.Item1.StartsWith("Estimate")).ToList();
 
-			Assert.Equal(new[] { 1000d, 800d }, estimates.Select(s => Assert.Single(s.Item2).Item2));
+			Assert.Equal(new[] { ("Estimate", 1000d), ("Estimate per metre", 800d) }, estimates.Select(s => (s.Item1, Assert.Single(s.Item2).Item2)));
 		}
 
 		[Fact]

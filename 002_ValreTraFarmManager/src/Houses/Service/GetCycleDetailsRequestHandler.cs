@@ -272,7 +272,7 @@ namespace ValreTra.FarmManager.Houses.Service
                     data.Add(per);
                 // Per-date estimate = summed weight per metre × house cycle area. For example, 0.3
                 // × 150 gives 45.0.
-                var pe = new Tuple<string, List<Tuple<DateTime, double>>>("Estimate",
+                var pe = new Tuple<string, List<Tuple<DateTime, double>>>("Estimate per metre",
                     estimateGroups.Select(e => new Tuple<DateTime, double>(e.Key,
                         Math.Round(Convert.ToDouble(e.Sum(d => d.WeightPerMeter)*area), 1))).ToList());
                 if (pe.Item2.Any(i => i.Item2 > 0D))
