@@ -63,13 +63,13 @@ namespace ValreTra.FarmManager.Houses.Service
 
             // Days are counted up to and including the request date. If the flush has no totals
             // yet, StartDate comes back as the MIN of no rows, and the flush query then starts
-            // from that value.
+            // from the request date instead.
             FlushInfo flushInfo = Database.Query<FlushInfo>("SELECT COUNT(*) [DaysOfFlush], MIN(HTL_DATE) StartDate FROM HouseTotal WHERE HTL_HCY_GUID=? AND HTL_FLUSH=? AND HTL_DATE <= ? ",
                 new object[] { request.CycleGuid, request.Flush, request.Date }).FirstOrDefault();
 
             // Flush-to-date rows run from the first day of the flush to the request date,
             // inclusive.
-            List<FlushPickerProduct> flushPickerProductList = Database.Query<FlushPickerProduct>(flushSQL, new object[] { flushInfo.StartDate, request.Date, request.HouseGuid });
+            List<FlushPickerProduct> flushPickerProductList = Database.Query<FlushPickerProduct>(flushSQL, new object[] { flushInfo.DaysOfFlush > 0 ? flushInfo.StartDate : request.Date, request.Date, request.HouseGuid });
             // The same query with both bounds set to the request date gives that day alone.
             List<FlushPickerProduct> dateflushPickerProduct = Database.Query<FlushPickerProduct>(flushSQL, new object[] { request.Date, request.Date, request.HouseGuid });
 
