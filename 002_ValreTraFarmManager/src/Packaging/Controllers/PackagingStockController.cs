@@ -23,8 +23,8 @@ namespace ValreTra.FarmManager.Packaging.Controllers
 
       dispatcher.Execute(new GetPackagingStockRequest(), (req, res, ex) =>
       {
-        // Unlike the hire screen, a failed request still reaches ShowStock.
-        if (!IsViewAssigned)
+        // A failed request does not reach ShowStock.
+        if (ex != null || !IsViewAssigned)
           return;
         View.ShowStock(res.Packaging);
       });
