@@ -41,6 +41,8 @@ namespace ValreTra.FarmManager.Picking.Controllers
         {
             dispatcher.Execute(new GetDashboardDateRequest(), (req, res, ex) =>
             {
+                if (ex != null || res == null) return;
+
                 // Stored before the view check so a later Refresh uses this date even if the view
                 // has closed.
                 currentDate = res.Date;
