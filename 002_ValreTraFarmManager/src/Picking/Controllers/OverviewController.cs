@@ -58,7 +58,7 @@ namespace ValreTra.FarmManager.Picking.Controllers
 				showValue = string.Equals("Y", valRes?.Value);
 				dispatcher.Execute<GetSettingRequest, GetSettingResponse>(new GetSettingRequest("PickingOverviewViewOption"), (req, res, ex) =>
 				{
-					if (res.Value != null)
+					if (res?.Value != null)
 					{
 						viewOption = ProductViewOptions.Parse(res.Value);
 					}
@@ -78,6 +78,10 @@ namespace ValreTra.FarmManager.Picking.Controllers
 		{
 			dispatcher.Execute<GetLastDatePickedRequest, GetLastDatePickedResponse>(new GetLastDatePickedRequest(), (req, res, ex) =>
 			{
+				if (res == null)
+				{
+					return;
+				}
 				currentDate = res.Date;
 				if (IsViewAssigned)
 				{
