@@ -60,6 +60,11 @@ namespace ValreTra.FarmManager.Picking.Controllers
 
 			dispatcher.Execute<GetLastDatePickedRequest, GetLastDatePickedResponse>(new GetLastDatePickedRequest(), (req, res, ex) =>
 			{
+				if (ex != null || res == null)
+				{
+					return;
+				}
+
 				// Both ends start on the same day, so the first load is the total for that single
 				// day.
 				fromDate = res.Date;
