@@ -80,6 +80,10 @@ namespace ValreTra.FarmManager.Picking.Controllers
 			// navigation instead.
 			dispatcher.Execute<GetPickersRequest, GetPickersResponse>(new GetPickersRequest { ActiveOnly = true }, (req, res, ex) =>
 			{
+				if (ex != null || res == null)
+				{
+					return;
+				}
 				SetPickers(res.Pickers, res.WorkTypes);
 			});
 		}
