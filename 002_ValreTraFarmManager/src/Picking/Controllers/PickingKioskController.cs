@@ -123,6 +123,10 @@ namespace ValreTra.FarmManager.Picking.Controllers
 			// shift.
 			dispatcher.Execute<ClockOnStatusRequest, ClockOnStatusResponse>(new ClockOnStatusRequest { Picker = obj, Time = DateTime.Now.Date }, (req, res, ex) =>
 			{
+				if (ex != null || res == null)
+				{
+					return;
+				}
 				TimeData time = res.Time.LastOrDefault();
 				// An open entry is updated in place. Finishing marks it final, and the end time is
 				// only moved when updateEndTime is set.
