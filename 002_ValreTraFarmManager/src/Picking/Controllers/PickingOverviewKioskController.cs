@@ -55,6 +55,8 @@ namespace ValreTra.FarmManager.Picking.Controllers
         {
             dispatcher.Execute<GetLastDatePickedRequest, GetLastDatePickedResponse>(new GetLastDatePickedRequest(), (req, res, ex) =>
             {
+                if (ex != null)
+                    return;
                 // A new date is pushed to the view, and the view is expected to call Load back
                 // with it. When the date is unchanged, the records are reloaded directly so the
                 // kiosk still refreshes.
