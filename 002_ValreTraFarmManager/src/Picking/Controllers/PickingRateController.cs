@@ -56,7 +56,7 @@ namespace ValreTra.FarmManager.Picking.Controllers
 
             dispatcher.Execute<GetSettingRequest, GetSettingResponse>(new GetSettingRequest("PickingRate.Time.ShownByDefault"), (req, res, ex) =>
             {
-                var show = res.Value;
+                var show = (ex == null && res != null) ? res.Value : null;
                 // A missing or blank setting defaults to "Y".
                 if (string.IsNullOrWhiteSpace(show))
                     show = "Y";
@@ -67,7 +67,7 @@ namespace ValreTra.FarmManager.Picking.Controllers
 
             dispatcher.Execute<GetSettingRequest, GetSettingResponse>(new GetSettingRequest("PickingRate.Value.Password"), (req, res, ex) =>
             {
-                var level = res.Value;
+                var level = (ex == null && res != null) ? res.Value : null;
 
                 // A missing or blank setting defaults to level "1".
                 if (string.IsNullOrWhiteSpace(level))
@@ -104,7 +104,7 @@ namespace ValreTra.FarmManager.Picking.Controllers
 
             dispatcher.Execute<GetPickingRatesRequest, GetPickingRatesResponse>(new GetPickingRatesRequest(start, end, load8Weeks, selectedHouses), (req, res, ex) =>
             {
-                if (!IsViewAssigned) return;
+                if (!IsViewAssigned || ex != null || res == null) return;
                 View.Show(res.PickingRates);
             });
         }
