@@ -31,8 +31,8 @@ namespace ValreTra.FarmManager.Picking.Controllers
 
         protected override void AfterViewCreate()
         {
-            // This calls BeforeViewCreate, not AfterViewCreate.
-            base.BeforeViewCreate();
+            // The base after-create wiring runs first.
+            base.AfterViewCreate();
 
             View.ReactivateProduct = ShowDeactivatedProducts;
             // The subscription is paired with the unsubscribe in BeforeViewDestroy, so a destroyed
@@ -85,8 +85,11 @@ namespace ValreTra.FarmManager.Picking.Controllers
 
             dispatcher.Execute<GetProductsRequest, GetProductsResponse>(new GetProductsRequest() { ActiveOnly = true }, (req, res, ex) =>
             {
-                // This reply does not check ex, unlike the two above. SetProducts still skips the
+                // This reply checks ex like the two above. SetProducts still skips the
                 // view when it is gone.
+                if (ex != null)
+                    return;
+
                 SetProducts(res.Products);
             });
         }
