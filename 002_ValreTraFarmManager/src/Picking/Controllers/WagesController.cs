@@ -7,6 +7,7 @@ using ValreTra.FarmManager.Picking.Service;
 using ValreTra.FarmManager.Picking.Data;
 using ValreTra.FarmManager.Picking.Views;
 using ValreTra.FarmManager.Infrastructure;
+using System.Threading;
 using System.Threading.Tasks;
 using ValreTra.FarmManager.Configuration.Service;
 using ValreTra.FarmManager.Shell.Service;
@@ -107,8 +108,8 @@ namespace ValreTra.FarmManager.Picking.Controllers
 
         private void RecordDeleted(PayRecordDeleted deleted)
         {
-            // The list work runs off the UI thread, and only showing the result is marshalled back
-            // through the synchronization context captured here.
+            // The list work and showing the result both run through the synchronization context
+            // captured here.
             Task.Factory.StartNew(() =>
             {
                 var old = records.FirstOrDefault(r => r.Guid == deleted.Guid);
@@ -122,7 +123,7 @@ namespace ValreTra.FarmManager.Picking.Controllers
                 // zero.
                 records.Add(BuildTotal());
                 return records;
-            })
+            }, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.FromCurrentSynchronizationContext())
             .ContinueWith((r) =>
             {
                 View.Show(r.Result);
@@ -243,7 +244,7 @@ namespace ValreTra.FarmManager.Picking.Controllers
                 records.Remove(total);
                 records.Add(BuildTotal());
                 return records;
-            })
+            }, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.FromCurrentSynchronizationContext())
             .ContinueWith((r) =>
             {
                 View.Show(r.Result);
