@@ -281,7 +281,7 @@ namespace ValreTra.FarmManager.Picking.Service
                             var dateBonus = (DateBonus)appliedBonus;
                             foreach (var time in payslip.Time)
                             {
-                                if (time.Date.DayOfWeek == dateBonus.Date.DayOfWeek)
+                                if (time.Date.Date == dateBonus.Date.Date)
                                 {
                                     totalTime += (dateBonus.Value * time.Minutes.ToHours());
                                 }
@@ -476,8 +476,11 @@ namespace ValreTra.FarmManager.Picking.Service
                             bonusDates.AddRange(newBonusDates);
                         }
                         // The weekday bonus is added once per matching date, so a fixed-value
-                        // weekday bonus is paid once per such date.
-                        appliedBonuses.AddRange(newBonusDates.Select(dateTime => weekDayBonus));
+                        // weekday bonus is paid once per such date. An hourly one is added once,
+                        // as it already sums the minutes of every matching date.
+                        appliedBonuses.AddRange(weekDayBonus.Type == BonusPayType.HourlyValue
+                            ? new List<IWorkTypeBonus> { weekDayBonus }
+                            : newBonusDates.Select(dateTime => (IWorkTypeBonus)weekDayBonus));
                     }
                 }
             }
