@@ -132,9 +132,10 @@ namespace ValreTra.FarmManager.Picking.Service
 
             }
 
-            // Assigns rather than adds. In the overview, the same picker and product from a second
-            // house overwrite the first house's figure, while Weight and Value still accumulate.
-            picker.Products[pickedQuantity.ProductGuid] = quantity;
+            // Adds to any earlier figure, so in the overview the same picker and product from
+            // several houses are summed, like Weight and Value.
+            picker.Products.TryGetValue(pickedQuantity.ProductGuid, out decimal existingQuantity);
+            picker.Products[pickedQuantity.ProductGuid] = existingQuantity + quantity;
 
             // Weight and value use the raw quantity, not the crate count.
             picker.Weight += product.Weight * pickedQuantity.Quantity;
