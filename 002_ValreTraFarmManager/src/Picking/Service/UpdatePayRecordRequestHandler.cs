@@ -80,18 +80,22 @@ namespace ValreTra.FarmManager.Picking.Service
                 // is not found gives null here.
                 var picker = this.Execute<GetPickersRequest,GetPickersResponse>(new GetPickersRequest { ActiveOnly=false }).Pickers.FirstOrDefault(pkr => pkr.Guid == record.PickerGuid);
 
-                record.Sticker = picker.Sticker;
-                record.Forename = picker.Forename;
-                record.Surname = picker.Surname;
-                record.Reference = picker.Reference;
-                record.EmailAddress = picker.Email;
-                // EmailPayslip is true only for "Y" or "y".
-                record.EmailPayslip = String.Equals("Y", picker.EmailPayslip, StringComparison.OrdinalIgnoreCase);
+                if (picker != null)
+                {
+                    record.Sticker = picker.Sticker;
+                    record.Forename = picker.Forename;
+                    record.Surname = picker.Surname;
+                    record.Reference = picker.Reference;
+                    record.EmailAddress = picker.Email;
+                    // EmailPayslip is true only for "Y" or "y".
+                    record.EmailPayslip = String.Equals("Y", picker.EmailPayslip, StringComparison.OrdinalIgnoreCase);
+                }
                 // Printed and emailed are reset because the payslip has changed. These fields are
                 // set after the record is saved and tracked.
                 record.Emailed = false;
                 record.Printed = false;
-                record.EmailPin = picker.EmailPin;
+                if (picker != null)
+                    record.EmailPin = picker.EmailPin;
 
                 record.PayPeriodTotal = this.GetVariance(record);
             }
