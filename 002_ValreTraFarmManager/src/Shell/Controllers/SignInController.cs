@@ -57,7 +57,7 @@ namespace ValreTra.FarmManager.Shell.Controllers
 
             dispatcher.Execute<AuthenticateRequest, AuthenticateResponse>(request, (re, resp, ex) => 
             {
-                if(resp.Status == LoginResult.OK)
+                if(ex == null && resp != null && resp.Status == LoginResult.OK)
                 {
                     registration = registrationService.LoadRegistrationResponse(false);
 
