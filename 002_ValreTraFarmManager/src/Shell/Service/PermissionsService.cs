@@ -73,7 +73,10 @@ namespace ValreTra.FarmManager.Shell.Service
 						service.Load();
 					}
 
-					password = service.Farm.Level1Password;
+					if (service.Farm != null)
+					{
+						password = service.Farm.Level1Password;
+					}
 					return PermissionAllowed.Password;
 				}
 				if (devicePermission.Item1 == PermissionAllowed.SecondPassword)
@@ -84,7 +87,10 @@ namespace ValreTra.FarmManager.Shell.Service
 						service.Load();
 					}
 
-					password = service.Farm.Level2Password;
+					if (service.Farm != null)
+					{
+						password = service.Farm.Level2Password;
+					}
 					return PermissionAllowed.Password;
 				}
 
