@@ -1,5 +1,6 @@
 using System;
 using ValreTra.FarmManager.Common.Service;
+using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Infrastructure.Events;
 using ValreTra.FarmManager.Infrastructure.ServiceLayer;
 using ValreTra.FarmManager.Picking.Service;
@@ -52,9 +53,10 @@ namespace ValreTra.FarmManager.Stock.Controllers
             dispatcher.Execute<AddContactRequest, AddContactResponse>(new AddContactRequest(contact),
                 (req, res, ex) =>
                 {
-                    // Closes whether or not the add succeeded, since ex is not checked; the view
-                    // may already be gone by then.
-                    if (IsViewAssigned) View.Close();
+                    // A failed add is told; the view may already be gone by then.
+                    if (ex != null)
+                        ServiceLocator.Current.GetInstance<IHud>().ShowToast("Contact was not saved");
+                    else if (IsViewAssigned) View.Close();
                 });
         }
 
