@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ValreTra.FarmManager.Common.Service;
+using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Infrastructure.Events;
 using ValreTra.FarmManager.Infrastructure.ServiceLayer;
 using ValreTra.FarmManager.Picking.Service;
@@ -232,7 +233,8 @@ namespace ValreTra.FarmManager.Stock.Controllers
                 new UpdateStockTransactionRequest(transaction, detailsToDelete, totalsToDelete, SyncDirection.Up),
                 (req, res, ex) =>
                 {
-
+                    if (ex != null)
+                        ServiceLocator.Current.GetInstance<IHud>().ShowToast("Stock transaction was not updated");
                 });
         }
 
@@ -252,7 +254,8 @@ namespace ValreTra.FarmManager.Stock.Controllers
                 new AddStockTransactionRequest(transaction),
                 (req, res, ex) =>
                 {
-
+                    if (ex != null)
+                        ServiceLocator.Current.GetInstance<IHud>().ShowToast("Stock transaction was not saved");
                 });
         }
     }
