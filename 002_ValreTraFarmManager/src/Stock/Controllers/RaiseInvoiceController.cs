@@ -24,10 +24,12 @@ namespace ValreTra.FarmManager.Stock.Controllers
 
         public void Start()
         {
-            // The reply is shown without checking for an error or whether the view is still
-            // assigned.
+            // The reply is shown only if the request succeeded.
             this.dispatcher.Execute<GetContactsRequest, GetContactsResponse>(new GetContactsRequest(false, true, true), (req, res, ex) => {
-                this.View.Show(res.Contacts);
+                if (ex == null)
+                {
+                    this.View.Show(res.Contacts);
+                }
             });
         }
 
