@@ -54,7 +54,7 @@ namespace ValreTra.FarmManager.Stock.Controllers
             // punnets.
             this.dispatcher.Execute<GetSettingRequest, GetSettingResponse>(new GetSettingRequest("StockOverviewViewOption"), (req, res, ex) => {
                 ProductViewOption option = null;
-                if (res.Value != null)
+                if (res != null && res.Value != null)
                 {
                     option = ProductViewOptions.Parse(res.Value);
                 }
@@ -72,7 +72,7 @@ namespace ValreTra.FarmManager.Stock.Controllers
 
             // Fills the list of stock takes the user can compare.
             this.dispatcher.Execute<GetStockTakesRequest, GetStockTakesResponse>(new GetStockTakesRequest(), (req, res, ex) => {
-                if (!this.IsViewAssigned)
+                if (!this.IsViewAssigned || ex != null)
                 {
                     return;
                 }
