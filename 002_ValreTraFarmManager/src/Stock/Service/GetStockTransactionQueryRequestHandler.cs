@@ -46,9 +46,7 @@ namespace ValreTra.FarmManager.Stock.Service
             {
                 var jobDetail = new StockTransactionQueryDetail();
                 jobDetail.CustomerGuid = txn.ContactGuid.GetValueOrDefault();
-                // Contact is only set when the transaction's contact was found, so a transaction
-                // without a known contact fails here.
-                jobDetail.Customer = txn.Contact.Name;
+                jobDetail.Customer = txn.Contact != null ? txn.Contact.Name : null;
                 jobDetail.Currency = txn.Currency;
                 jobDetail.Date = txn.Date;
                 jobDetail.ProductGuid = grp.Key;
@@ -72,7 +70,7 @@ namespace ValreTra.FarmManager.Stock.Service
             {
                 var jobDetail = new StockTransactionQueryDetail();
                 jobDetail.CustomerGuid = txn.ContactGuid.GetValueOrDefault();
-                jobDetail.Customer = txn.Contact.Name;
+                jobDetail.Customer = txn.Contact != null ? txn.Contact.Name : null;
                 jobDetail.Currency = txn.Currency;
                 jobDetail.Date = txn.Date;
                 jobDetail.ProductGuid = total.ProductGuid;
