@@ -99,9 +99,8 @@ namespace ValreTra.FarmManager.Stock.Service
                         customerTotalTuple.Item1.HasNotes = true;
                     }
 
-                    // This is overwritten on every transaction, so it reflects only the contact's
-                    // last transaction, not any of them.
-                    customerTotalTuple.Item1.HasCrates = hasCrates;
+                    // This stays set once any of the contact's transactions has crates.
+                    customerTotalTuple.Item1.HasCrates = customerTotalTuple.Item1.HasCrates || hasCrates;
 
                     td.IsGraded = "No";
                 }
@@ -229,9 +228,8 @@ namespace ValreTra.FarmManager.Stock.Service
         /// </summary>
         private static ProductTotal GetTotalProductTotal(StockTransactionTotal total, StockTransactionDetailData det, Dictionary<Guid, ProductData> products)
         {
-            // A null unit value matches only a total whose price is null, yet new totals store
-            // zero, so priceless details each start a new total.
-            var pt = total.ProductTotals.FirstOrDefault(t => t.ProductGuid == det.ProductGuid && t.ProductPrice == det.UnitValue && t.CrateSize == det.CrateSize.GetValueOrDefault(1));
+            // A null unit value counts as zero, matching the price that new totals store.
+            var pt = total.ProductTotals.FirstOrDefault(t => t.ProductGuid == det.ProductGuid && t.ProductPrice == det.UnitValue.GetValueOrDefault() && t.CrateSize == det.CrateSize.GetValueOrDefault(1));
 
             if (pt == null)
             {
