@@ -98,7 +98,7 @@ namespace ValreTra.FarmManager.Stock.Service
             }
 
             // Reset the updated date
-            request.Transaction.UpdatedDate = DateTime.MinValue;
+            request.Transaction.UpdatedDate = DateTime.Now;
 
             // Save the transaction data
             Database.Update(request.Transaction);
