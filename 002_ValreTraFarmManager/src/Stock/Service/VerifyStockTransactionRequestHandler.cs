@@ -24,7 +24,7 @@ namespace ValreTra.FarmManager.Stock.Service
         public override VerifyStockTransactionResponse Handle(VerifyStockTransactionRequest request)
         {
             // Set the values
-            request.Transaction.VerifiedDate = System.DateTime.MinValue;
+            request.Transaction.VerifiedDate = System.DateTime.Now;
             request.Transaction.Status = StockTransactionStatus.Verified;
 
             // Save the transaction
