@@ -50,8 +50,8 @@ namespace ValreTra.FarmManager.Sync.Storage
             {
                 ca.Apply(subscriptionGuid, farmGuid, transaction);
 
-                // The table's cache entry is cleared only after a successful first apply. A retry
-                // or ignore leaves it stale.
+                // The table's cache entry is cleared only after a successful apply. An ignore
+                // leaves it stale.
                 cache.Remove(transaction.table);
             }
             catch (Exception ex)
@@ -64,6 +64,7 @@ namespace ValreTra.FarmManager.Sync.Storage
                     case ResolutionResult.Retry:
                         // Retries once. A second failure goes straight to the caller.
                         ca.Apply(subscriptionGuid, farmGuid, transaction);
+                        cache.Remove(transaction.table);
                         break;
                     case ResolutionResult.Ignore:
                         break;
