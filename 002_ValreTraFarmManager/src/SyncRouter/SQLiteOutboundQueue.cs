@@ -45,8 +45,8 @@ namespace ValreTra.FarmManager.SyncRouter
 										  // One id bound per priority; OBQ_ID is compared only
 										  // against the anchor of its own priority.
 										  outboundItems = database.Query<OutboundQueueData>(
-																						 "SELECT * FROM SyncOutboundQueue WHERE ((OBQ_PRIORITY = 1 AND OBQ_ID>?) OR (OBQ_PRIORITY = 2 AND OBQ_ID>?) OR (OBQ_PRIORITY = 3 AND OBQ_ID>?)) ORDER BY OBQ_PRIORITY ASC, OBQ_ID ASC LIMIT 21"
-																						 , anchor.last1, anchor.last2, anchor.last3
+																						 "SELECT * FROM SyncOutboundQueue WHERE (OBQ_FRM_GUID= ?) AND ((OBQ_PRIORITY = 1 AND OBQ_ID>?) OR (OBQ_PRIORITY = 2 AND OBQ_ID>?) OR (OBQ_PRIORITY = 3 AND OBQ_ID>?)) ORDER BY OBQ_PRIORITY ASC, OBQ_ID ASC LIMIT 21"
+																						 , subscription.FarmGuid, anchor.last1, anchor.last2, anchor.last3
 
 																						);
 									  }
