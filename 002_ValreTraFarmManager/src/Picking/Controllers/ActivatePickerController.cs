@@ -62,6 +62,7 @@ namespace ValreTra.FarmManager.Picking.Controllers
         {
             dispatcher.Execute(new GetPickersRequest { DeactivatedOnly = true }, (req, res, ex) =>
             {
+                if (ex != null) return;
                 SetPickers(res.Pickers);
             });
         }

@@ -58,6 +58,7 @@ namespace ValreTra.FarmManager.Picking.Controllers
         {
             dispatcher.Execute(new GetProductsRequest { DeactivatedOnly = true}, (req, res, ex) =>
             {
+                if (ex != null) return;
                 SetProducts(res.Products);
             });
         }
