@@ -63,7 +63,7 @@ namespace ValreTra.FarmManager.Picking.Controllers
             // Passes the parameter as given, while the stored field is truncated to the day.
             dispatcher.Execute<GetPickedHousesRequest, GetPickedHousesResponse>(new GetPickedHousesRequest(date), (req, res, ex) =>
             {
-                if (IsViewAssigned)
+                if (IsViewAssigned && ex == null)
                     View.Show(res.Houses);
             });
         }
@@ -81,7 +81,7 @@ namespace ValreTra.FarmManager.Picking.Controllers
 
             dispatcher.Execute<GetPickedPickersRequest, GetPickedPickersResponse>(new GetPickedPickersRequest(date, house.House.Guid), (req, res, ex) =>
             {
-                if (IsViewAssigned)
+                if (IsViewAssigned && ex == null)
                     View.Show(res.Pickers);
             });
         }
@@ -97,7 +97,7 @@ namespace ValreTra.FarmManager.Picking.Controllers
                 picker.Picker.Guid
             ), (req, res, ex) =>
             {
-                if (IsViewAssigned)
+                if (IsViewAssigned && ex == null)
                     View.Show(res.Products);
             });
         }
