@@ -71,7 +71,7 @@ namespace ValreTra.FarmManager.Houses.Controllers
 
             dispatcher.Execute<GetHouseQuantitiesRequest, GetHouseQuantitiesResponse>(new GetHouseQuantitiesRequest { FromDate = fromDate, ToDate = toDate }, (req, res, ex) =>
                                                                                                                                                                          {
-                                                                                                                                                                             if (!IsViewAssigned)
+                                                                                                                                                                             if (!IsViewAssigned || ex != null)
                                                                                                                                                                                  return;
 
                                                                                                                                                                              View.Show(res.Houses);
@@ -79,7 +79,7 @@ namespace ValreTra.FarmManager.Houses.Controllers
             dispatcher.Execute<GetSettingRequest, GetSettingResponse>(new GetSettingRequest("HouseOverview.SalesValue.Password"),
                 (req, res, ex) =>
                 {
-                    var password = res.Value;
+                    var password = ex == null ? res.Value : null;
                     if (string.IsNullOrWhiteSpace(password))
                         password = "1";
 
