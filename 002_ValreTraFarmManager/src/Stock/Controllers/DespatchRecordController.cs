@@ -1,4 +1,5 @@
 using System;
+using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Infrastructure.Events;
 using ValreTra.FarmManager.Infrastructure.ServiceLayer;
 using ValreTra.FarmManager.Stock.Data;
@@ -76,7 +77,8 @@ namespace ValreTra.FarmManager.Stock.Controllers
                                                   SyncDirection.Up),
                 (req, res, ex) =>
                 {
-
+                    if (ex != null)
+                        ServiceLocator.Current.GetInstance<IHud>().ShowToast("Stock transaction was not updated");
                 });
         }
 
