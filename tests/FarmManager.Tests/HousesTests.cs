@@ -89,6 +89,18 @@ namespace ValreTra.FarmManager.Tests
 		}
 
 		[Fact]
+		public void Cycle_home_leaves_out_the_sale_value_per_weight_of_a_currency_with_no_picked_weight()
+		{
+			Container.Current.RegisterInstance<ICurrencyResolver>(new CurrencyCodeMapper());
+			var cycle = Fill(AddHouse("House 1", 200), Day.AddDays(-20), 40m);
+			Picked(cycle, Day, 1, (AddProduct("Closed cup", 2m, 0.5m), 100), (AddProduct("Punnet", 0m, 0.5m, currency: "GBP"), 10));
+
+			var shown = Assert.Single(ShowCycleHome().Item1.Cycles);
+
+			Assert.Equal(("0.500", "0.227"), (shown.SaleValuePerWeightKg, shown.SaleValuePerWeightLb));
+		}
+
+		[Fact]
 		public void The_cycle_filter_offers_every_house_and_the_composters_and_narrows_the_cycles()
 		{
 			var composter = AddSupplier("Compost Co", SupplierType.Compost);
@@ -200,6 +212,11 @@ namespace ValreTra.FarmManager.Tests
 			Assert.Equal((100m, 40m, 25m), (picker.FlushYield, picker.DateYield, picker.FlushValue));
 			Assert.Equal(2m, picker.FlushYieldPerMeter);
 			Assert.Equal(20m, picker.FlushYieldPerTonne);
+
+			PickedBy(a, house, Day.AddDays(2), product, 10);
+			info = Show(new TestFlushYieldTargetView(), $"Houses/FlushYieldTarget/Start?date={Day.AddDays(2):yyyy-MM-dd}&house={house.Guid}&flush=2&cycle={cycle.Guid}").Info;
+			picker = Assert.Single(info.PickerYield);
+			Assert.Equal((20m, 20m), (picker.FlushYield, picker.DateYield));
 		}
 
 		[Fact]
@@ -284,9 +301,9 @@ namespace ValreTra.FarmManager.Tests
 			return picker;
 		}
 
-		ProductData AddProduct(string name, decimal weight, decimal pickingValue, string category = null)
+		ProductData AddProduct(string name, decimal weight, decimal pickingValue, string category = null, string currency = "EUR")
 		{
-			var product = new ProductData { Name = name, Weight = weight, PickingValue = pickingValue, Price = pickingValue * 2, PriceCurrency = "EUR", Order = ++products, Category = category, Active = true, IsPicked = true };
+			var product = new ProductData { Name = name, Weight = weight, PickingValue = pickingValue, Price = pickingValue * 2, PriceCurrency = currency, Order = ++products, Category = category, Active = true, IsPicked = true };
 			Run<AddProductRequest, AddProductResponse>(new AddProductRequest { Product = product });
 			product.ProductAuditGuid = db.ExecuteScalar<Guid>("SELECT PRA_GUID FROM ProductAudit WHERE PRA_PRD_GUID = ?", product.Guid);
 			return product;

@@ -334,6 +334,7 @@ namespace ValreTra.FarmManager.Tests
 			Assert.Equal(new[] { "House 1", "House 2", "Overview" }, view.Houses.Select(h => h.House));
 			Assert.Equal(new[] { bob.Guid, ann.Guid }, view.Houses[0].Pickers.Select(p => p.Guid));
 			Assert.Equal(new[] { 12.5m, 7.5m }, view.Houses[2].Pickers.Select(p => p.Weight));
+			Assert.Equal(50m, view.Houses[2].Pickers[0].Products[cups.Guid]);
 		}
 
 		[Fact]
@@ -506,6 +507,22 @@ namespace ValreTra.FarmManager.Tests
 
 			Assert.Equal(bonus, record.BonusValue);
 			Assert.Equal(5m + 40m + bonus, record.ActualPay);
+		}
+
+		[Fact]
+		public void An_hourly_weekday_bonus_pays_once_for_all_its_days_and_a_date_bonus_only_for_its_date()
+		{
+			var hourly = AddWorkType(10m);
+			var ann = AddPicker("001", "Ann", hourly.Guid);
+			AddTime(ann, hourly, Monday, 8, 12);
+			AddTime(ann, hourly, Monday.AddDays(7), 8, 12);
+			Run<Configuration.Service.SaveWorkTypeBonusRequest, Configuration.Service.SaveWorkTypeBonusResponse>(new Configuration.Service.SaveWorkTypeBonusRequest(new Configuration.Entities.WeekDayBonus { WorkTypeGuid = hourly.Guid, Description = "Monday", DayOfWeek = DayOfWeek.Monday, Type = Configuration.Entities.BonusPayType.HourlyValue, Value = 1.5m }));
+			Run<Configuration.Service.SaveWorkTypeBonusRequest, Configuration.Service.SaveWorkTypeBonusResponse>(new Configuration.Service.SaveWorkTypeBonusRequest(new Configuration.Entities.DateBonus { WorkTypeGuid = hourly.Guid, Description = "Open day", Date = Monday, Type = Configuration.Entities.BonusPayType.HourlyValue, Value = 2m }));
+
+			var record = Run<GeneratePayRecordsRequest, GeneratePayRecordsResponse>(new GeneratePayRecordsRequest(Monday, Monday.AddDays(7))).Records.Single();
+
+			Assert.Equal(new decimal?[] { 12m }, record.Details.Where(d => d.Description == "Monday").Select(d => d.BonusValue));
+			Assert.Equal(new decimal?[] { 8m }, record.Details.Where(d => d.Description == "Open day").Select(d => d.BonusValue));
 		}
 
 		[Fact]

@@ -61,6 +61,16 @@ namespace ValreTra.FarmManager.Tests
 		}
 
 		[Fact]
+		public void After_signing_in_a_wrong_password_is_not_authenticated()
+		{
+			StartAndSignIn();
+
+			var response = ServiceLocator.Current.GetInstance<IOnlineAuthenticationService>().Authenticate(app.Device.UniqueIdentity, farm, "grower", "wrong");
+
+			Assert.NotEqual(AuthenticationStatus.Authorised, response.Status);
+		}
+
+		[Fact]
 		public void A_known_account_is_chosen_and_signed_in_offline_when_the_server_is_gone()
 		{
 			StartAndSignIn();

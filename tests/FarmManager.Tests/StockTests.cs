@@ -155,6 +155,7 @@ namespace ValreTra.FarmManager.Tests
 			view.Transaction.Details.Single().Quantity = 12;
 			view.Update(view.Transaction, new List<StockTransactionDetailData>(), new List<StockTransactionTotalData>());
 			Assert.Equal(12, Load(saved.Guid).Details.Single().Quantity);
+			Assert.NotNull(db.Get<StockTransactionData>(saved.Guid).UpdatedDate);
 			view.Delete(view.Transaction);
 			Assert.Null(Load(saved.Guid));
 		}
@@ -187,6 +188,24 @@ namespace ValreTra.FarmManager.Tests
 		}
 
 		[Fact]
+		public void A_customer_shows_crates_in_the_despatch_list_when_a_later_despatch_has_none()
+		{
+			var product = AddProduct("Strawberries", 0.4m);
+			var market = AddContact("Market", product, 2m);
+			AddTransaction(market, product, 10, DateTime.Today.AddDays(-1), save: t =>
+			{
+				t.Details.Single().CrateQuantity = 2;
+				Run<AddStockTransactionRequest, AddStockTransactionResponse>(new AddStockTransactionRequest(t));
+			});
+			AddTransaction(market, product, 5, DateTime.Today);
+
+			var despatches = Open(new TestDispatchView(), "Stock/Dispatch/Show");
+			despatches.Raise(DateTime.Today.AddDays(-1), DateTime.Today);
+			despatches.WaitShown();
+			Assert.True(despatches.Totals.Single().HasCrates);
+		}
+
+		[Fact]
 		public void A_despatch_record_is_shown_verified_and_then_neither_updated_nor_deleted_from_its_screen()
 		{
 			var product = AddProduct("Strawberries", 0.4m);
@@ -199,6 +218,7 @@ namespace ValreTra.FarmManager.Tests
 			record.VerifyAction(record.Record);
 			Settle();
 			Assert.Equal(StockTransactionStatus.Verified, db.Get<StockTransactionData>(saved.Guid).Status);
+			Assert.NotNull(db.Get<StockTransactionData>(saved.Guid).VerifiedDate);
 			var edit = new TestAddDispatchView();
 			Container.Current.RegisterInstance<IAddDispatchView>(edit);
 			record.UpdateAction(Load(saved.Guid));

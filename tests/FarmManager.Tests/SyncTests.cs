@@ -105,6 +105,19 @@ namespace ValreTra.FarmManager.Tests
 		}
 
 		[Fact]
+		public void A_row_queued_for_another_farm_on_the_device_is_not_sent_in_this_farms_round()
+		{
+			Device();
+			var pushes = SyncInCalls(server);
+			AddHouse("Tunnel 5");
+			ServiceLocator.Current.GetInstance<IDatabase>().Execute("UPDATE SyncOutboundQueue SET OBQ_FRM_GUID = ?", Guid.NewGuid());
+
+			Assert.IsType<SyncEnd>(SyncRound());
+
+			Assert.Equal(pushes, SyncInCalls(server));
+		}
+
+		[Fact]
 		public void A_pulled_change_to_an_unknown_table_is_applied_after_the_schema_call()
 		{
 			Device();
