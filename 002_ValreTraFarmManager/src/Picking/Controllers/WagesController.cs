@@ -7,6 +7,7 @@ using ValreTra.FarmManager.Picking.Service;
 using ValreTra.FarmManager.Picking.Data;
 using ValreTra.FarmManager.Picking.Views;
 using ValreTra.FarmManager.Infrastructure;
+using System.Threading;
 using System.Threading.Tasks;
 using ValreTra.FarmManager.Configuration.Service;
 using ValreTra.FarmManager.Shell.Service;
@@ -47,7 +48,7 @@ namespace ValreTra.FarmManager.Picking.Controllers
             // before touching it; an empty or blank value falls back to the default.
             requestDispatcher.Execute<GetSettingRequest, GetSettingResponse>(new GetSettingRequest("Wages.ShowTime"), (req, res, ex) =>
             {
-                var result = res.Value;
+                var result = (ex == null && res != null) ? res.Value : null;
                 if (string.IsNullOrWhiteSpace(result))
                     result = "Y";
 
@@ -56,7 +57,7 @@ namespace ValreTra.FarmManager.Picking.Controllers
             });
             requestDispatcher.Execute<GetSettingRequest, GetSettingResponse>(new GetSettingRequest("Wages.PayPeriodLength"), (req, res, ex) =>
             {
-                var result = res.Value;
+                var result = (ex == null && res != null) ? res.Value : null;
                 if (string.IsNullOrWhiteSpace(result))
                     result = "7";
 
@@ -82,13 +83,13 @@ namespace ValreTra.FarmManager.Picking.Controllers
             {
                 if (IsViewAssigned)
                 {
-                    var payPeriods = res.PayPeriods ?? new List<PayPeriodData>();
+                    var payPeriods = res?.PayPeriods ?? new List<PayPeriodData>();
                     View.Show(payPeriods);
                 }
             });
             requestDispatcher.Execute<GetPayslipPrintOptionsRequest, GetPayslipPrintOptionsResponse>(new GetPayslipPrintOptionsRequest(), (req, res, ex) =>
             {
-                if (IsViewAssigned)
+                if (IsViewAssigned && res != null)
                     View.SetOptions(res.Options);
             });
         }
@@ -107,8 +108,8 @@ namespace ValreTra.FarmManager.Picking.Controllers
 
         private void RecordDeleted(PayRecordDeleted deleted)
         {
-            // The list work runs off the UI thread, and only showing the result is marshalled back
-            // through the synchronization context captured here.
+            // The list work and showing the result both run through the synchronization context
+            // captured here.
             Task.Factory.StartNew(() =>
             {
                 var old = records.FirstOrDefault(r => r.Guid == deleted.Guid);
@@ -122,7 +123,7 @@ namespace ValreTra.FarmManager.Picking.Controllers
                 // zero.
                 records.Add(BuildTotal());
                 return records;
-            })
+            }, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.FromCurrentSynchronizationContext())
             .ContinueWith((r) =>
             {
                 View.Show(r.Result);
@@ -243,7 +244,7 @@ namespace ValreTra.FarmManager.Picking.Controllers
                 records.Remove(total);
                 records.Add(BuildTotal());
                 return records;
-            })
+            }, CancellationToken.None, TaskCreationOptions.None, TaskScheduler.FromCurrentSynchronizationContext())
             .ContinueWith((r) =>
             {
                 View.Show(r.Result);
