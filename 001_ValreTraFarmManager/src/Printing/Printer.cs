@@ -64,11 +64,11 @@ namespace ValreTra.FarmManager.Printing
             templateFile = Path.Combine(ContentFolder, template);
             // handlebars.js is copied next to out.html so the page written there can load it by a
             // relative path.
-            string handleBarjsFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "handlebars.js");
+            string handlebarsJsFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "handlebars.js");
             // File.Delete does nothing if the file is absent, and File.Copy throws if the target
             // still exists, so the delete must come first.
-            File.Delete(handleBarjsFile);
-            File.Copy(Path.Combine(ContentFolder, "handlebars.js"), handleBarjsFile);
+            File.Delete(handlebarsJsFile);
+            File.Copy(Path.Combine(ContentFolder, "handlebars.js"), handlebarsJsFile);
         }
 
         public WebBrowser WebBrowser
