@@ -110,11 +110,11 @@ namespace ValreTra.FarmManager.Houses
                             {
                                 // This is the share of the picker's own total. For example, 30 out
                                 // of a total of 120 gives 25.
-                                fields[pt.ProductGuid.ToString()] = (double)(pickerTotal > 0 ? 100 / pickerTotal * weightAsDouble : 0);
+                                fields[pt.ProductGuid.ToString()] = pickerTotal > 0 ? 100 / pickerTotal * weightAsDouble : 0;
                             }
                             else if (viewOption == CycleViewOptions.YieldPercentage)
                             {
-                                fields[pt.ProductGuid.ToString()] = (double)(ggMix[p.ProductGuid] * weightAsDouble);
+                                fields[pt.ProductGuid.ToString()] = ggMix[p.ProductGuid] * weightAsDouble;
                             }
                             else if (viewOption == CycleViewOptions.YieldProductUnits)
                             {

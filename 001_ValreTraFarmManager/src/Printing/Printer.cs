@@ -104,8 +104,7 @@ namespace ValreTra.FarmManager.Printing
 
         private void GeneratePrintDocument()
         {
-            Uri uri = null;
-            uri = GenerateHtmlPage(outHtmlFile, processedTemplateHtml);
+            Uri uri = GenerateHtmlPage(outHtmlFile, processedTemplateHtml);
 
             if (null != uri)
             {

@@ -81,8 +81,7 @@ namespace ValreTra.FarmManager.Picking.Views
                 image.CacheOption = BitmapCacheOption.OnLoad;
                 image.StreamSource = stream;
                 image.EndInit();
-                var elem = new System.Windows.Controls.Image { Source = image };
-                return elem;
+                return new System.Windows.Controls.Image { Source = image };
             }
         }
     }
