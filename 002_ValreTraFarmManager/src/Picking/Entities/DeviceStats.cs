@@ -27,7 +27,7 @@ namespace ValreTra.FarmManager.Picking.Entities
                 var totalMinutes = Convert.ToDecimal((this.EndTime - this.StartTime).TotalMinutes);
                 if (totalMinutes > 0 && this.Weight > 0)
                 {
-                    return this.Weight / totalMinutes * 60;
+                    return this.Weight / totalMinutes * hour;
                 }
                 else
                 {

@@ -31,7 +31,7 @@ namespace ValreTra.FarmManager.Stock.Entities
         public string WeightLbString
         {
             // 2.20462 lb per kg, so 10 kg shows as 22.0462 lb before formatting.
-            get { return (Weight * 2.20462m).ToWeightString(WeightUnit.Lb); }
+            get { return (Weight * WeightExtensions.LbsInKg).ToWeightString(WeightUnit.Lb); }
             set { /* required for binding */ }
         }
 
@@ -46,7 +46,7 @@ namespace ValreTra.FarmManager.Stock.Entities
         {
             // Weight must be non-zero, as decimal division by zero throws. Value 50 over 10 kg
             // gives 50 / 22.0462, about 2.268 per lb.
-            get { return ((Value / (Weight * 2.20462m)).ToCurrencyString(Currencies.GetSymbol(Contact.Currency))) + "/lb"; }
+            get { return ((Value / (Weight * WeightExtensions.LbsInKg)).ToCurrencyString(Currencies.GetSymbol(Contact.Currency))) + "/lb"; }
             set { /* required for binding */ }
         }
 

@@ -40,7 +40,7 @@ namespace ValreTra.FarmManager.Stock.Entities
         {
             // UnitWeight is treated as kilograms and must be non-zero, as decimal division by zero
             // throws.
-            get { return UnitValue / (UnitWeight * 2.20462m); }
+            get { return UnitValue / (UnitWeight * WeightExtensions.LbsInKg); }
             set { /* required for binding */ }
         }
     }
