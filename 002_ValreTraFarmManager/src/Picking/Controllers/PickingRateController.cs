@@ -67,7 +67,7 @@ namespace ValreTra.FarmManager.Picking.Controllers
 
             dispatcher.Execute<GetSettingRequest, GetSettingResponse>(new GetSettingRequest("PickingRate.Value.Password"), (req, res, ex) =>
             {
-                var level = (ex == null && res != null) ? res.Value : null;
+                var level = ex == null ? res.Value : null;
 
                 // A missing or blank setting defaults to level "1".
                 if (string.IsNullOrWhiteSpace(level))

@@ -48,7 +48,7 @@ namespace ValreTra.FarmManager.Picking.Controllers
             // before touching it; an empty or blank value falls back to the default.
             requestDispatcher.Execute<GetSettingRequest, GetSettingResponse>(new GetSettingRequest("Wages.ShowTime"), (req, res, ex) =>
             {
-                var result = (ex == null && res != null) ? res.Value : null;
+                var result = ex == null ? res.Value : null;
                 if (string.IsNullOrWhiteSpace(result))
                     result = "Y";
 
@@ -57,7 +57,7 @@ namespace ValreTra.FarmManager.Picking.Controllers
             });
             requestDispatcher.Execute<GetSettingRequest, GetSettingResponse>(new GetSettingRequest("Wages.PayPeriodLength"), (req, res, ex) =>
             {
-                var result = (ex == null && res != null) ? res.Value : null;
+                var result = ex == null ? res.Value : null;
                 if (string.IsNullOrWhiteSpace(result))
                     result = "7";
 
