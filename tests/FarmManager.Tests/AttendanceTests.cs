@@ -178,6 +178,20 @@ namespace ValreTra.FarmManager.Tests
 		}
 
 		[Fact]
+		public void A_shift_clocked_on_under_another_work_type_deducts_that_types_breaks()
+		{
+			var packing = new WorkTypeData { Guid = Guid.NewGuid(), FarmGuid = picking.FarmGuid, Name = "Packing", Type = WorkTypeType.Hour };
+			db.Insert(packing);
+			db.Insert(new WorkTypeBreakData { Guid = Guid.NewGuid(), WorkTypeGuid = packing.Guid, IsFixedDuration = true, FixedDuration = 45, TimeFromStart = 240 });
+
+			Run<ClockOnRequest, ClockOnResponse>(new ClockOnRequest { Picker = ann, Time = Day.AddHours(7), Type = packing });
+			Clock(false, ann, Day.AddHours(15));
+
+			var shift = Assert.Single(Stored(ann, Day, Day));
+			Assert.Equal((45, 435), (shift.Breaks, shift.Total));
+		}
+
+		[Fact]
 		public void A_second_clock_on_is_not_refused_and_starts_another_shift_for_the_next_clock_off()
 		{
 			Clock(true, bob, Day.AddHours(7));

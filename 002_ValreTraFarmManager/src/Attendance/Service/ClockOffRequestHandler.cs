@@ -33,7 +33,7 @@ namespace ValreTra.FarmManager.Attendance.Service
 
             time.EndTime = request.Time;
 
-            CalculateTotalAndBreaks(time, request.Picker);
+            CalculateTotalAndBreaks(time);
 
             Database.Update(time);
 
@@ -58,16 +58,16 @@ namespace ValreTra.FarmManager.Attendance.Service
         /// <summary>
         /// Works from times of day only, so a shift crossing midnight yields a negative total.
         /// </summary>
-        void CalculateTotalAndBreaks(TimeData time, PickerData picker)
+        void CalculateTotalAndBreaks(TimeData time)
         {
             int totalMinutes = (int)(time.EndTime.Value.TimeOfDay.TotalMinutes - time.StartTime.Value.TimeOfDay.TotalMinutes);
 
-            if (picker.WorkTypeGuid != null)
+            if (time.WorkTypeGuid != null)
             {
                 // Counts only fixed-length breaks that are not at a set time and start within the
                 // shift, e.g. a 480-minute shift with 30-minute breaks due at 120 and 300 gives
                 // 60.
-                int mins = Database.Query<WorkTypeBreakData>("SELECT * FROM WorkTypeBreak WHERE BRK_WKT_GUID=?", picker.WorkTypeGuid.Value).Where(workTypeBreakData => !workTypeBreakData.IsSetTime && workTypeBreakData.IsFixedDuration && workTypeBreakData.TimeFromStart <= totalMinutes).Sum(workTypeBreakData => workTypeBreakData.FixedDuration);
+                int mins = Database.Query<WorkTypeBreakData>("SELECT * FROM WorkTypeBreak WHERE BRK_WKT_GUID=?", time.WorkTypeGuid.Value).Where(workTypeBreakData => !workTypeBreakData.IsSetTime && workTypeBreakData.IsFixedDuration && workTypeBreakData.TimeFromStart <= totalMinutes).Sum(workTypeBreakData => workTypeBreakData.FixedDuration);
                 
                 time.Breaks = mins;
             }
