@@ -90,6 +90,7 @@ namespace ValreTra.FarmManager.Tests
 			var loaded = OpenSettings();
 			Assert.NotSame(setting, loaded);
 			Assert.Equal(("smtp.farm.example", 587, true, false, "office@farm.example"), (loaded.EmailServer, loaded.EmailPort, loaded.EmailSsl, loaded.EmailOwnServer, loaded.EmailSenderAddress));
+			Assert.Equal("N", TestApp.Run<GetSettingRequest, GetSettingResponse>(new GetSettingRequest("Own")).Value);
 		}
 
 		[Theory]

@@ -15,7 +15,7 @@ namespace ValreTra.FarmManager.Configuration.Service
             Execute(new UpdateSettingRequest("EmailPort", request.Setting.EmailPort.ToString()));
             // Boolean settings are stored as "Y" or "N".
             Execute(new UpdateSettingRequest("EmailSsl", request.Setting.EmailSsl ? "Y" : "N"));
-            Execute(new UpdateSettingRequest("Own", request.Setting.EmailSsl ? "Y" : "N"));
+            Execute(new UpdateSettingRequest("Own", request.Setting.EmailOwnServer ? "Y" : "N"));
             Execute(new UpdateSettingRequest("EmailSenderAddress", request.Setting.EmailSenderAddress));
             Execute(new UpdateSettingRequest("EmailSharedServer", request.Setting.EmailSharedServer ? "Y" : "N"));
             Execute(new UpdateSettingRequest("EmailReplyTo", request.Setting.EmailReplyTo));
