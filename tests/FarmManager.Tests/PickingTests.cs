@@ -439,6 +439,24 @@ namespace ValreTra.FarmManager.Tests
 			Assert.Null(shell.Modal);
 		}
 
+		[Fact]
+		public void A_flush_starting_after_the_last_day_adds_the_days_up_to_it_and_queues_them_for_the_server()
+		{
+			var house = AddHouse("House 1");
+			var cycle = new HouseCycleData { Guid = Guid.NewGuid(), FarmGuid = farm, HouseGuid = house.Guid, FillDate = new DateTime(2026, 3, 1) };
+			db.Insert(cycle);
+			var day = new DateTime(2026, 3, 20);
+			db.Insert(new HouseTotalData { Guid = Guid.NewGuid(), FarmGuid = farm, HouseGuid = house.Guid, HouseCycleGuid = cycle.Guid, Date = day, Flush = 1, Weight = 100 });
+
+			Run<Houses.Service.UpdateFlushDateRequest, Houses.Service.UpdateFlushDateResponse>(new Houses.Service.UpdateFlushDateRequest {
+				HouseCycleGuid = cycle.Guid, HouseGuid = house.Guid, FarmGuid = farm,
+				FlushDates = new List<Tuple<int, DateTime>> { Tuple.Create(1, day), Tuple.Create(2, day.AddDays(2)) } });
+
+			Assert.Equal(new[] { 1, 1, 2 }, db.Query<HouseTotalData>("SELECT * FROM HouseTotal ORDER BY HTL_DATE").Select(h => h.Flush));
+			var sent = db.Query<SyncRouter.OutboundQueueData>("SELECT * FROM SyncOutboundQueue").Select(q => q.Content);
+			Assert.Equal(2, sent.Count(c => c.Contains("INSERT") && c.Contains("\"HouseTotal\"")));
+		}
+
 		// ---- pay ----
 
 		WorkTypeData AddWorkType(decimal hourRate, bool paidBreaks = false, int breakMinutes = 0)

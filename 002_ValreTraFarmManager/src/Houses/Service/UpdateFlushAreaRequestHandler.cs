@@ -163,8 +163,24 @@ namespace ValreTra.FarmManager.Houses.Service
             data.Date=dateToInsertFrom.Date;
             data.Flush=( data.Date==date?flush:flush-1 );
 
-            // Inserted rows are not passed to the change tracker, unlike updated ones.
             Database.Insert(data);
+
+            // An insert change carries the columns set here so the receiving side can build the row.
+            var change=new Change {
+                TableName="HouseTotal",
+                Priority=ChangePriority.Normal,
+                ChangeType=ChangeType.Insert
+            };
+
+            change.Changes.Add("HTL_GUID", data.Guid);
+            change.Changes.Add("HTL_FRM_GUID", data.FarmGuid);
+            change.Changes.Add("HTL_HSE_GUID", data.HouseGuid);
+            change.Changes.Add("HTL_HCY_GUID", data.HouseCycleGuid);
+            change.Changes.Add("HTL_DATE", data.Date);
+            change.Changes.Add("HTL_FLUSH", data.Flush);
+            change.Changes.Add("HTL_WEIGHT", data.Weight);
+
+            tracker.Track(change);
         }
 
         private void UpdateFlush(HouseTotalData houseTotalData, int flush)
