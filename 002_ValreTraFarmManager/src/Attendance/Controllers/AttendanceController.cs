@@ -1,5 +1,6 @@
 using ValreTra.FarmManager.Attendance.Service;
 using ValreTra.FarmManager.Attendance.Views;
+using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Infrastructure.ServiceLayer;
 using ValreTra.FarmManager.Picking.Service;
 using ValreTra.FarmManager.Shell.Service;
@@ -103,7 +104,8 @@ namespace ValreTra.FarmManager.Attendance.Controllers
                 req,
                 (sreq, sres, ex) =>
                 {
-
+                    if (ex != null)
+                        ServiceLocator.Current.GetInstance<IHud>().ShowToast("Attendance was not deleted");
                 });
         }
 
@@ -114,7 +116,8 @@ namespace ValreTra.FarmManager.Attendance.Controllers
                 req,
                 (sreq, sres, ex) =>
                 {
-
+                    if (ex != null)
+                        ServiceLocator.Current.GetInstance<IHud>().ShowToast("Time entry was not deleted");
                 });
         }
 
@@ -125,7 +128,8 @@ namespace ValreTra.FarmManager.Attendance.Controllers
                 req,
                 (sreq, sres, ex) =>
                 {
-
+                    if (ex != null)
+                        ServiceLocator.Current.GetInstance<IHud>().ShowToast("Attendance was not saved");
                 });
         }
 
@@ -136,7 +140,8 @@ namespace ValreTra.FarmManager.Attendance.Controllers
                 req,
                 (sreq, sres, ex) =>
                 {
-
+                    if (ex != null)
+                        ServiceLocator.Current.GetInstance<IHud>().ShowToast("Time entry was not saved");
                 });
         }
 

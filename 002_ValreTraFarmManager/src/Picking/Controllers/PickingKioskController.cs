@@ -11,6 +11,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ValreTra.FarmManager.Common;
+using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.UI;
 
 namespace ValreTra.FarmManager.Picking.Controllers
@@ -104,7 +105,11 @@ namespace ValreTra.FarmManager.Picking.Controllers
 		}
 		private void SaveRecords(List<PickedQuantity> records)
 		{
-			dispatcher.Execute<UpdatePickingRecordsRequest, UpdatePickingRecordsResponse>(new UpdatePickingRecordsRequest(records), (req, res, ex) => { });
+			dispatcher.Execute<UpdatePickingRecordsRequest, UpdatePickingRecordsResponse>(new UpdatePickingRecordsRequest(records), (req, res, ex) =>
+			{
+				if (ex != null)
+					ServiceLocator.Current.GetInstance<IHud>().ShowToast("Picking records were not saved");
+			});
 		}
 
 		private void FinishWork(PickerData obj, bool updateEndTime)

@@ -1,3 +1,4 @@
+using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.UI;
 using Shell = ValreTra.FarmManager.Shell;
 using ValreTra.FarmManager.Shell.Views;
@@ -40,7 +41,8 @@ namespace ValreTra.FarmManager.Shell.Controllers
 
             dispatcher.Execute<SaveSettingsRequest, SaveSettingsReponse>(request, (req, res, ex) =>
             {
-
+                if (ex != null)
+                    ServiceLocator.Current.GetInstance<IHud>().ShowToast("Settings were not saved");
             });
         }
     }

@@ -46,11 +46,12 @@ namespace ValreTra.FarmManager.Stock.Controllers
         {
             var request = new SubmitInvoicesRequest();
             request.Invoice = invoice;
-            // A failed submit is only logged; the view is not told either way.
+            // A failed submit is logged and shown as a toast.
             this.dispatcher.Execute<SubmitInvoicesRequest, SubmitInvoicesResponse>(request, (a, b, ex) => {
                 if (ex != null)
                 {
                     LogManager.Log<RaiseInvoiceController>(ex);
+                    ServiceLocator.Current.GetInstance<IHud>().ShowToast("Invoice was not raised");
                 }
             });
         }
