@@ -261,6 +261,7 @@ namespace ValreTra.FarmManager.Picking.Views
 				}
 				showDataBar = value;
 				NotifyOfPropertyChange(() => ShowDataBar);
+				ClearLookups();
 
                 if(data != null && products != null)
                 {
@@ -709,12 +710,12 @@ namespace ValreTra.FarmManager.Picking.Views
 			}
 			if (SelectedOption == PickedQuantitiesViewOptions.PickedPercentagePicker)
 			{
-				((IDictionary<string, object>)dd)[productData.Guid.ToString()] = Convert.ToDouble((productQuantity.TotalWeight / pickedQuantity.TotalWeight) * 100);
+				((IDictionary<string, object>)dd)[productData.Guid.ToString()] = Convert.ToDouble(pickedQuantity.TotalWeight > 0 ? (productQuantity.TotalWeight / pickedQuantity.TotalWeight) * 100 : 0);
 				return;
 			}
 			if (SelectedOption == PickedQuantitiesViewOptions.PickedPercentageProduct)
 			{
-				((IDictionary<string, object>)dd)[productData.Guid.ToString()] = Convert.ToDouble((productQuantity.TotalWeight / productTotalsLookup[productData.Guid]) * 100);
+				((IDictionary<string, object>)dd)[productData.Guid.ToString()] = Convert.ToDouble(productTotalsLookup[productData.Guid] > 0 ? (productQuantity.TotalWeight / productTotalsLookup[productData.Guid]) * 100 : 0);
 			}
 		}
 
