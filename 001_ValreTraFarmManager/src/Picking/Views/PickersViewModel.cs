@@ -157,6 +157,7 @@ namespace ValreTra.FarmManager.Picking.Views {
         }
 
         private string filter;
+        private int filterSearch;
         public string Filter {
             get => filter;
             set {
@@ -164,6 +165,7 @@ namespace ValreTra.FarmManager.Picking.Views {
                     return;
 
                 filter = value;
+                var search = ++filterSearch;
                 NotifyOfPropertyChange(() => Filter);
 
                 // Cleared at once so the grid empties while matching runs off the UI thread.
@@ -180,8 +182,8 @@ namespace ValreTra.FarmManager.Picking.Views {
                     // Copied so the background search does not see later changes to allPickers.
                     var pkrs = new List<PickerData>(allPickers);
 
-                    // Fast typing can start several searches whose results each append, so rows
-                    // can show up twice or out of order.
+                    // Fast typing can start several searches, so only the latest one's results
+                    // are shown.
                     new TaskFactory<List<PickerData>>().StartNew(() => {
                         var matches = new List<PickerData>();
                         pkrs.ForEach(p => {
@@ -193,7 +195,8 @@ namespace ValreTra.FarmManager.Picking.Views {
                         });
                         return matches;
                     }).ContinueWith((t) => {
-                        t.Result.ForEach(Pickers.Add);
+                        if (search == filterSearch)
+                            t.Result.ForEach(Pickers.Add);
                     }, TaskScheduler.FromCurrentSynchronizationContext());
                 }
             }
