@@ -3,7 +3,6 @@ using ValreTra.FarmManager.Attendance.Data;
 using ValreTra.FarmManager.Configuration.Data;
 using ValreTra.FarmManager.Infrastructure;
 using ValreTra.FarmManager.Infrastructure.Data;
-using ValreTra.FarmManager.Picking.Data;
 using ValreTra.FarmManager.Sync;
 
 namespace ValreTra.FarmManager.Attendance.Service
